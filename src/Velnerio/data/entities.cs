@@ -1,0 +1,80 @@
+using static Velnerio.details.entry_edit;
+using System.ComponentModel.DataAnnotations;
+using System.Data.SQLite;
+
+namespace Velnerio.data
+{
+    internal class entities
+    {
+
+    }
+    public class PurchaseItem
+    {
+        public int purchase_item_id { get; set; }
+        public int purchase_id { get; set; }
+        public int product_id { get; set; }
+        public string product_name { get; set; }
+        public decimal quantity { get; set; }
+        public decimal cost_price { get; set; }
+        public decimal TotalPrice { get; set; }
+        public decimal Netamount { get; set; }
+        public decimal discountper { get; set; }
+        public decimal discount { get; set; }
+        public decimal GSTper { get; set; }
+        public decimal GSTamount { get; set; }
+        public decimal cessper { get; set; }
+        public decimal cessamount { get; set; }
+        public string Unit { get; set; }
+        public string Detail { get; set; }
+        public int companyid { get; set;}
+        public int loginid { get; set; }
+
+    }
+
+    public class PurchaseOrderItem
+    {
+        public int Id { get; set; }
+        public int PurchaseOrderId { get; set; }
+        public int product_id { get; set; }
+        public string product_name { get; set; }
+        public decimal quantity { get; set; }
+        public decimal cost_price { get; set; }
+        public decimal TotalPrice { get; set; }
+        public decimal Netamount { get; set; }
+        public decimal discountper { get; set; }
+        public decimal discount { get; set; }
+        public decimal GSTper { get; set; }
+        public decimal GSTamount { get; set; }
+        public decimal cessper { get; set; }
+        public decimal cessamount { get; set; }
+        public string Unit { get; set; }
+        public string Detail { get; set; }
+        public int companyid { get; set; }
+        public int loginid { get; set; }
+
+    }
+
+    public class PurchasereturnItem
+    {
+        public int purchase_item_Rid { get; set; }
+        public int purchase_Rid { get; set; }
+        public int product_id { get; set; }
+        public string product_name { get; set; }
+        public decimal quantity { get; set; }
+        public decimal cost_price { get; set; }
+        public decimal TotalPrice { get; set; }
+        public decimal Netamount { get; set; }
+        public decimal discountper { get; set; }
+        public decimal discount { get; set; }
+        public decimal GSTper { get; set; }
+        public decimal GSTamount { get; set; }
+        public decimal cessper { get; set; }
+        public decimal cessamount { get; set; }
+        public string Unit { get; set; }
+        public string Detail { get; set; }
+        public int companyid { get; set; }
+        public int loginid { get; set; }
+
+    }
+
+}

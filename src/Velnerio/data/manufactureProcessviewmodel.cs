@@ -1,0 +1,18 @@
+using System;
+
+namespace Velnerio.data
+{
+    public class ManufactureProcessViewModel
+    {
+        public int Id { get; set; }
+        public DateOnly ManufactureDate { get; set; }
+        public string ProductItemId { get; set; }
+        public decimal QuantityProduced { get; set; }
+        public decimal TotalCost { get; set; }
+        public decimal CostPerUnit { get; set; }
+        public DateOnly ExpiryDate { get; set; }
+        public string batchno { get; set; }
+        public int companyid { get; set; }
+        public int loginid { get; set; }
+    }
+}

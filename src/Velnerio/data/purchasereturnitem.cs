@@ -1,0 +1,24 @@
+namespace Velnerio.data
+{
+    public class purchasereturnitem
+    {
+        public int purchase_item_Rid { get; set; }
+        public int purchase_Rid { get; set; }
+        public int product_id { get; set; }
+        public decimal quantity { get; set; }
+        public string Unit {  get; set; }
+        public decimal cost_price { get; set; }
+        public decimal TotalPrice { get; set; }
+        public decimal discount { get; set; }
+        public decimal discountper { get; set; }
+        public decimal GSTper { get; set; }
+        public decimal GSTamount { get; set; }
+        public decimal Netamount { get; set; }
+        public int companyid { get; set; }
+        public int loginid { get; set; }
+        public string Detail { get; set; }
+        public decimal cessper { get; set; }
+        public decimal cessamount { get; set; }
+        
+    }
+}

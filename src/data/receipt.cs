@@ -1,0 +1,25 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Velnerio.data
+{
+    public class receipts
+    {
+        [Key]
+        public int receipts_id { get; set; }
+        public string accountname { get; set; }
+        public decimal balance {  get; set; }
+        public string description {  get; set; }
+        public DateOnly date { get; set; }
+        public decimal amount_paid { get; set; }
+        public string payment_mode { get; set; }
+        public int companyid { get; set; }
+        public int loginid { get; set; }
+        public int serialnumber { get; set; }
+        public string Chequeno { get; set; }
+        public string chqdate { get; set; }
+
+        public string Bankname { get; set; }
+        public int recon { get; set; }
+        public int banktranid { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Velnerio.data
+{
+    public class ServiceOrder
+    {
+        public int Id { get; set; }
+        public int account_id { get; set; }
+        public string? OrderNumber { get; set; }
+        public DateOnly Order_date { get; set; }
+        public string? Status { get; set; }
+        public decimal total_amount { get; set; }
+        public decimal gst_amount { get; set; }
+        public decimal cess_amount { get; set; }
+        public decimal discount { get; set; }
+        public int companyid { get; set; }
+        public int loginid { get; set; }
+        public string? Invoiceno { get; set; }
+        public int BillType { get; set; }
+        public string? Notes { get; set; }
+    }
+}
