@@ -6,7 +6,7 @@ using System.Data;
 namespace Velnerio.data
 {
     
-    public class models
+    public partial class models
     {
         #region Credit note and Debit Note
         

@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 namespace Velnerio.data
 {
-    public class models
+    public partial class models
     {
         public static List<B2CLExcel> getB2CLExcelData(SQLiteConnection conn, int companyId, long startDate, long endDate)
         {

@@ -6,7 +6,7 @@ using System.Text;
 
 namespace Velnerio.data
 {
-    public class models
+    public partial class models
     {
 
         #region GST

@@ -2,7 +2,7 @@ using System.Data.SQLite;
 using System.Text.Json.Nodes;
 
 namespace Velnerio.data; 
-public class models
+public partial class models
 {
     public ownerinformation GetOwnerInformation(int companyid, SQLiteConnection conn)
     {

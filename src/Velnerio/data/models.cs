@@ -8,7 +8,7 @@ using Guna.UI2.WinForms;
 
 namespace Velnerio.data
 {
-    public class models
+    public partial class models
     {
 
         public List<sales_item> GetSalesItemsBySalesId(int saleId, int companyid, SQLiteConnection conn)

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace Velnerio.data
 {
-    public class models
+    public partial class models
     {
         public List<ownerinformation> CompanyList(SQLiteConnection conn)
         {

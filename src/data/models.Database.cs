@@ -1,0 +1,87 @@
+using System.Data.SQLite;
+using System.IO;
+
+namespace Velnerio.data
+{
+    // Where the program keeps its database and the files it writes, and the first start's database creation.
+    public partial class models
+    {
+        private static readonly object SchemaLock = new object();
+
+        // The database file; VELNERIO_DB points the program at another one.
+        public static string GetDBpath()
+        {
+            string path = Environment.GetEnvironmentVariable("VELNERIO_DB");
+            if (string.IsNullOrWhiteSpace(path))
+                path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Velnerio", "velnerio.db");
+            path = Path.GetFullPath(path);
+            lock (SchemaLock)
+            {
+                if (!File.Exists(path))
+                    CreateDatabase(path);
+            }
+            return path;
+        }
+
+        private static void CreateDatabase(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            string schema;
+            using (var stream = typeof(models).Assembly.GetManifestResourceStream("Velnerio.schema.sql"))
+            using (var text = new StreamReader(stream))
+                schema = text.ReadToEnd();
+            using (var conn = new SQLiteConnection("Data Source=" + path))
+            {
+                conn.Open();
+                using (var cmd = new SQLiteCommand(schema, conn))
+                    cmd.ExecuteNonQuery();
+            }
+        }
+
+        private static string CompanyFile(int companyId, string name)
+        {
+            string folder = Path.Combine(Path.GetDirectoryName(GetDBpath()), "company" + companyId);
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, name);
+        }
+
+        public static string GetPDFPath(int companyId) => CompanyFile(companyId, "report.pdf");
+        public static string GetLogoPath(int companyId) => CompanyFile(companyId, "logo.png");
+        public static string GetSignaturePath(int companyId) => CompanyFile(companyId, "signature.png");
+        public static string GetQRcodePath(int companyId) => CompanyFile(companyId, "qrcode.png");
+
+        public List<unitconversions> UnitConversionList(SQLiteConnection conn, int companyid)
+        {
+            var list = new List<unitconversions>();
+            using (var cmd = new SQLiteCommand("SELECT * FROM unitconversions WHERE companyid = @comp", conn))
+            {
+                cmd.Parameters.AddWithValue("@comp", companyid);
+                using (var reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        list.Add(new unitconversions
+                        {
+                            Id = Convert.ToInt32(reader["Id"]),
+                            Productid = Convert.ToInt32(reader["Productid"]),
+                            BaseUnit = reader["BaseUnit"].ToString(),
+                            ConvertedUnit = reader["ConvertedUnit"].ToString(),
+                            ConversionFactor = Convert.ToDecimal(reader["ConversionFactor"]),
+                            type = reader["type"].ToString(),
+                            companyid = Convert.ToInt32(reader["companyid"]),
+                            loginid = Convert.ToInt32(reader["loginid"])
+                        });
+                    }
+                }
+            }
+            return list;
+        }
+    }
+
+    // Dates are stored as Unix milliseconds.
+    public static class DateTimeConverter
+    {
+        public static long ToUnixMilliseconds(DateTime dateTime) => new DateTimeOffset(dateTime).ToUnixTimeMilliseconds();
+        public static DateTime FromUnixMilliseconds(long milliseconds) => DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).LocalDateTime;
+    }
+}
