@@ -140,7 +140,7 @@ namespace Velnerio.User2
                 {
                     using (var client = new HttpClient())
                     {
-                        var licenseCheckUrl = $"https://licensing.example/api/dura/GetVelnerio?hostno={phone}";
+                        var licenseCheckUrl = $"{LicenseServer.BaseUrl}GetVelnerio?hostno={phone}";
                         var lresponse = await client.GetAsync(licenseCheckUrl);
                         if (lresponse.IsSuccessStatusCode)
                         {
@@ -251,7 +251,7 @@ VALUES (@username, @password, @email, @phone, @address, @roleId, @companyId, @lo
                 string queryString = string.Join("&", requestParams.Select(kv =>
                     Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value)));
 
-                string fullUrl = "https://licensing.example/api/dura/saveVelnerio?" + queryString;
+                string fullUrl = LicenseServer.BaseUrl + "saveVelnerio?" + queryString;
 
                 using var client = new HttpClient();
                 HttpResponseMessage response = await client.GetAsync(fullUrl);

@@ -182,7 +182,7 @@ namespace Velnerio.User2
                     {
                         using (var client = new HttpClient())
                         {
-                            string url = $"https://licensing.example/api/dura/GetVelnerio?hostno={txtphonenull}";
+                            string url = $"{LicenseServer.BaseUrl}GetVelnerio?hostno={txtphonenull}";
                             var response = await client.GetAsync(url);
 
                             if (response.IsSuccessStatusCode)

@@ -131,7 +131,7 @@ namespace Velnerio.User2
                     {
                         client.DefaultRequestHeaders.Accept.Clear();
                         client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                        var response = await client.GetAsync($"https://licensing.example/api/dura/GetVelnerio?hostno={Uri.EscapeDataString(phone)}");
+                        var response = await client.GetAsync($"{LicenseServer.BaseUrl}GetVelnerio?hostno={Uri.EscapeDataString(phone)}");
                         if (response.IsSuccessStatusCode)
                         {
                             var json = await response.Content.ReadAsStringAsync();
@@ -185,7 +185,7 @@ namespace Velnerio.User2
                     // Consume a restore attempt on the server, then copy the backup over the database
                     using (var client = new HttpClient())
                     {
-                        var response = await client.GetAsync($"https://licensing.example/api/dura/Updaterestore?hostno={Uri.EscapeDataString(phone)}");
+                        var response = await client.GetAsync($"{LicenseServer.BaseUrl}Updaterestore?hostno={Uri.EscapeDataString(phone)}");
                         if (!response.IsSuccessStatusCode)
                         {
                             MessageBox.Show("Failed to update restore count on server. Restore not allowed.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
