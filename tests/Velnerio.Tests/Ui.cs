@@ -1,0 +1,45 @@
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using Timer = System.Windows.Forms.Timer;
+
+namespace Velnerio.Tests
+{
+    // Drives the program's windows in tests: closes message boxes as they open (keeping their texts) and pumps events.
+    public static class Ui
+    {
+        public static readonly List<string> Messages = new List<string>();
+        private static Timer closer;
+
+        public static void CloseMessageBoxes()
+        {
+            Messages.Clear();
+            if (closer != null) return;
+            closer = new Timer { Interval = 30 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!form.GetType().Name.Contains("MessageBox")) continue;
+                    var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
+                    Messages.Add(text ?? form.Text);
+                    form.Close();
+                }
+            };
+            closer.Start();
+        }
+
+        public static void PumpUntil(Func<bool> done, int milliseconds = 20000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        public static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+    }
+}
