@@ -34,6 +34,8 @@ namespace Velnerio.User2
                 AutoSize = true,
                 Location = new Point(180, 20)
             };
+            Label lblUser = new Label() { Text = "User name", AutoSize = true, Location = new Point(30, 83) };
+            Label lblPassword = new Label() { Text = "Password", AutoSize = true, Location = new Point(30, 123) };
             txtUsername = new TextBox() { PlaceholderText = "Username", Location = new Point(110, 80), Width = 220 };
             txtPassword = new TextBox() { PlaceholderText = "Password", Location = new Point(110, 120), Width = 220, UseSystemPasswordChar = true };
             btnLogin = new Button()
@@ -55,7 +57,7 @@ namespace Velnerio.User2
             lnkRestore = new LinkLabel() { Text = "Restore a backup", AutoSize = true, Location = new Point(110, 270) };
             lnkRestore.LinkClicked += (s, e) => new RestoreForm().ShowDialog(this);
 
-            this.Controls.AddRange(new Control[] { lblTitle, txtUsername, txtPassword, btnLogin, lblStatus, lnkSignUp, lnkRestore });
+            this.Controls.AddRange(new Control[] { lblTitle, lblUser, lblPassword, txtUsername, txtPassword, btnLogin, lblStatus, lnkSignUp, lnkRestore });
             this.VisibleChanged += (s, e) => { if (Visible) ShowSignUpWhenNoUser(); };
         }
 
