@@ -1,5 +1,6 @@
 // Stand-in for ZXing.Net.Bindings.SkiaSharp, which no package registry here serves:
-// draws the modules of the code that ZXing.Net (served) encodes into a SkiaSharp bitmap.
+// draws the modules of the code that ZXing.Net (served) encodes into a SkiaSharp bitmap,
+// and hands a SkiaSharp bitmap's pixels to ZXing.Net's reader.
 using SkiaSharp;
 using ZXing.Common;
 using ZXing.Rendering;
@@ -26,6 +27,26 @@ namespace ZXing.SkiaSharp.Rendering
 
 namespace ZXing.SkiaSharp
 {
-    // AddEditUnitsForm imports this namespace; the renderer lives in ZXing.SkiaSharp.Rendering.
-    internal static class SkiaSharpNamespace { }
+    public class SKBitmapLuminanceSource : BaseLuminanceSource
+    {
+        public SKBitmapLuminanceSource(SKBitmap bitmap) : base(bitmap.Width, bitmap.Height)
+        {
+            for (int y = 0; y < bitmap.Height; y++)
+                for (int x = 0; x < bitmap.Width; x++)
+                {
+                    var c = bitmap.GetPixel(x, y);
+                    luminances[y * bitmap.Width + x] = (byte)((c.Red * 299 + c.Green * 587 + c.Blue * 114) / 1000);
+                }
+        }
+
+        private SKBitmapLuminanceSource(byte[] luminances, int width, int height) : base(luminances, width, height) { }
+
+        protected override LuminanceSource CreateLuminanceSource(byte[] newLuminances, int width, int height) =>
+            new SKBitmapLuminanceSource(newLuminances, width, height);
+    }
+
+    public static class BarcodeReaderExtensions
+    {
+        public static Result Decode(this IBarcodeReaderGeneric reader, SKBitmap bitmap) => reader.Decode(new SKBitmapLuminanceSource(bitmap));
+    }
 }

@@ -49,7 +49,7 @@ namespace Velnerio.Tests
             Ui.Field<TextBox>(company, "txtOwner").Text = "Ravi";
             Ui.Field<TextBox>(company, "txtState").Text = "Tamil Nadu";
             Ui.Field<TextBox>(company, "txtStateCode").Text = "33";
-            company.Controls.OfType<TableLayoutPanel>().Single().Controls.OfType<Button>().Single().PerformClick();
+            Ui.Click(company, "Save");
             Ui.PumpUntil(() => Application.OpenForms.OfType<LoginForm>().Any(f => f.Visible));
 
             using (var conn = db.Open())

@@ -16,7 +16,7 @@ namespace Velnerio.Tests
         public void LoginChecksTheUserTableAndFillsTheSession()
         {
             using var db = new TestDatabase();
-            AddFirstCompanyForm.SaveCompany("Asha Traders", "Asha", "", "", "Karnataka", "29", "", "", "", "");
+            db.Execute("INSERT INTO ownerinformation (CompanyName, OwnerName, State, StateCode) VALUES ('Asha Traders', 'Asha', 'Karnataka', '29')");
             AddUser(db, "asha", "s3cret");
             var login = new LoginForm();
 

@@ -39,7 +39,24 @@ namespace Velnerio.Tests
             }
         }
 
-        public static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        public static T Field<T>(object owner, string name)
+        {
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (field != null) return (T)field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        // Clicks the button with this text anywhere on the window.
+        public static void Click(Control window, string text)
+        {
+            foreach (Control child in window.Controls)
+            {
+                if (child is Button button && button.Text == text) { button.PerformClick(); return; }
+                if (child.HasChildren) { Click(child, text); }
+            }
+        }
     }
 }

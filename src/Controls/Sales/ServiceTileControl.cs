@@ -1,4 +1,3 @@
-using velnerio;
 using Velnerio.data;
 using System;
 using System.ComponentModel;
@@ -6,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Message = velnerio.Message;
 
 namespace Velnerio.Sales
 {
