@@ -11,12 +11,9 @@ using System.Drawing.Imaging;
 using ClosedXML.Excel;
 using System.Net.Mail;
 using CsvHelper;
-using static Velnerio.settings.contacts;
 using Velnerio.data;
-using Velnerio.inventory;
 using Tabula.Detectors;
 using System.Runtime.InteropServices.ComTypes;
-using Velnerio.inventory;
 using Velnerio.returns;
 
 namespace Velnerio.returns
@@ -491,7 +488,7 @@ namespace Velnerio.returns
             {
                 connectionDatabase.Open();
 
-                Velnerio.data.Owner owner = model.GetOwnerInformation(CompanyID ?? 1, connectionDatabase);
+                Velnerio.data.ownerinformation owner = model.GetOwnerInformation(CompanyID ?? 1, connectionDatabase);
 
                 if (owner.AllowNegative == "NO")
                 {

@@ -380,7 +380,7 @@ public partial class AddEditSalesItemForm : Form
         using (var conn = new SQLiteConnection($"Data Source={dbpath}"))
         {
             conn.Open();
-            OwnerInformation info = m.GetOwnerInformation(CompanyID.GetValueOrDefault(1), conn);
+            ownerinformation info = m.GetOwnerInformation(CompanyID.GetValueOrDefault(1), conn);
             if (info.AllowNegative == "NO")
             {
                 string? selectedUnit = Unit.SelectedItem as string;
