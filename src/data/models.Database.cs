@@ -78,6 +78,10 @@ namespace Velnerio.data
         }
     }
 
+}
+
+namespace Velnerio
+{
     // Dates are stored as Unix milliseconds.
     public static class DateTimeConverter
     {

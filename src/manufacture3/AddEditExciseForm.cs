@@ -4,7 +4,6 @@ using System.Data.SQLite;
 using System.Drawing;
 using System.Windows.Forms;
 
-using static System.Runtime.InteropServices.JavaScript.JSType;
 
 namespace Velnerio.manufacture3
 {

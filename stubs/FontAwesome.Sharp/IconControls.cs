@@ -5,7 +5,7 @@ namespace FontAwesome.Sharp
 {
     public enum IconChar
     {
-        None, Add, ArrowDown, ArrowRightFromBracket, ArrowRightToBracket, ArrowRotateLeft, ArrowsLeftRight, Backspace, Book, BuildingCircleCheck, CalendarCheck, CartShopping, CashRegister, ChartLine, ChartPie, CircleUser, CloudArrowUp, Display, GaugeHigh, Home, Industry, MagnifyingGlass, MoneyCheckDollar, Percent, Plus, Receipt, RightLeft, ScaleBalanced, ScrewdriverWrench, Search, Servicestack, Shuffle, SignInAlt, SignOutAlt, TabletScreenButton, Tags, University, UserTie
+        None, Add, ArrowDown91, ArrowRightFromBracket, ArrowRightToBracket, ArrowRotateLeft, ArrowsLeftRight, Backspace, Book, BuildingCircleCheck, CalendarCheck, CartShopping, CashRegister, ChartLine, ChartPie, CircleUser, CloudArrowUp, Display, GaugeHigh, Home, Industry, MagnifyingGlass, MoneyCheckDollar, Percent, Plus, Receipt, RightLeft, ScaleBalanced, ScrewdriverWrench, Search, Servicestack, Shuffle, SignInAlt, SignOutAlt, TabletScreenButton, Tags, University, UserTie
     }
 
     public enum IconFont { Auto }

@@ -15,7 +15,6 @@ using iText.Layout.Element;
 using iText.Kernel.Font;
 using iText.IO.Font.Constants;
 using Guna.UI2.WinForms;
-using static System.Runtime.InteropServices.JavaScript.JSType;
 using ClosedXML;
 using Microsoft.CSharp.RuntimeBinder;
 using System.Net.Http.Json;

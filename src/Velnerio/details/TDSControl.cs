@@ -7,12 +7,10 @@ using System.Windows.Forms;
 using Velnerio.data;
 using FontAwesome.Sharp;
 using System.Data.SQLite;
-using static System.Runtime.InteropServices.JavaScript.JSType;
 using ZXing.Common;
 using SkiaSharp;
 using System.Data.Common;
 using System.Globalization;
-using System.Runtime.InteropServices.JavaScript;
 using Convert = System.Convert;
 
 namespace Velnerio.details

@@ -7,8 +7,6 @@ using System.Data;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.WebSockets;
-using System.Runtime.Intrinsics;
-using System.Runtime.Intrinsics.Arm;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ZXing.Common;

@@ -1,0 +1,42 @@
+using System;
+using System.Windows.Forms;
+using Velnerio.data;
+
+namespace Velnerio.purchases
+{
+    // Payment voucher (`payments`): money from cash or bank to a party.
+    public class AddPaymentControl : CashVoucherControl
+    {
+        public AddPaymentControl(Panel parentPanel, Action onClose) : this(parentPanel, onClose, null) { }
+        public AddPaymentControl(Panel parentPanel, Action onClose, int id) : this(parentPanel, onClose, (int?)id) { }
+
+        private AddPaymentControl(Panel parentPanel, Action onClose, int? id) : base("Payment", "payments", parentPanel, onClose, id)
+        {
+            if (id == null) return;
+            using (var conn = Open())
+            {
+                var p = new models().GetPaymentById(id.Value, CompanyID, conn);
+                if (p != null)
+                    Show(p.account_id, p.payment_method, p.serialnumber, p.payment_date, p.amount_paid, p.Chequeno, p.chqdate, p.Bankname, p.description);
+            }
+        }
+
+        public override string Save()
+        {
+            string message = Validate(out decimal amount);
+            if (message != null) return message;
+            using (var conn = Open())
+            {
+                string sql = VoucherId == null
+                    ? @"INSERT INTO payments (account_id, balance, payment_method, amount_paid, payment_date, description, companyid, loginid, serialnumber, Chequeno, chqdate, Bankname, recon, banktranid)
+                        VALUES (@party, 0, @cashbank, @amount, @date, @desc, @comp, @login, @no, @chq, @chqdate, @bank, 0, 0)"
+                    : @"UPDATE payments SET account_id = @party, payment_method = @cashbank, amount_paid = @amount, payment_date = @date, description = @desc, serialnumber = @no,
+                        Chequeno = @chq, chqdate = @chqdate, Bankname = @bank WHERE payment_id = @id AND companyid = @comp";
+                Execute(conn, sql, ("@party", cmbParty.SelectedValue), ("@desc", txtNarration.Text.Trim()), ("@date", Millis(dtpDate)), ("@amount", amount),
+                    ("@cashbank", cmbCashBank.SelectedValue.ToString()), ("@no", int.TryParse(txtNumber.Text, out int n) ? n : 0), ("@chq", txtChequeNo.Text.Trim()),
+                    ("@chqdate", txtChequeDate.Text.Trim()), ("@bank", txtBank.Text.Trim()));
+            }
+            return null;
+        }
+    }
+}
