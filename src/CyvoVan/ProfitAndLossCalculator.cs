@@ -1,5 +1,4 @@
 using Velnerio.data; 
-using Velnerio.Modals;
 using Guna.UI2.WinForms.Suite;
 using System;
 using System.Linq;

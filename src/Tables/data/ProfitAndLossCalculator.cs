@@ -6,16 +6,8 @@ using System.Data.Common;
 
 namespace Velnerio.data
 {
-    public class ProfitAndLossCalculator
+    public partial class ProfitAndLossCalculator
     {
-        public DateOnly EndDate { get; set; }
-        private models models { get; set; }
-        public int companyid { get; set; }
-        public decimal PurchaseAccounts { get; set; }
-        public decimal SalesAccounts { get; set; }
-        public decimal PurchaseReturn { get; set; }
-        public decimal SalesReturn { get; set; }
-        public decimal ServiceAccounts { get; set; }
 
         public decimal CalculateCashamounts()
         {

@@ -2,12 +2,8 @@ using System.Data.SQLite;
 
 namespace Velnerio.data
 {
-    public class ProfitAndLossCalculator
+    public partial class ProfitAndLossCalculator
     {
-        public DateOnly StartDate { get; set; }
-        public DateOnly EndDate { get; set; }
-        models models { get; set; }
-        public int companyid {  get; set; }
         public decimal CalculateCurrentLiabilites()
         {
             DateOnly today = DateOnly.FromDateTime(DateTime.Today);
