@@ -1277,21 +1277,21 @@ namespace Velnerio.manufacture3
                                 productitemm.cost_price = costperunit;
                                 model.UpdateProduct(productitemm, con, CompanyID ?? 1);
                             }
-                            SQLiteCommand item = new SQLiteCommand(@"INSERT INTO batchstocks 
+                            SQLiteCommand pitem = new SQLiteCommand(@"INSERT INTO batchstocks 
                 (product_id, spitem_id, trans_id, quantity, mfgdate, expirydate, batchno, slotno, companyid, loginid, transtype)
                 VALUES (@1, @2, @3, @4, @5, @6, @7, @8, @9, @10, @11)", con, trans);
-                            item.Parameters.AddWithValue("@1", productid);
-                            item.Parameters.AddWithValue("@2", 0);
-                            item.Parameters.AddWithValue("@3", (int)Purchaseid);
-                            item.Parameters.AddWithValue("@4", qtyproduced);
-                            item.Parameters.AddWithValue("@5", mdate);
-                            item.Parameters.AddWithValue("@6", exdate);
-                            item.Parameters.AddWithValue("@7", batch);
-                            item.Parameters.AddWithValue("@8", "-");
-                            item.Parameters.AddWithValue("@9", CompanyID ?? 1);
-                            item.Parameters.AddWithValue("@10", LoginID ?? 1);
-                            item.Parameters.AddWithValue("@11", "Produced");
-                            item.ExecuteNonQuery();
+                            pitem.Parameters.AddWithValue("@1", productid);
+                            pitem.Parameters.AddWithValue("@2", 0);
+                            pitem.Parameters.AddWithValue("@3", (int)Purchaseid);
+                            pitem.Parameters.AddWithValue("@4", qtyproduced);
+                            pitem.Parameters.AddWithValue("@5", mdate);
+                            pitem.Parameters.AddWithValue("@6", exdate);
+                            pitem.Parameters.AddWithValue("@7", batch);
+                            pitem.Parameters.AddWithValue("@8", "-");
+                            pitem.Parameters.AddWithValue("@9", CompanyID ?? 1);
+                            pitem.Parameters.AddWithValue("@10", LoginID ?? 1);
+                            pitem.Parameters.AddWithValue("@11", "Produced");
+                            pitem.ExecuteNonQuery();
                             foreach (var ex in manuexpense)
                             {
                                 SQLiteCommand ine = new SQLiteCommand("Insert into manufacturingexpenses (ManufactureProcessId,ExpenseAccount,Amount,companyid,loginid) values(@1,@2,@3,@4,@5)\r\n\r\n", con, trans);

@@ -260,7 +260,7 @@ namespace Velnerio.gst
 
                 if (status == "Matched")
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=velnerio_backup.db"))
+                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + models.GetDBpath()))
                     {
                         conn.Open();
                         switch (transactionfile)
@@ -954,10 +954,10 @@ namespace Velnerio.gst
                 int banktransid = Convert.ToInt32(cmbBankList.SelectedValue);
                 if (status == "Matched")
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=velnerio_backup.db"))
+                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + models.GetDBpath()))
                     {
                         conn.Open();
-                        var cmdbank = new SQLiteCommand("Update bankstatements set recon=@1 where companyid=@comp and ID=@3", conn);
+                        var cmdbank = new SQLiteCommand("Update bankstatements set Reconciled=@1 where companyid=@comp and ID=@3", conn);
                         cmdbank.Parameters.AddWithValue("@1", 1);
                         cmdbank.Parameters.AddWithValue("@2", banktransid);
                         cmdbank.Parameters.AddWithValue("@3", statementID);
