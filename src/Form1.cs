@@ -205,7 +205,7 @@ namespace Velnerio
     "Units", "UnitConversion", "Services",
     "Category",
     "GSTR1-Goods", "GSTR1-Services", "Bank Statement", "Bank Reconciliation", "Delete Statement","Add-Signatures",
-    "CentralExcise Return", "DatabaseBackup"
+    "CentralExcise Return", "DatabaseBackup", "Manufacture", "TDS"
 };
 
             foreach (string item in menuItems)
@@ -270,7 +270,7 @@ namespace Velnerio
                             uc = new CategoryControl();
                             break;
                         case "Financial Years":
-                            uc = new YearsControl();
+                            uc = new FinancialYearsControl();
                             break;
                         case "GSTR1-Goods":
                             uc = new ReturnGSTControl(pnlContent);
@@ -292,6 +292,12 @@ namespace Velnerio
                             break;
                         case "CentralExcise Return":
                             uc = new CentralExciseControl(pnlContent);
+                            break;
+                        case "Manufacture":
+                            uc = new Velnerio.manufacture3.ManufactureControl(pnlContent);
+                            break;
+                        case "TDS":
+                            uc = new Velnerio.details.TDSControl(pnlContent);
                             break;
                         default:
                             uc = new ProductControl();

@@ -2,7 +2,6 @@ using System.Data.SQLite;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Security.Cryptography;
-using Velnerio.com.sales;
 using Velnerio.data;
 using Velnerio.gst;
 
@@ -245,10 +244,10 @@ namespace Velnerio.gst
             var hsnCodes = models.HSNList(conn).ToList();
 
             var hsnData = hsnEntries
-            .Where(item => !string.IsNullOrEmpty(item.Hsn_sc) && hsnCodes.Any(h => h.HSN_Code == item.Hsn_sc))
+            .Where(item => !string.IsNullOrEmpty(item.Hsn_sc) && hsnCodes.Any(h => h.HSN_CD == item.Hsn_sc))
             .Select((item, index) =>
             {
-                var hsnInfo = hsnCodes.FirstOrDefault(h => h.HSN_Code == item.Hsn_sc);
+                var hsnInfo = hsnCodes.FirstOrDefault(h => h.HSN_CD == item.Hsn_sc);
                 return new HSNItem
                 {
                     num = index + 1,
