@@ -8,9 +8,8 @@ namespace Velnerio.purchases
     public class AddPaymentControl : CashVoucherControl
     {
         public AddPaymentControl(Panel parentPanel, Action onClose) : this(parentPanel, onClose, null) { }
-        public AddPaymentControl(Panel parentPanel, Action onClose, int id) : this(parentPanel, onClose, (int?)id) { }
 
-        private AddPaymentControl(Panel parentPanel, Action onClose, int? id) : base("Payment", "payments", parentPanel, onClose, id)
+        public AddPaymentControl(Panel parentPanel, Action onClose, int? id) : base("Payment", "payments", parentPanel, onClose, id)
         {
             if (id == null) return;
             using (var conn = Open())

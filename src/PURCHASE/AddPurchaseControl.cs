@@ -10,7 +10,7 @@ namespace Velnerio.purchases
     public class AddPurchaseControl : InvoiceControl
     {
         public AddPurchaseControl(Panel parentPanel, Action onClose) : base(new PurchaseKind(), parentPanel, onClose, null) { }
-        public AddPurchaseControl(Panel parentPanel, Action onClose, int id) : base(new PurchaseKind(), parentPanel, onClose, id) { }
+        public AddPurchaseControl(Panel parentPanel, Action onClose, int? id) : base(new PurchaseKind(), parentPanel, onClose, id) { }
     }
 
     public class PurchaseKind : InvoiceKind

@@ -10,7 +10,7 @@ namespace Velnerio.returns
     public class AddPurchaseReturnControl : InvoiceControl
     {
         public AddPurchaseReturnControl(Panel parentPanel, Action onClose) : base(new PurchaseReturnKind(), parentPanel, onClose, null) { }
-        public AddPurchaseReturnControl(Panel parentPanel, Action onClose, int id) : base(new PurchaseReturnKind(), parentPanel, onClose, id) { }
+        public AddPurchaseReturnControl(Panel parentPanel, Action onClose, int? id) : base(new PurchaseReturnKind(), parentPanel, onClose, id) { }
     }
 
     public class PurchaseReturnKind : InvoiceKind

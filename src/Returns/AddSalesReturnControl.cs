@@ -10,7 +10,7 @@ namespace Velnerio.returns
     public class AddSalesReturnControl : InvoiceControl
     {
         public AddSalesReturnControl(Panel parentPanel, Action onClose) : base(new SalesReturnKind(), parentPanel, onClose, null) { }
-        public AddSalesReturnControl(Panel parentPanel, Action onClose, int id) : base(new SalesReturnKind(), parentPanel, onClose, id) { }
+        public AddSalesReturnControl(Panel parentPanel, Action onClose, int? id) : base(new SalesReturnKind(), parentPanel, onClose, id) { }
     }
 
     public class SalesReturnKind : InvoiceKind

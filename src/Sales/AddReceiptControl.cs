@@ -8,9 +8,8 @@ namespace Velnerio.Sales
     public class AddReceiptControl : CashVoucherControl
     {
         public AddReceiptControl(Panel parentPanel, Action onClose) : this(parentPanel, onClose, null) { }
-        public AddReceiptControl(Panel parentPanel, Action onClose, int id) : this(parentPanel, onClose, (int?)id) { }
 
-        private AddReceiptControl(Panel parentPanel, Action onClose, int? id) : base("Receipt", "receipts", parentPanel, onClose, id)
+        public AddReceiptControl(Panel parentPanel, Action onClose, int? id) : base("Receipt", "receipts", parentPanel, onClose, id)
         {
             if (id == null) return;
             using (var conn = Open())

@@ -10,7 +10,7 @@ namespace Velnerio.Sales
     public class AddSalesControl : InvoiceControl
     {
         public AddSalesControl(Panel parentPanel, Action onClose) : base(new SalesKind(), parentPanel, onClose, null) { }
-        public AddSalesControl(Panel parentPanel, Action onClose, int id) : base(new SalesKind(), parentPanel, onClose, id) { }
+        public AddSalesControl(Panel parentPanel, Action onClose, int? id) : base(new SalesKind(), parentPanel, onClose, id) { }
     }
 
     public class SalesKind : InvoiceKind

@@ -12,9 +12,8 @@ namespace Velnerio.details
         private readonly DateTimePicker dtpDate;
 
         public AddEditContraentryControl(Panel parentPanel, Action onClose) : this(parentPanel, onClose, null) { }
-        public AddEditContraentryControl(Panel parentPanel, Action onClose, int id) : this(parentPanel, onClose, (int?)id) { }
 
-        private AddEditContraentryControl(Panel parentPanel, Action onClose, int? id) : base("Contra Entry", parentPanel, onClose, id)
+        public AddEditContraentryControl(Panel parentPanel, Action onClose, int? id) : base("Contra Entry", parentPanel, onClose, id)
         {
             cmbFrom = AddAccounts("From account *", "Cash-in-Hand", "Bank Accounts");
             cmbTo = AddAccounts("To account *", "Cash-in-Hand", "Bank Accounts");

@@ -13,9 +13,8 @@ namespace Velnerio.details
         private readonly DateTimePicker dtpDate;
 
         public AddEditTDSControl(Panel parentPanel, Action onClose) : this(parentPanel, onClose, null) { }
-        public AddEditTDSControl(Panel parentPanel, Action onClose, int id) : this(parentPanel, onClose, (int?)id) { }
 
-        private AddEditTDSControl(Panel parentPanel, Action onClose, int? id) : base("TDS", parentPanel, onClose, id)
+        public AddEditTDSControl(Panel parentPanel, Action onClose, int? id) : base("TDS", parentPanel, onClose, id)
         {
             cmbAccount = AddAccounts("Account *");
             cmbType = AddField("Type", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Velnerio.data;
 using System.Data;
+using System.Data.SQLite;
 using System.Linq;
 using System.Windows.Forms.VisualStyles;
 using static Velnerio.data.models;

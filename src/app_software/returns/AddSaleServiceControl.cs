@@ -10,7 +10,7 @@ namespace Velnerio.returns
     public class AddSaleServiceControl : InvoiceControl
     {
         public AddSaleServiceControl(Panel parentPanel, Action onClose) : base(new ServiceSaleKind(), parentPanel, onClose, null) { }
-        public AddSaleServiceControl(Panel parentPanel, Action onClose, int id) : base(new ServiceSaleKind(), parentPanel, onClose, id) { }
+        public AddSaleServiceControl(Panel parentPanel, Action onClose, int? id) : base(new ServiceSaleKind(), parentPanel, onClose, id) { }
     }
 
     public class ServiceSaleKind : InvoiceKind
