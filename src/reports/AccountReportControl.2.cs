@@ -1,5 +1,4 @@
 using Velnerio.data;
-using Velnerio.GeneralData;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using Guna.UI2.WinForms;

@@ -31,7 +31,7 @@ namespace Velnerio.reports
                 return s.TransactionDate >= startDate && s.TransactionDate <= endDate && s.account_id == accountId && s.companyid == Companyid;
             }
 
-            internal bool MatchesPurchase1(purchases p)
+            internal bool MatchesPurchase1(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.account_id == accountId && p.companyid == Companyid;
             }
@@ -71,7 +71,7 @@ namespace Velnerio.reports
                 return s.service_date >= startDate && s.service_date <= endDate && s.account_id == accountId && s.companyid == Companyid;
             }
 
-            internal bool MatchesPurchase2(purchases p)
+            internal bool MatchesPurchase2(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.account_id == accountId && p.companyid == Companyid;
             }
@@ -231,7 +231,7 @@ namespace Velnerio.reports
                 return Convert.ToInt32(p.account_id) == accountId && p.payment_date >= startDate && p.payment_date <= endDate && p.companyid == Companyid;
             }
 
-            internal bool IsPurchaseInPeriod(purchases p)
+            internal bool IsPurchaseInPeriod(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.companyid == Companyid;
             }
@@ -251,7 +251,7 @@ namespace Velnerio.reports
                 return s.sale_date >= startDate && s.sale_date <= endDate && s.companyid == Companyid && s.gst_amount > decimal.Zero;
             }
 
-            internal bool IsTaxedPurchase(purchases p)
+            internal bool IsTaxedPurchase(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.companyid == Companyid && p.gst_amount > decimal.Zero;
             }
@@ -579,7 +579,7 @@ namespace Velnerio.reports
                 return p.account_id == accountId && p.companyid == Companyid;
             }
 
-            internal bool MatchesPurchase1(purchases p)
+            internal bool MatchesPurchase1(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.account_id == accountId && p.companyid == Companyid;
             }
@@ -619,7 +619,7 @@ namespace Velnerio.reports
                 return s.TransactionDate >= startDate && s.TransactionDate <= endDate && s.account_id == accountId && s.companyid == Companyid;
             }
 
-            internal bool MatchesPurchase2(purchases p)
+            internal bool MatchesPurchase2(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.account_id == accountId && p.companyid == Companyid;
             }
@@ -659,7 +659,7 @@ namespace Velnerio.reports
                 return s.service_date >= startDate && s.service_date <= endDate && s.account_id == accountId && s.companyid == Companyid;
             }
 
-            internal bool MatchesPurchase3(purchases p)
+            internal bool MatchesPurchase3(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.account_id == accountId && p.companyid == Companyid;
             }
@@ -819,7 +819,7 @@ namespace Velnerio.reports
                 return Convert.ToInt32(p.account_id) == accountId && p.payment_date >= startDate && p.payment_date <= endDate && p.companyid == Companyid;
             }
 
-            internal bool IsPurchaseInPeriod(purchases p)
+            internal bool IsPurchaseInPeriod(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.companyid == Companyid;
             }
@@ -839,7 +839,7 @@ namespace Velnerio.reports
                 return s.sale_date >= startDate && s.sale_date <= endDate && s.companyid == Companyid && s.gst_amount > decimal.Zero;
             }
 
-            internal bool IsTaxedPurchase(purchases p)
+            internal bool IsTaxedPurchase(data.purchases p)
             {
                 return p.purchase_date >= startDate && p.purchase_date <= endDate && p.companyid == Companyid && p.gst_amount > decimal.Zero;
             }

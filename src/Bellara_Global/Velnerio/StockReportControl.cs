@@ -21,7 +21,6 @@ using System.Net.Http;
 using ZXing;
 using System.Net.Http.Headers;
 using Guna.UI2.WinForms.Enums;
-using static Velnerio.database;
 using DataTable = System.Data.DataTable;
 using iText.Layout.Borders;
 using FontAwesome.Sharp;

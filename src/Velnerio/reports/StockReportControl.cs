@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
-using static Velnerio.AppConfig;
 
 namespace Velnerio.reports
 {

@@ -1,5 +1,5 @@
-using Velnerio.api;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using iText.Kernel.Colors;
