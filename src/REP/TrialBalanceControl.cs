@@ -11,14 +11,6 @@ namespace Velnerio.reports
 {
     public partial class TrialBalanceControl : UserControl
     {
-        private DateTimePicker dtpStartDate;
-        private DateTimePicker dtpEndDate;
-        private Label lblTitle;
-        private DataGridView dgvTrial;
-        public List<TrialBalanceItem> trialBalanceData { get; set; }
-        private int? CompanyID;
-        private int? YearID;
-        private DateOnly StartDate1,EndDate1;
 
         private void BtnPrint_Click(object sender, EventArgs e)
         {

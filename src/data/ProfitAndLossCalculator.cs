@@ -184,7 +184,7 @@ namespace Velnerio.data
                     .ToList();
 
 
-                return joinsdsum;
+                return WithOutstanding(joinsdsum);
 
             }
         }

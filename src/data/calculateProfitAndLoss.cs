@@ -126,7 +126,7 @@ ServiceAmount=debtorResult.a.a.a.serv1?.TotalAmount ?? 0
     .ToList();
 
 
-                    return results;
+                    return WithOutstanding(results);
                 }
             }
         }

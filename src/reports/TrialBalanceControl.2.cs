@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Windows.Forms;
-using Velnerio.controls;
 using Velnerio.data;
 using static Velnerio.data.ProfitAndLossCalculator;
 

@@ -15,7 +15,6 @@ using Tabula.Detectors;
 using Tabula.Extractors;
 using UglyToad.PdfPig.DocumentLayoutAnalysis.PageSegmenter;
 using UglyToad.PdfPig.Core;
-using Point = UglyToad.PdfPig.Core.Point;
 using Velnerio.data;
 namespace Velnerio.reports
 {
@@ -65,10 +64,10 @@ namespace Velnerio.reports
         .GroupJoin(payments, a => a.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, paymentsGroup })
         .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, pg) => new CreditorDto
         {
-            AccountName = Convert.ToString(a.loan.accountname),
-            AccountNumber = a.loan.account_number,
-            OpeningBalance = (a.loan.description == "Opening Balance Entry " || a.loan.description == "Opening balance entry") ? (a.loan.openingbalance ?? 0) : 0.0m,
-            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - (a.loan.description == "Opening Balance Entry" ? (a.loan.openingbalance ?? 0) : 0.0m),
+            AccountName = Convert.ToString(a.loan.account_name),
+            AccountNumber = a.loan.account_id.ToString(),
+            OpeningBalance = a.loan.balance,
+            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - a.loan.balance,
 
         })
         .ToList();               
@@ -119,10 +118,10 @@ namespace Velnerio.reports
         .GroupJoin(payments, a => a.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, paymentsGroup })
         .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, pg) => new CreditorDto
         {
-            AccountName = Convert.ToString(a.loan.accountname),
-            AccountNumber = a.loan.account_number,
-            OpeningBalance = (a.loan.description == "Opening Balance Entry " || a.loan.description == "Opening balance entry") ? (a.loan.openingbalance ?? 0) : 0.0m,
-            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - (a.loan.description == "Opening Balance Entry" ? (a.loan.openingbalance ?? 0) : 0.0m)
+            AccountName = Convert.ToString(a.loan.account_name),
+            AccountNumber = a.loan.account_id.ToString(),
+            OpeningBalance = a.loan.balance,
+            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - a.loan.balance
         })
         .ToList();
 

@@ -22,7 +22,6 @@ namespace Velnerio.reports
 
         private int? CompanyID, LoginID, YearID;
         private DateOnly StartDate1, EndDate1;
-        private System.ComponentModel.IContainer components;
         public List<TrialBalanceItem> trialBalanceData
         {
             get; set;

@@ -72,8 +72,8 @@ namespace Velnerio.reports
                                         (a, pg) => new CreditorDto
                                         {
                                             AccountName = a.a.a.loan.account_name,
-                                            OpeningBalance = a.a.a.loan.opening_balance,
-                                            Sign = a.a.a.loan.opening_balance_signedness =="credit"?"(-)":"(+)", 
+                                            OpeningBalance = a.a.a.loan.balance,
+                                            Sign = a.a.a.loan.balance < 0 ?"(-)":"(+)", 
                                             ReceiptSum = a.a.rg?.PaymentSum ?? 0,
                                             PaymentSum = pg?.PaymentSum ?? 0
                                         })
@@ -157,9 +157,9 @@ namespace Velnerio.reports
                                         (a, pg) => new CreditorDto
                                         {
                                             AccountName = a.a.a.loan.account_name,
-                                            OpeningBalance = a.a.a.loan.opening_balance,
+                                            OpeningBalance = a.a.a.loan.balance,
                                           
-                                            Sign = a.a.a.loan.opening_balance_signedness == "credit" ? "(-)" : "(+)",
+                                            Sign = a.a.a.loan.balance < 0 ? "(-)" : "(+)",
                                             ReceiptSum = a.a.rg?.PaymentSum ?? 0,
                                             PaymentSum = pg?.PaymentSum ?? 0
                                         })

@@ -25,9 +25,7 @@ namespace Velnerio.reports
 {
     public partial class TrialBalanceControl : UserControl
     {
-        public List<TrialBalanceItem> trialBalanceData { get; set; }
 
-        private int? CompanyID;
 
 
         public void GenerateTrialBalanceExcel(DateOnly startDate, DateOnly endDate, List<TrialBalanceItem> trialBalanceData)
