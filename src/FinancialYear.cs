@@ -7,7 +7,8 @@ using Velnerio.data;
 
 namespace Velnerio
 {
-    // The home window after login: the company's financial year chosen into the session.
+    // The home window after login: the company's financial year chosen into the session, the dashboard,
+    // and the way to the Admin and Reports windows.
     public class FinancialYear : Form
     {
         private ComboBox cmbYear;
@@ -25,6 +26,12 @@ namespace Velnerio
             top.Controls.Add(new Label { Text = SessionData.SelectedCompanyName + "   Financial year:", ForeColor = Color.White, AutoSize = true, Margin = new Padding(5, 8, 5, 0) });
             cmbYear = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160, DisplayMember = "Label", ValueMember = "financial_year_id" };
             top.Controls.Add(cmbYear);
+            foreach (var (text, open) in new (string, Func<Form>)[] { ("Admin", () => new Form1()), ("Reports", () => new reports.ReportForm()) })
+            {
+                var button = new Button { Text = text, Width = 100, Height = 28, BackColor = Color.White, FlatStyle = FlatStyle.Flat, Margin = new Padding(15, 0, 0, 0) };
+                button.Click += (s, e) => { open().Show(); this.Close(); };
+                top.Controls.Add(button);
+            }
             pnlContent = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
             Controls.Add(pnlContent);
             Controls.Add(top);
@@ -42,6 +49,7 @@ namespace Velnerio
                     SessionData.SelectedFinancialYearId = current.financial_year_id;
                 }
             }
+            pnlContent.Controls.Add(new DashboardControl(pnlContent) { Dock = DockStyle.Fill });
             cmbYear.SelectedIndexChanged += (s, e) =>
             {
                 if (cmbYear.SelectedItem is financial_year year)

@@ -44,12 +44,12 @@ namespace Velnerio.reports
                                (a, paymentsGroup) => new { a, paymentsGroup })
                     .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, paymentsSum) => new CreditorDto
                     {
-                        id = a.a.loan.account_id,
-                        name = a.a.loan.account_name,
-                        Type = a.a.loan.account_type,
-                        CategoryName = a.a.loan.category_name,
-                        FirstAmt = a.a.loan.Monetaryvalue,
-                        Debits = (paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0)==0? a.a.loan.Monetaryvalue:((paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0))
+                        id = a.a.a.loan.account_id,
+                        name = a.a.a.loan.account_name,
+                        Type = a.a.a.loan.account_type,
+                        CategoryName = a.a.a.loan.account_type,
+                        FirstAmt = a.a.a.loan.balance,
+                        Debits = (paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0)==0? a.a.a.loan.balance:((paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0))
                     }).ToList();
 
                 return result;
@@ -90,12 +90,12 @@ namespace Velnerio.reports
                                (a, paymentsGroup) => new { a, paymentsGroup })
                     .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, paymentsSum) => new CreditorDto
                     {
-                        id = a.a.loan.account_id,
-                        name = a.a.loan.account_name,
-                        Type = a.a.loan.account_type,
-                        CategoryName = a.a.loan.category_name,
-                        FirstAmt = a.a.loan.Monetaryvalue,
-                        Debits = (paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0) == 0 ? a.a.loan.Monetaryvalue : ((paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0))
+                        id = a.a.a.loan.account_id,
+                        name = a.a.a.loan.account_name,
+                        Type = a.a.a.loan.account_type,
+                        CategoryName = a.a.a.loan.account_type,
+                        FirstAmt = a.a.a.loan.balance,
+                        Debits = (paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0) == 0 ? a.a.a.loan.balance : ((paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0))
                     }).ToList();
 
                 return result;

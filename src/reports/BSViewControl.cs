@@ -5,14 +5,11 @@ using System.Windows.Forms;
 using System.Data;
 using System.Windows;
 using System.Data.SQLite;
-using static Guna.UI2.Native.WinApi;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Win32;
 using Velnerio.data;
 using ClosedXML.Excel;
 using ClosedXML.Excel.Drawings;
-using Velnerio.Models;
-using Velnerio.Receipts;
 
 namespace Velnerio.reports
 {

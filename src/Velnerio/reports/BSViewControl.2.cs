@@ -1,6 +1,4 @@
 using Velnerio.data;
-using Velnerio.PrintingCsharpfiles;
-using Velnerio.reportsclass;
 using Guna.UI2.WinForms.Suite;
 using Microsoft.Web.WebView2.Core;
 using System;

@@ -32,7 +32,7 @@ namespace Velnerio.reports
 
 			if (e.Control && e.KeyCode == Keys.P)
 			{
-				var Purchase = new AddPurchaseControl(pnlContent, () => { addForm.Close(); });
+				var Purchase = new purchases.AddPurchaseControl(pnlContent, () => { addForm.Close(); });
 				addForm = new Form
 				{
 					Text = "Add Purchase",

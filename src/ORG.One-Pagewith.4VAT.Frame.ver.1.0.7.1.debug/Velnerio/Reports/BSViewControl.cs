@@ -4,14 +4,10 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Data.SQLite;
 using Velnerio.reports;
-using static Velnerio.viewcontrols.equity.EquityViewControl;
-using Velnerio.inventory;
-using Velnerio.login;
 using iText.Layout.Properties;
 using FontAwesome.Sharp;
 using Guna.UI2.WinForms;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
-using static iText.IO.Util.IntHashtable;
 using DataTable = System.Data.DataTable;
 using Velnerio.data;
 
