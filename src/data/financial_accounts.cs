@@ -9,5 +9,8 @@ namespace Velnerio.data
         public DateTime last_updated { get; set; }
         public int companyid { get; set; }
         public int loginid { get; set; }
+
+        // What the account lists show
+        public string DisplayName => account_name;
     }
 }

@@ -20,6 +20,7 @@ namespace Velnerio.Tests
             {
                 foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 {
+                    if (form.GetType().FullName.Contains("CommonDialog")) { form.DialogResult = DialogResult.Cancel; form.Close(); continue; }
                     if (!form.GetType().Name.Contains("MessageBox")) continue;
                     var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
                     Messages.Add(text ?? form.Text);

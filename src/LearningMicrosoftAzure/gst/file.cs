@@ -409,7 +409,7 @@ namespace Velnerio.gst
             }
 
             cmbBankList.DataSource = parties;
-            cmbBankList.DisplayMember = "account_name";
+            cmbBankList.DisplayMember = "DisplayName";
             cmbBankList.ValueMember = "account_id";
         }
         protected override void Dispose(bool disposing)

@@ -49,7 +49,7 @@ namespace Velnerio.reports
             }
 
             cmbAccount.DataSource = accountType;
-            cmbAccount.DisplayMember = "account_name";  // This is what the user sees
+            cmbAccount.DisplayMember = "DisplayName";  // This is what the user sees
             cmbAccount.ValueMember = "account_id";     // This is the actual value
         }
 

@@ -1,0 +1,155 @@
+using System.Data;
+using System.IO;
+using System.Text.Json;
+using UglyToad.PdfPig;
+using Velnerio.data;
+using Velnerio.gst;
+using Velnerio.purchases;
+using Velnerio.reports;
+using Velnerio.Sales;
+using Xunit;
+
+namespace Velnerio.Tests
+{
+    [Collection("database")]
+    public class ReportTests
+    {
+        private const int Cash = 1, Bank = 10, Rent = 11;
+        private static readonly DateOnly May10 = new DateOnly(2026, 5, 10);
+
+        private static void Pay(TestDatabase db, int account, int from, decimal amount, DateOnly date) =>
+            db.Execute("INSERT INTO payments (account_id, balance, payment_method, amount_paid, payment_date, description, companyid, loginid, serialnumber, Chequeno, chqdate, Bankname) VALUES (@a, 0, @f, @amt, @d, 'rent', 1, 1, 1, '', '', '')",
+                ("@a", account), ("@f", from.ToString()), ("@amt", amount), ("@d", DateTimeConverter.ToUnixMilliseconds(date.ToDateTime(TimeOnly.MinValue))));
+
+        private static int Sell(int party, int number, params InvoiceLine[] lines)
+        {
+            var sale = new AddSalesControl(new Panel(), () => { });
+            sale.Lines.AddRange(lines);
+            Assert.Null(sale.Save(new InvoiceHeader { AccountId = party, SerialNumber = number, Date = May10 }));
+            return number;
+        }
+
+        [Fact]
+        public void ExpenseReportPdfShowsTheExpenseAccountsAndAmounts()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            Pay(db, Rent, Cash, 4500, May10);
+            Pay(db, Rent, Bank, 999, May10);
+            Ui.CloseMessageBoxes();
+            var report = new ExpenseReportControl();
+            Ui.Field<DateTimePicker>(report, "startDatePicker").Value = new DateTime(2026, 5, 1);
+            Ui.Field<DateTimePicker>(report, "endDatePicker").Value = new DateTime(2026, 5, 31);
+            Ui.Field<ComboBox>(report, "cmbPaymentMethod").SelectedValue = Cash;
+            Ui.Click(report, "Search By Date");
+            Ui.Click(report, "Print");
+            Ui.PumpUntil(() => false, 500);
+
+            using var pdf = PdfDocument.Open(models.GetPDFPath(1));
+            string text = string.Join(" ", pdf.GetPages().Select(p => p.Text));
+            Assert.Contains("Rent", text);
+            Assert.Contains("4500.00", text);
+            Assert.DoesNotContain("999.00", text);
+        }
+
+        [Fact]
+        public void Gstr1JsonHoldsTheMonthsB2bAndB2cSales()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            db.Execute("UPDATE ownerinformation SET GSTno = '29AABCA1234C1Z3'");
+            db.Execute("INSERT INTO account_details (account_id, account_type, company_name, gst_no, State, StateCode, companyid, loginid) VALUES (@a, 'Sundry Debtors(customers)', 'Ravi Stores', '29AAACR5055K1Z3', 'Karnataka', '29', 1, 1)", ("@a", Books.Customer));
+            Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
+            Sell(Cash, 2, Books.Line(Books.Oil, "Oil", "LTR", 2, 120, 18));
+            Ui.CloseMessageBoxes();
+            var gstr = new ReturnGSTControl(new Panel());
+            gstr.SetMonth(new DateTime(2026, 5, 1));
+            Ui.Click(gstr, "JSON");
+
+            var json = JsonDocument.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGSTControl_GSTR1_052026.json"))).RootElement;
+            Assert.Equal("052026", json.GetProperty("fp").GetString());
+            var b2b = Assert.Single(json.GetProperty("b2b").EnumerateArray());
+            Assert.Equal("29AAACR5055K1Z3", b2b.GetProperty("ctin").GetString());
+            var item = b2b.GetProperty("inv")[0].GetProperty("itms")[0].GetProperty("itm_det");
+            Assert.Equal(500m, item.GetProperty("txval").GetDecimal());
+            Assert.Equal(12.5m, item.GetProperty("camt").GetDecimal());
+            var b2cs = Assert.Single(json.GetProperty("b2cs").EnumerateArray());
+            Assert.Equal(240m, b2cs.GetProperty("txval").GetDecimal());
+            Assert.Equal(21.6m, b2cs.GetProperty("samt").GetDecimal());
+        }
+
+        [Fact]
+        public void GstinCheckRefusesAWrongCheckCharacter()
+        {
+            Assert.True(GSTValidator.IsValidGSTIN("29AAACR5055K1Z3"));
+            Assert.False(GSTValidator.IsValidGSTIN("29AAACR5055K1Z7"));
+            Assert.False(GSTValidator.IsValidGSTIN("-"));
+        }
+
+        [Fact]
+        public void RegisterAndLedgerShowThePeriodsDocumentsAndBalances()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
+            Sell(Books.Customer, 2, Books.Line(Books.Oil, "Oil", "LTR", 1, 100, 18));
+            var receipt = new AddReceiptControl(new Panel(), () => { });
+            Ui.Field<ComboBox>(receipt, "cmbParty").SelectedValue = Books.Customer;
+            Ui.Field<ComboBox>(receipt, "cmbCashBank").SelectedValue = Cash;
+            Ui.Field<DateTimePicker>(receipt, "dtpDate").Value = new DateTime(2026, 5, 20);
+            Ui.Field<TextBox>(receipt, "txtAmount").Text = "600";
+            Assert.Null(receipt.Save());
+
+            var register = new SalesReportControl().Register(new DateOnly(2026, 5, 1), new DateOnly(2026, 5, 31));
+            Assert.Equal(2, register.Rows.Count);
+            Assert.Equal(643m, register.AsEnumerable().Sum(r => Convert.ToDecimal(r["Total"])));
+            Assert.Equal("10/05/2026", register.Rows[0]["Date"]);
+
+            using var conn = db.Open();
+            var ledger = models.AccountLedger(conn, 1, Books.Customer, new DateOnly(2026, 5, 15), new DateOnly(2026, 5, 31));
+            Assert.Equal(643m, ledger.OpeningDebit);
+            Assert.Equal(600m, Assert.Single(ledger.Lines).creditAmount);
+            Assert.Equal(43m, ledger.ClosingDebit);
+            var cash = models.AccountLedger(conn, 1, Cash, new DateOnly(2026, 5, 1), new DateOnly(2026, 5, 31));
+            Assert.Equal(600m, cash.Debit);
+        }
+
+        [Fact]
+        public void ExciseReturnListsThePeriodsLinesWithTheirProduct()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            db.Execute("INSERT INTO manufactures (ManufactureDate, ExpiryDate, ProductItemId, QuantityProduced, TotalCost, CostPerUnit, batchno, companyid, loginid) VALUES (@d, @d, 2, 10, 1000, 100, 'B7', 1, 1)",
+                ("@d", DateTimeConverter.ToUnixMilliseconds(new DateTime(2026, 5, 12))));
+            db.Execute("INSERT INTO manufacturingcentralexcises (ManufactureProcessId, product_id, quantity, Unit, BEDRate, BEDAmount, NCCRRate, NCCRAmount, companyid, loginid) VALUES (1, 2, 10, 'LTR', 12, 120, 1, 10, 1, 1)");
+            var lines = new CentralExciseControl(new Panel()).ExciseLines(new DateOnly(2026, 5, 1), new DateOnly(2026, 5, 31));
+            var line = Assert.Single(lines);
+            Assert.Equal(("Oil", "B7", "12/05/2026", 120m, 10m), (line.item, line.batchno, line.date, line.BEDAmount, line.NCCRAmount));
+            Assert.Empty(new CentralExciseControl(new Panel()).ExciseLines(new DateOnly(2026, 6, 1), new DateOnly(2026, 6, 30)));
+        }
+
+        [Fact]
+        public void CsvStatementLoadsIntoBankStatementLines()
+        {
+            string csv = Path.GetTempFileName();
+            File.WriteAllText(csv, "Txn Date,Narration,Ref No,Value Date,Withdrawal,Deposit,Balance\n20-05-2026,NEFT RAVI STORES,UTR991,20-05-2026,,\"600.00\",\"10,600.00\"\n21-05-2026,ATM CASH,,21-05-2026,200,,\"10,400.00\"\n");
+            var processor = new PdfProcessor();
+            var table = processor.NormalizeColumns(processor.LoadCsvToDataTable(csv));
+            var lines = processor.ProcessBankStatement(processor.ProcessAmountType2(processor.ProcessAmountType(table)));
+            Assert.Equal(2, lines.Count);
+            Assert.Equal((new DateOnly(2026, 5, 20), 600m, 0m, "UTR991", 10600m), (lines[0].Date, lines[0].Credit, lines[0].Debit, lines[0].Referencenumber, lines[0].Balance));
+            Assert.Equal(200m, lines[1].Debit);
+        }
+
+        [Fact]
+        public void BackupWritesACopyThatOpensAsADatabase()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            string copy = DatabaseUtils.AutoBackupDatabase(models.GetDBpath());
+            using var conn = new System.Data.SQLite.SQLiteConnection("Data Source=" + copy);
+            conn.Open();
+            Assert.Equal("Asha Traders", Assert.Single(new models().CompanyList(conn)).CompanyName);
+        }
+    }
+}
