@@ -142,7 +142,10 @@ namespace Velnerio
     { "Add Contra", IconChar.ArrowsLeftRight },
     { "Check Report", IconChar.ChartLine },
     { "SmartScreen1", IconChar.Display },
-    { "SmartScreen2", IconChar.TabletScreenButton }
+    { "SmartScreen2", IconChar.TabletScreenButton },
+    { "Sales Order", IconChar.Book },
+    { "Purchase Order", IconChar.CalendarCheck },
+    { "Service Order", IconChar.Tags }
 };
 
 
@@ -476,6 +479,18 @@ namespace Velnerio
                         var productList2 = model.SupplierList(SessionData.SelectedCompanyId, dbconnection).ToList();
                         smartScreen2.LoadProducts(productList2);
 
+                        form.ShowDialog();
+                        break;
+
+                    case "Sales Order":
+                    case "Purchase Order":
+                    case "Service Order":
+                        form = new Form { Text = action, StartPosition = FormStartPosition.CenterScreen, WindowState = FormWindowState.Maximized };
+                        UserControl order = action == "Sales Order" ? new AddSalesOrderControl(this._parentpanel, () => form.Close())
+                            : action == "Purchase Order" ? new AddPurchaseOrderControl(this._parentpanel, () => form.Close())
+                            : new AddServiceOrderControl(this._parentpanel, () => form.Close());
+                        order.Dock = DockStyle.Fill;
+                        form.Controls.Add(order);
                         form.ShowDialog();
                         break;
 

@@ -67,6 +67,25 @@ namespace Velnerio
         public abstract string[] PartyGroups { get; }
 
         public virtual string NameProperty => "product_name";
+        public virtual string SerialColumn => "serialnumber";
+
+        // The header's columns and values (company and login are added by the screen).
+        public virtual List<(string, object)> HeaderValues(InvoiceHeader h, List<InvoiceLine> lines, int billType)
+        {
+            var values = new List<(string, object)>
+            {
+                ("account_id", h.AccountId), (DateColumn, DateTimeConverter.ToUnixMilliseconds(h.Date.ToDateTime(TimeOnly.MinValue))),
+                (AmountColumn, lines.Sum(l => l.Netamount)), ("gst_amount", lines.Sum(l => l.GSTamount)), ("discount", lines.Sum(l => l.Discount)),
+                ("cess_amount", lines.Sum(l => l.Cessamount)), ("serialnumber", h.SerialNumber), ("Invoice_type", h.InvoiceType),
+                ("Supply_Type", h.SupplyType), ("Reverse_charge", h.ReverseCharge), ("BillType", billType), (NoteColumn, h.Note),
+            };
+            if (NoteColumn == "detail") values.Add(("mode", h.Mode));
+            if (ReferenceColumn != null) values.Add((ReferenceColumn, h.Reference));
+            return values;
+        }
+
+        // Columns written only when the document is made (not reconciled yet).
+        public virtual (string, object)[] InsertOnlyValues => new (string, object)[] { ("recon", 0), ("banktranid", 0) };
 
         public abstract InvoiceLine EditLine(InvoiceLine line, string billType);
         public abstract (InvoiceHeader Header, List<InvoiceLine> Lines) Load(SQLiteConnection conn, int id, int companyId);
@@ -109,6 +128,29 @@ namespace Velnerio
             line.Name ??= ItemName(conn, line.ProductId, companyId);
             return line;
         }).ToList();
+    }
+
+    // What the order screens share: the order tables' header columns; orders move no stock.
+    public abstract class OrderKind : InvoiceKind
+    {
+        public override string IdColumn => "Id";
+        public override string SerialColumn => "OrderNumber";
+        public override string NoteColumn => "Notes";
+        public override string ItemIdColumn => "Id";
+        public override int StockSign => 0;
+        protected virtual string CessColumn => "cessamount";
+
+        public override List<(string, object)> HeaderValues(InvoiceHeader h, List<InvoiceLine> lines, int billType) => new List<(string, object)>
+        {
+            ("account_id", h.AccountId), (DateColumn, DateTimeConverter.ToUnixMilliseconds(h.Date.ToDateTime(TimeOnly.MinValue))),
+            (AmountColumn, lines.Sum(l => l.Netamount)), ("gst_amount", lines.Sum(l => l.GSTamount)), ("discount", lines.Sum(l => l.Discount)),
+            (CessColumn, lines.Sum(l => l.Cessamount)), ("OrderNumber", h.SerialNumber.ToString()), ("BillType", billType), ("Notes", h.Note),
+        };
+
+        public override (string, object)[] InsertOnlyValues => new (string, object)[] { ("Status", "Open"), ("Invoiceno", "") };
+
+        protected static InvoiceHeader Header(int account, DateOnly date, string number, string notes) =>
+            new InvoiceHeader { AccountId = account, Date = date, SerialNumber = int.TryParse(number, out int n) ? n : 0, Note = notes };
     }
 
     // The invoice screens: a header (party, number, date, mode, supply), lines entered through the item form,
@@ -239,7 +281,7 @@ namespace Velnerio
         private int NextSerialNumber()
         {
             using (var conn = Open())
-            using (var cmd = new SQLiteCommand($"SELECT IFNULL(MAX(serialnumber), 0) + 1 FROM {kind.Table} WHERE companyid = @comp", conn))
+            using (var cmd = new SQLiteCommand($"SELECT IFNULL(MAX(CAST({kind.SerialColumn} AS INTEGER)), 0) + 1 FROM {kind.Table} WHERE companyid = @comp", conn))
             {
                 cmd.Parameters.AddWithValue("@comp", CompanyID);
                 return Convert.ToInt32(cmd.ExecuteScalar());
@@ -320,19 +362,15 @@ namespace Velnerio
                     Exec(conn, $"DELETE FROM {kind.ItemTable} WHERE {kind.ItemParentColumn} = @id AND companyid = @comp", ("@id", documentId));
                     Exec(conn, "DELETE FROM batchstocks WHERE trans_id = @id AND transtype = @type AND companyid = @comp", ("@id", documentId), ("@type", kind.BatchType));
                 }
-                var values = new List<(string, object)>
-                {
-                    ("account_id", header.AccountId), (kind.DateColumn, DateTimeConverter.ToUnixMilliseconds(header.Date.ToDateTime(TimeOnly.MinValue))),
-                    (kind.AmountColumn, Lines.Sum(l => l.Netamount)), ("gst_amount", Lines.Sum(l => l.GSTamount)), ("discount", Lines.Sum(l => l.Discount)),
-                    ("cess_amount", Lines.Sum(l => l.Cessamount)), ("serialnumber", header.SerialNumber), ("Invoice_type", header.InvoiceType),
-                    ("Supply_Type", header.SupplyType), ("Reverse_charge", header.ReverseCharge), ("BillType", billType == "Price Inclusive" ? 1 : 0),
-                    (kind.NoteColumn, header.Note), ("companyid", CompanyID), ("loginid", LoginID),
-                };
-                if (kind.NoteColumn == "detail") values.Add(("mode", header.Mode));
-                if (kind.ReferenceColumn != null) values.Add((kind.ReferenceColumn, header.Reference));
+                var values = kind.HeaderValues(header, Lines, billType == "Price Inclusive" ? 1 : 0);
+                values.Add(("companyid", CompanyID));
+                values.Add(("loginid", LoginID));
                 int id = documentId ?? 0;
                 if (documentId == null)
-                    id = (int)Exec(conn, $"INSERT INTO {kind.Table} ({string.Join(", ", values.Select(v => v.Item1))}, recon, banktranid) VALUES ({string.Join(", ", values.Select((v, i) => "@p" + i))}, 0, 0)", Params(values));
+                {
+                    var inserted = values.Concat(kind.InsertOnlyValues).ToList();
+                    id = (int)Exec(conn, $"INSERT INTO {kind.Table} ({string.Join(", ", inserted.Select(v => v.Item1))}) VALUES ({string.Join(", ", inserted.Select((v, i) => "@p" + i))})", Params(inserted));
+                }
                 else
                     Exec(conn, $"UPDATE {kind.Table} SET {string.Join(", ", values.Select((v, i) => v.Item1 + " = @p" + i))} WHERE {kind.IdColumn} = @id AND companyid = @comp", Params(values).Append(("@id", documentId)).ToArray());
 

@@ -101,5 +101,54 @@ namespace Velnerio.Tests
             using var conn = db.Open();
             Assert.Empty(new models().SalesListById(conn, 1));
         }
+    
+        [Fact]
+        public void OrdersAreSavedAndReopenedWithoutMovingStock()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            db.Execute("INSERT INTO suppliers (service_name, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Delivery', 200, 'NOS', 18, 0, 1, 1)");
+            var orders = new (InvoiceControl Screen, Func<InvoiceControl> Reopen, InvoiceLine Line)[]
+            {
+                (new AddSalesOrderControl(new Panel(), () => { }), () => new AddSalesOrderControl(new Panel(), () => { }, 1), Books.Line(Books.Rice, "Rice", "KG", 5, 50, 5)),
+                (new AddPurchaseOrderControl(new Panel(), () => { }), () => new AddPurchaseOrderControl(new Panel(), () => { }, 1), Books.Line(Books.Oil, "Oil", "LTR", 4, 100, 18)),
+                (new AddServiceOrderControl(new Panel(), () => { }), () => new AddServiceOrderControl(new Panel(), () => { }, 1), Books.Line(1, "Delivery", "NOS", 1, 200, 18)),
+            };
+            foreach (var (screen, reopen, line) in orders)
+            {
+                Assert.Equal("Please add at least one item.", screen.Save(Header(Books.Customer, 3)));
+                screen.Lines.Add(line);
+                Assert.Null(screen.Save(Header(Books.Customer, 3)));
+                var again = reopen();
+                Assert.Equal((line.Name, line.Quantity, line.Netamount), (again.Lines.Single().Name, again.Lines.Single().Quantity, again.Lines.Single().Netamount));
+            }
+            Assert.Equal(100m, Books.Stock(db, Books.Rice));
+            Assert.Equal(20m, Books.Stock(db, Books.Oil));
+            using var conn = db.Open();
+            Assert.Equal(("3", 262.5m), (new models().GetSalesOrderById(1, 1, conn).OrderNumber, new models().GetSalesOrderById(1, 1, conn).Amount));
+        }
+
+        [Fact]
+        public void SmartScreenCheckoutSavesTheCartAsASale()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            var screen = new SmartScreenControl2(new Panel(), () => { });
+            var window = new Form();
+            window.Controls.Add(screen);
+            window.Show();
+            Assert.Equal("The cart is empty.", screen.Checkout());
+            using (var conn = db.Open())
+                foreach (var p in new models().ProductList(conn, 1)) screen.AddOne(p);
+            Assert.Null(screen.Checkout());
+            Assert.Empty(screen.Cart);
+            window.Close();
+
+            using var c = db.Open();
+            var sale = Assert.Single(new models().SalesListById(c, 1));
+            Assert.Equal(52.5m + 141.6m, sale.total_amount);
+            Assert.Equal(99m, Books.Stock(db, Books.Rice));
+            Assert.Equal(2, new models().GetSalesItemsBySalesId(sale.sale_id, 1, c).Count);
+        }
     }
 }
