@@ -41,10 +41,18 @@ namespace Velnerio
                 ("Sale Price", "sale_price"), ("GST %", "GST"), ("Cess %", "cess"), ("Stock", "stock"), ("Reorder", "redl") })
                 dgvProducts.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = header, DataPropertyName = column });
             dgvProducts.Columns.Add(new DataGridViewButtonColumn { Name = "editBtn", HeaderText = "", Text = "Edit", UseColumnTextForButtonValue = true });
+            dgvProducts.Columns.Add(new DataGridViewButtonColumn { Name = "batchBtn", HeaderText = "", Text = "Batches", UseColumnTextForButtonValue = true });
             dgvProducts.CellContentClick += (s, e) =>
             {
-                if (e.RowIndex < 0 || dgvProducts.Columns[e.ColumnIndex].Name != "editBtn") return;
+                if (e.RowIndex < 0 || !(dgvProducts.Columns[e.ColumnIndex] is DataGridViewButtonColumn)) return;
                 int id = Convert.ToInt32(((DataRowView)dgvProducts.Rows[e.RowIndex].DataBoundItem)["product_id"]);
+                if (dgvProducts.Columns[e.ColumnIndex].Name == "batchBtn")
+                {
+                    var form = new Form { Text = "Batch Details", StartPosition = FormStartPosition.CenterScreen, Size = new Size(1000, 600) };
+                    form.Controls.Add(new Purchase.BatchDetailsControl(id));
+                    form.ShowDialog();
+                    return;
+                }
                 using (var form = new AddEditProductForm(id)) form.ShowDialog();
                 LoadProducts();
             };

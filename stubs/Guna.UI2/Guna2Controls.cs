@@ -13,3 +13,5 @@ namespace Guna.UI2.WinForms
 namespace Guna.UI2.WinForms.Suite { internal static class SuiteNamespace { } }
 
 namespace Guna.UI2.WinForms.Enums { internal static class EnumsNamespace { } }
+
+namespace Guna.UI2.WinForms.Helpers { public static class DataGridViewPrint { } }

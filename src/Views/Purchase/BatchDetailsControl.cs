@@ -1,7 +1,5 @@
 using System.Data.SQLite;
 using System.Windows.Forms;
-using Velnerio.dbconnect;
-using static Velnerio.data.query;
 using static Velnerio.data.models;
 using Velnerio.data;
 
