@@ -6,5 +6,8 @@ namespace Velnerio
         public int Id { get; set; }
         public string Name { get; set; }
         public string Description { get; set; }
+
+        // AddEditUnitConverForm reads the chosen unit's name as its text
+        public override string ToString() => Name;
     }
 }
