@@ -65,6 +65,20 @@ namespace Velnerio
         public abstract int StockSign { get; }
         public abstract string BatchType { get; }
         public abstract string[] PartyGroups { get; }
+        // +1 where the party is debited (sales, service, purchase return), -1 where credited; 0 posts nothing (orders).
+        public virtual int PartySign => 0;
+        // The income or expense account that takes the taxable value, against the party.
+        public virtual string SystemAccount => null;
+
+        // Posts the document to the running balances: the party, the income or expense account and GST (sign -1 undoes it).
+        public void Post(SQLiteConnection conn, int companyId, InvoiceHeader header, List<InvoiceLine> lines, int sign)
+        {
+            if (PartySign == 0) return;
+            decimal total = lines.Sum(l => l.Netamount), tax = lines.Sum(l => l.GSTamount + l.Cessamount), s = sign * PartySign;
+            models.PostToAccount(conn, companyId, header.AccountId, s * total);
+            models.PostToAccount(conn, companyId, SystemAccount, -s * (total - tax));
+            models.PostToAccount(conn, companyId, "GST Payable Account", -s * tax);
+        }
 
         public virtual string NameProperty => "product_name";
         public virtual string SerialColumn => "serialnumber";
@@ -357,8 +371,10 @@ namespace Velnerio
                 var m = new models();
                 if (documentId != null)
                 {
-                    // Undo the saved lines' stock, then replace the lines and their batch rows
-                    foreach (var old in kind.Load(conn, documentId.Value, CompanyID).Lines) MoveStock(conn, m, old, -kind.StockSign);
+                    // Undo the saved document's postings and stock, then replace the lines and their batch rows
+                    var (oldHeader, oldLines) = kind.Load(conn, documentId.Value, CompanyID);
+                    kind.Post(conn, CompanyID, oldHeader, oldLines, -1);
+                    foreach (var old in oldLines) MoveStock(conn, m, old, -kind.StockSign);
                     Exec(conn, $"DELETE FROM {kind.ItemTable} WHERE {kind.ItemParentColumn} = @id AND companyid = @comp", ("@id", documentId));
                     Exec(conn, "DELETE FROM batchstocks WHERE trans_id = @id AND transtype = @type AND companyid = @comp", ("@id", documentId), ("@type", kind.BatchType));
                 }
@@ -393,6 +409,7 @@ namespace Velnerio
                         ("@batch", string.IsNullOrEmpty(b.batchno) ? "-" : b.batchno), ("@slot", string.IsNullOrEmpty(b.slotno) ? "-" : b.slotno),
                         ("@login", LoginID), ("@type", kind.BatchType));
                 }
+                kind.Post(conn, CompanyID, header, Lines, 1);
                 tx.Commit();
                 documentId = id;
             }

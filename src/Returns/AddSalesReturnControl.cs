@@ -30,6 +30,8 @@ namespace Velnerio.returns
         public override string TaxableColumn => "subtotal";
         public override int StockSign => 1;
         public override string BatchType => "SalesReturn";
+        public override int PartySign => -1;
+        public override string SystemAccount => "Sales";
         public override string[] PartyGroups => new[] { "Sundry Debtors(customers)", "Cash-in-Hand", "Bank Accounts" };
 
         public override InvoiceLine EditLine(InvoiceLine line, string billType)

@@ -20,12 +20,22 @@ namespace Velnerio.Sales
             }
         }
 
+        // A receipt credits the party and debits the cash or bank account.
+        private void Post(System.Data.SQLite.SQLiteConnection conn, int party, int cashBank, decimal amount)
+        {
+            models.PostToAccount(conn, CompanyID, party, -amount);
+            models.PostToAccount(conn, CompanyID, cashBank, amount);
+        }
+
         public override string Save()
         {
             string message = Validate(out decimal amount);
             if (message != null) return message;
             using (var conn = Open())
+            using (var tx = conn.BeginTransaction())
             {
+                var old = VoucherId == null ? null : new models().GetReceiptsById(VoucherId.Value, CompanyID, conn);
+                if (old != null) Post(conn, int.Parse(old.accountname), int.Parse(old.payment_mode), -old.amount_paid);
                 string sql = VoucherId == null
                     ? @"INSERT INTO receipts (accountname, balance, description, date, amount_paid, payment_mode, companyid, loginid, serialnumber, Chequeno, chqdate, Bankname, recon, banktranid)
                         VALUES (@party, 0, @desc, @date, @amount, @cashbank, @comp, @login, @no, @chq, @chqdate, @bank, 0, 0)"
@@ -34,6 +44,8 @@ namespace Velnerio.Sales
                 Execute(conn, sql, ("@party", cmbParty.SelectedValue.ToString()), ("@desc", txtNarration.Text.Trim()), ("@date", Millis(dtpDate)), ("@amount", amount),
                     ("@cashbank", cmbCashBank.SelectedValue.ToString()), ("@no", int.TryParse(txtNumber.Text, out int n) ? n : 0), ("@chq", txtChequeNo.Text.Trim()),
                     ("@chqdate", txtChequeDate.Text.Trim()), ("@bank", txtBank.Text.Trim()));
+                Post(conn, (int)cmbParty.SelectedValue, (int)cmbCashBank.SelectedValue, amount);
+                tx.Commit();
             }
             return null;
         }

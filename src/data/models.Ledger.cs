@@ -5,14 +5,32 @@ using System.Linq;
 
 namespace Velnerio.data
 {
-    // The ledger of one account for a period: every voucher and invoice that touches it, debit or credit,
-    // with the opening balance (the account's balance plus what came before the period) and the closing balance.
+    // Account balances: the postings that the vouchers and invoices make, and the ledger of one account for a period
+    // (every voucher and invoice that touches it, debit or credit, with its opening and closing balance).
     public partial class models
     {
         public sealed class Ledger
         {
             public List<Transaction> Lines = new List<Transaction>();
             public decimal OpeningDebit, OpeningCredit, Debit, Credit, ClosingDebit, ClosingCredit;
+        }
+
+        // Moves an account's running balance (debit positive, credit negative).
+        public static void PostToAccount(SQLiteConnection conn, int companyId, int accountId, decimal change)
+        {
+            using (var cmd = new SQLiteCommand("UPDATE financial_accounts SET balance = balance + @change WHERE account_id = @id AND companyid = @comp", conn))
+            {
+                cmd.Parameters.AddWithValue("@change", change);
+                cmd.Parameters.AddWithValue("@id", accountId);
+                cmd.Parameters.AddWithValue("@comp", companyId);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static void PostToAccount(SQLiteConnection conn, int companyId, string accountName, decimal change)
+        {
+            var account = new models().getAccountByNameAndCompany(accountName, conn, companyId);
+            if (account != null) PostToAccount(conn, companyId, account.account_id, change);
         }
 
         public static Ledger AccountLedger(SQLiteConnection conn, int companyId, int accountId, DateOnly start, DateOnly end)
@@ -81,12 +99,14 @@ namespace Velnerio.data
                 if ((tdsPayable && fromExpense) || (tdsReceivable && !fromExpense)) Add(t.TransactionDate, t.TransactionType + " - " + Name(t.account_id), t.ID, fromExpense ? 0 : t.Amount, fromExpense ? t.Amount : 0, "TDS", t.ID, t.Description);
             }
 
+            // The account's balance is its running balance (the screens post to it): the closing balance at the end of the period
+            // is that balance less what came after, the opening balance the closing less the period's lines.
             var ledger = new Ledger();
-            decimal opening = account.balance + all.Where(t => t.TransactionDate < start).Sum(t => t.debitAmount - t.creditAmount);
             ledger.Lines = all.Where(t => t.TransactionDate >= start && t.TransactionDate <= end).OrderBy(t => t.TransactionDate).ThenBy(t => t.Voucherno).ToList();
             ledger.Debit = ledger.Lines.Sum(t => t.debitAmount);
             ledger.Credit = ledger.Lines.Sum(t => t.creditAmount);
-            decimal closing = opening + ledger.Debit - ledger.Credit;
+            decimal closing = account.balance - all.Where(t => t.TransactionDate > end).Sum(t => t.debitAmount - t.creditAmount);
+            decimal opening = closing - ledger.Debit + ledger.Credit;
             (ledger.OpeningDebit, ledger.OpeningCredit) = opening >= 0 ? (opening, 0m) : (0m, -opening);
             (ledger.ClosingDebit, ledger.ClosingCredit) = closing >= 0 ? (closing, 0m) : (0m, -closing);
             return ledger;

@@ -151,5 +151,27 @@ namespace Velnerio.Tests
             conn.Open();
             Assert.Equal("Asha Traders", Assert.Single(new models().CompanyList(conn)).CompanyName);
         }
+    
+        [Fact]
+        public void DashboardFiguresFollowTheVouchersAndInvoices()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            db.Execute("UPDATE product SET redl = 95 WHERE product_id = @p", ("@p", Books.Rice));
+            Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
+            var purchase = new AddPurchaseControl(new Panel(), () => { });
+            purchase.Lines.Add(Books.Line(Books.Oil, "Oil", "LTR", 2, 100, 18));
+            Assert.Null(purchase.Save(new InvoiceHeader { AccountId = Books.Supplier, SerialNumber = 1, Date = May10 }));
+            var receipt = new AddReceiptControl(new Panel(), () => { });
+            Ui.Field<ComboBox>(receipt, "cmbParty").SelectedValue = Books.Customer;
+            Ui.Field<ComboBox>(receipt, "cmbCashBank").SelectedValue = Cash;
+            Ui.Field<TextBox>(receipt, "txtAmount").Text = "400";
+            Assert.Null(receipt.Save());
+
+            var dashboard = new DashboardControl(new Panel());
+            Assert.Equal(("400.00", "0.00", "125.00", "236.00"), (dashboard.Cash, dashboard.bank, dashboard.debtor, dashboard.Creditor));
+            Assert.Contains("236.00", dashboard.Lastpurchase);
+            Assert.Equal("Rice", Assert.Single(dashboard.LowStockProducts).product_name);
+        }
     }
 }

@@ -32,13 +32,23 @@ namespace Velnerio.details
             }
         }
 
+        // The money leaves the first account and enters the second.
+        private void Post(System.Data.SQLite.SQLiteConnection conn, int from, int to, decimal amount)
+        {
+            models.PostToAccount(conn, CompanyID, from, -amount);
+            models.PostToAccount(conn, CompanyID, to, amount);
+        }
+
         public override string Save()
         {
             if (!(cmbFrom.SelectedValue is int from) || !(cmbTo.SelectedValue is int to)) return "Please choose both accounts.";
             if (from == to) return "The two accounts must differ.";
             if (!TryAmount(txtAmount, out decimal amount)) return "Please enter an amount greater than zero.";
             using (var conn = Open())
+            using (var tx = conn.BeginTransaction())
             {
+                var old = VoucherId == null ? null : new models().GetContraEntryById(VoucherId.Value, CompanyID, conn);
+                if (old != null) Post(conn, old.from_account_id, old.to_account_id, -old.amount);
                 string sql = VoucherId == null
                     ? @"INSERT INTO contraentries (entry_date, from_account_id, to_account_id, amount, description, companyid, loginid, serialnumber, recon, banktranid)
                         VALUES (@date, @from, @to, @amount, @desc, @comp, @login, @no, 0, 0)"
@@ -46,6 +56,8 @@ namespace Velnerio.details
                         WHERE contra_id = @id AND companyid = @comp";
                 Execute(conn, sql, ("@date", Millis(dtpDate)), ("@from", from), ("@to", to), ("@amount", amount), ("@desc", txtNarration.Text.Trim()),
                     ("@no", int.TryParse(txtNumber.Text, out int n) ? n : 0));
+                Post(conn, from, to, amount);
+                tx.Commit();
             }
             return null;
         }

@@ -28,6 +28,8 @@ namespace Velnerio.returns
         public override string TaxableColumn => "subtotal";
         public override int StockSign => 0;
         public override string BatchType => "Service";
+        public override int PartySign => 1;
+        public override string SystemAccount => "Service Account";
         public override string[] PartyGroups => new[] { "Sundry Debtors(Services)", "Sundry Debtors(customers)", "Cash-in-Hand", "Bank Accounts" };
 
         public override string ItemName(SQLiteConnection conn, int productId, int companyId) =>
