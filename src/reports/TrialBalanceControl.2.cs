@@ -250,8 +250,8 @@ public partial class TrialBalanceControl : UserControl
                     {
                         AccountName = bank.AccountName,
                         AccountType = "Current Liabilities",
-                        Debit = 0,
-                        Credit=bank.OutstandingAmount >0 ? bank.OutstandingAmount: Math.Abs(bank.OutstandingAmount)
+                        Debit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0,
+                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0
                     };
                     trialBalanceData.Add(trialItem);
                 }

@@ -84,6 +84,7 @@ namespace Velnerio.reports
                                      TotalTDS = tg?.TotalAmount ?? 0,
                                      TotalPayments = pg?.TotalAmount ?? 0,
                                      TotalReceipts = rg?.TotalAmount ?? 0,
+                                     OutstandingAmount = -OutstandingAt(connection, finalCompanyId, liability.account_id, EndDate2),
                                  }).ToList();
 
                 return finalData;

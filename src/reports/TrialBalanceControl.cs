@@ -424,8 +424,8 @@ namespace Velnerio.reports
 
                         AccountName = bank.AccountName,
                         AccountType = "Current Liabilities",
-                        Debit = 0.0M,
-                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : Math.Abs(bank.OutstandingAmount)
+                        Debit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M,
+                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M
 
                     };
                     trialBalanceData.Add(bankItem);
