@@ -173,5 +173,32 @@ namespace Velnerio.Tests
             Assert.Contains("236.00", dashboard.Lastpurchase);
             Assert.Equal("Rice", Assert.Single(dashboard.LowStockProducts).product_name);
         }
+    
+        [Fact]
+        public void StockReportShowsThePurchaseSaleAndReturnQuantities()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            var purchase = new AddPurchaseControl(new Panel(), () => { });
+            purchase.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 50, 40, 5));
+            Assert.Null(purchase.Save(new InvoiceHeader { AccountId = Books.Supplier, SerialNumber = 1, Date = May10 }));
+            Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
+            var salesReturn = new Velnerio.returns.AddSalesReturnControl(new Panel(), () => { });
+            salesReturn.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 2, 50, 5));
+            Assert.Null(salesReturn.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = May10.AddDays(2) }));
+
+            var window = new Form();
+            var report = new StockReportControl();
+            window.Controls.Add(report);
+            window.Show();
+            Ui.Field<DateTimePicker>(report, "startDatePicker").Value = new DateTime(2026, 5, 1);
+            Ui.Field<DateTimePicker>(report, "endDatePicker").Value = new DateTime(2026, 5, 31);
+            Ui.Click(report, "Search By Date");
+            var rows = ((DataTable)Ui.Field<DataGridView>(report, "dgvStockReport").DataSource).AsEnumerable()
+                .Where(r => r["ProductName"].ToString() == "Rice").Select(r => (r["Particulars"].ToString(), Convert.ToDecimal(r["PurchaseQty"]), Convert.ToDecimal(r["SalesQty"]))).ToList();
+            Assert.Equal(new[] { ("Purchase", 50m, 0m), ("Sales", 0m, 10m), ("Sales Return", 0m, 2m) }, rows);
+            Assert.Equal(142m, Books.Stock(db, Books.Rice));
+            window.Close();
+        }
     }
 }
