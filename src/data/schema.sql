@@ -128,7 +128,8 @@ CREATE TABLE IF NOT EXISTS gst_rates (
     loginid INTEGER DEFAULT 0,
     related_id INTEGER DEFAULT 0,
     serialnumber INTEGER DEFAULT 0,
-    type TEXT
+    type TEXT,
+    date INTEGER
 );
 
 CREATE TABLE IF NOT EXISTS hsn_sac (

@@ -43,7 +43,7 @@ namespace Velnerio.Tests
             Ui.Field<ComboBox>(report, "cmbPaymentMethod").SelectedValue = Cash;
             Ui.Click(report, "Search By Date");
             Ui.Click(report, "Print");
-            Ui.PumpUntil(() => false, 500);
+            Ui.PumpUntil(() => false, 300);
 
             using var pdf = PdfDocument.Open(models.GetPDFPath(1));
             string text = string.Join(" ", pdf.GetPages().Select(p => p.Text));

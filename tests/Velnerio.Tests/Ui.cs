@@ -10,6 +10,7 @@ namespace Velnerio.Tests
     {
         public static readonly List<string> Messages = new List<string>();
         private static Timer closer;
+        private static readonly Dictionary<Form, DateTime> dialogsSeen = new Dictionary<Form, DateTime>();
 
         public static void CloseMessageBoxes()
         {
@@ -20,7 +21,13 @@ namespace Velnerio.Tests
             {
                 foreach (var form in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (form.GetType().FullName.Contains("CommonDialog")) { form.DialogResult = DialogResult.Cancel; form.Close(); continue; }
+                    if (form.GetType().FullName.Contains("CommonDialog"))
+                    {
+                        // A file dialog reads its folder on a worker thread: close it (Cancel) once that has had time to finish.
+                        if (!dialogsSeen.ContainsKey(form)) dialogsSeen[form] = DateTime.Now;
+                        else if (DateTime.Now - dialogsSeen[form] > TimeSpan.FromSeconds(2)) { form.DialogResult = DialogResult.Cancel; form.Close(); }
+                        continue;
+                    }
                     if (!form.GetType().Name.Contains("MessageBox")) continue;
                     var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
                     Messages.Add(text ?? form.Text);
