@@ -46,9 +46,18 @@ namespace Velnerio.data
         }
 
         public static string GetPDFPath(int companyId) => CompanyFile(companyId, "report.pdf");
-        public static string GetLogoPath(int companyId) => CompanyFile(companyId, "logo.png");
-        public static string GetSignaturePath(int companyId) => CompanyFile(companyId, "signature.png");
-        public static string GetQRcodePath(int companyId) => CompanyFile(companyId, "qrcode.png");
+        // The images that AddSignatureControl saves: beside the program, or in the common application data folder when
+        // the program's folder can't be written.
+        private static string ImageFile(string folder, string name)
+        {
+            string primary = Path.Combine(Application.StartupPath, folder, name);
+            string fallback = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Velnerio", folder, name);
+            return !File.Exists(primary) && File.Exists(fallback) ? fallback : primary;
+        }
+
+        public static string GetLogoPath(int companyId) => ImageFile("logos", companyId + "custom_logo.png");
+        public static string GetSignaturePath(int companyId) => ImageFile("signatures", companyId + "signature.png");
+        public static string GetQRcodePath(int companyId) => ImageFile("logos", companyId + "qrcode.png");
 
         public List<unitconversions> UnitConversionList(SQLiteConnection conn, int companyid)
         {

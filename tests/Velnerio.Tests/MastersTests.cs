@@ -1,3 +1,4 @@
+using Velnerio.User2;
 using Velnerio.data;
 using Xunit;
 
@@ -126,6 +127,21 @@ namespace Velnerio.Tests
             using var conn = db.Open();
             Assert.Equal(2, new models().ProductList(conn, 1).Count);
             foreach (var open in Application.OpenForms.Cast<Form>().ToList()) open.Close();
+        }
+    
+        [Fact]
+        public void SignatureScreenWritesTheQrCodeWhereTheReportsReadIt()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            string path = models.GetQRcodePath(1);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+            var screen = new AddSignatureControl();
+            typeof(AddSignatureControl).GetMethod("GenerateBarcode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(screen, new object[] { "upi://pay?pa=asha@upi&pn=Asha Traders", path });
+            Assert.Equal("upi://pay?pa=asha@upi&pn=Asha Traders", screen.ReadBarcode2(path));
+            Assert.NotNull(Ui.Field<PictureBox>(new AddSignatureControl(), "picQRCode").Image);
+            System.IO.File.Delete(path);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Velnerio.Tests
                 "CentralExcise Return", "Manufacture", "TDS" });
             var reports = OpenEveryEntry(new ReportForm(), new[] { "Daily Summary", "Trial Balance", "Profit and Loss", "BalanceSheet", "Account Reports",
                 "Expense Report", "Stock Report", "Stock Movement", "Sales Report", "Purchase Report", "PurchaseReturn Report", "SalesReturn Report",
-                "Service Report", "TDS Report", "GST Collection Report" });
+                "Service Report", "TDS Report", "GST Collection Report", "Expiry Report" });
             Assert.Equal("", string.Join("\n", admin.Concat(reports)));
         }
     }

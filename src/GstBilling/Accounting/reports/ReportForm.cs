@@ -223,7 +223,7 @@ namespace Velnerio.reports
 			string[] menuItems = new[]
 	{
 	"Dashboard", "Daily Summary", "Trial Balance",
-	"Profit and Loss", "BalanceSheet", "Account Reports", "Expense Report", "Stock Report", "Stock Movement", "Sales Report", "Purchase Report", "PurchaseReturn Report", "SalesReturn Report", "Service Report" , "TDS Report" , "GST Collection Report"
+	"Profit and Loss", "BalanceSheet", "Account Reports", "Expense Report", "Stock Report", "Stock Movement", "Sales Report", "Purchase Report", "PurchaseReturn Report", "SalesReturn Report", "Service Report" , "TDS Report" , "GST Collection Report", "Expiry Report"
 };
 
 			pnlContent = new Panel { Dock = DockStyle.Fill, BackColor = Color.White };
@@ -274,6 +274,7 @@ namespace Velnerio.reports
 						"Service Report" => new ServiceReportControl(),
 						"TDS Report" => new TDSReportControl(),
 						"GST Collection Report" => new GSTReportControl(pnlContent),
+						"Expiry Report" => new Velnerio.Purchase.ExpiryProControl(),
 						"Trial Balance" => new TrialBalanceControl(pnlContent),
 						_ => new DailySummaryControl(pnlContent)
 					};
