@@ -1,0 +1,60 @@
+using System.IO;
+using System.Reflection;
+using Velnerio.data;
+using Velnerio.gst;
+using Velnerio.Sales;
+using Xunit;
+
+namespace Velnerio.Tests
+{
+    [Collection("database")]
+    public class BankTests
+    {
+        private const int Bank = 10;
+
+        private static void Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+
+        [Fact]
+        public void CsvStatementLoadsAndReconcilesAgainstAReceiptOfTheSameAmountAndDate()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            Ui.CloseMessageBoxes();
+            var receipt = new AddReceiptControl(new Panel(), () => { });
+            Ui.Field<ComboBox>(receipt, "cmbParty").SelectedValue = Books.Customer;
+            Ui.Field<ComboBox>(receipt, "cmbCashBank").SelectedValue = Bank;
+            Ui.Field<DateTimePicker>(receipt, "dtpDate").Value = new DateTime(2026, 5, 20);
+            Ui.Field<TextBox>(receipt, "txtAmount").Text = "600";
+            Ui.Field<TextBox>(receipt, "txtChequeNo").Text = "UTR991";
+            Assert.Null(receipt.Save());
+
+            string csv = Path.GetTempFileName();
+            File.WriteAllText(csv, "Date,Description,Referencenumber,PostDate,Debit,Credit,Balance\n20-05-2026,NEFT RAVI STORES,UTR991,20-05-2026,0,600.00,10600.00\n");
+            var panel = new Panel();
+            Call(new BankUploadControl(panel), "ProcessCsvFile", 1, Bank, 1, csv);
+            var window = new Form { Size = new System.Drawing.Size(1400, 1000) };
+            window.Controls.Add(panel);
+            window.Show();
+            var reconciliation = Assert.IsType<BankReconciliation1>(panel.Controls[0]);
+            Ui.Field<ComboBox>(reconciliation, "cmbBankList").SelectedValue = Bank;
+            Ui.Field<DateTimePicker>(reconciliation, "startDate").Value = new DateTime(2026, 5, 1);
+            Ui.Field<DateTimePicker>(reconciliation, "endDate").Value = new DateTime(2026, 5, 31);
+            Call(reconciliation, "BtnSearch_Click", null, EventArgs.Empty);
+
+            var statements = Ui.Field<DataGridView>(reconciliation, "dgvBankStatements");
+            var ledger = Ui.Field<DataGridView>(reconciliation, "dgvBankLedger");
+            Assert.Equal("Matched", statements.Rows[0].Cells["MatchStatus"].Value);
+            Assert.Equal("Matched", ledger.Rows[0].Cells["MatchStatus"].Value);
+            Call(reconciliation, "DgvBankLedger_CellContentClick", ledger, new DataGridViewCellEventArgs(ledger.Columns["ActionButton"].Index, 0));
+            Call(reconciliation, "dgvBankStatements_CellContentClick", statements, new DataGridViewCellEventArgs(statements.Columns["ActionButton"].Index, 0));
+
+            using var conn = db.Open();
+            var m = new models();
+            Assert.Equal(1, m.GetReceiptsById(1, 1, conn).recon);
+            var line = Assert.Single(m.BankList(1, conn));
+            Assert.Equal((1, 600m, "UTR991"), (line.Reconciled, line.Credit, line.Referencenumber));
+            window.Close();
+        }
+    }
+}
