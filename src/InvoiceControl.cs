@@ -69,6 +69,8 @@ namespace Velnerio
         public virtual int PartySign => 0;
         // The income or expense account that takes the taxable value, against the party.
         public virtual string SystemAccount => null;
+        // The document's type in `gst_rates`, the GST collection report's rows (none for orders).
+        public virtual string GstRateType => null;
 
         // Posts the document to the running balances: the party, the income or expense account and GST (sign -1 undoes it).
         public void Post(SQLiteConnection conn, int companyId, InvoiceHeader header, List<InvoiceLine> lines, int sign)
@@ -410,6 +412,15 @@ namespace Velnerio
                         ("@login", LoginID), ("@type", kind.BatchType));
                 }
                 kind.Post(conn, CompanyID, header, Lines, 1);
+                if (kind.GstRateType != null)
+                {
+                    Exec(conn, "DELETE FROM gst_rates WHERE type = @type AND related_id = @doc AND companyid = @comp", ("@type", kind.GstRateType), ("@doc", id));
+                    Exec(conn, @"INSERT INTO gst_rates (type, date, account_id, gst_amount, cess_amount, bill_amount, related_id, serialnumber, companyid, loginid)
+                        VALUES (@type, @date, @acc, @gst, @cess, @bill, @doc, @no, @comp, @login)", ("@type", kind.GstRateType),
+                        ("@date", DateTimeConverter.ToUnixMilliseconds(header.Date.ToDateTime(TimeOnly.MinValue))), ("@acc", header.AccountId),
+                        ("@gst", Lines.Sum(l => l.GSTamount)), ("@cess", Lines.Sum(l => l.Cessamount)), ("@bill", Lines.Sum(l => l.Netamount)),
+                        ("@doc", id), ("@no", header.SerialNumber), ("@login", LoginID));
+                }
                 tx.Commit();
                 documentId = id;
             }

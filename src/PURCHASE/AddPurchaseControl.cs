@@ -30,6 +30,7 @@ namespace Velnerio.purchases
         public override string BatchType => "Purchase";
         public override int PartySign => -1;
         public override string SystemAccount => "Purchase";
+        public override string GstRateType => "Purchase";
         public override string[] PartyGroups => new[] { "Sundry Creditors(Suppliers)", "Cash-in-Hand", "Bank Accounts" };
 
         public override InvoiceLine EditLine(InvoiceLine line, string billType)

@@ -32,6 +32,7 @@ namespace Velnerio.returns
         public override string BatchType => "PurchaseReturn";
         public override int PartySign => 1;
         public override string SystemAccount => "Purchase";
+        public override string GstRateType => "PurchaseReturn";
         public override string[] PartyGroups => new[] { "Sundry Creditors(Suppliers)", "Cash-in-Hand", "Bank Accounts" };
 
         public override InvoiceLine EditLine(InvoiceLine line, string billType)

@@ -32,6 +32,7 @@ namespace Velnerio.returns
         public override string BatchType => "SalesReturn";
         public override int PartySign => -1;
         public override string SystemAccount => "Sales";
+        public override string GstRateType => "SalesReturn";
         public override string[] PartyGroups => new[] { "Sundry Debtors(customers)", "Cash-in-Hand", "Bank Accounts" };
 
         public override InvoiceLine EditLine(InvoiceLine line, string billType)

@@ -28,6 +28,7 @@ namespace Velnerio.Sales
         public override string BatchType => "Sales";
         public override int PartySign => 1;
         public override string SystemAccount => "Sales";
+        public override string GstRateType => "Sales";
         public override string[] PartyGroups => new[] { "Sundry Debtors(customers)", "Cash-in-Hand", "Bank Accounts" };
 
         public override InvoiceLine EditLine(InvoiceLine line, string billType)

@@ -200,5 +200,37 @@ namespace Velnerio.Tests
             Assert.Equal(142m, Books.Stock(db, Books.Rice));
             window.Close();
         }
+    
+        [Fact]
+        public void GstCollectionAndDailySummaryShowTheDaysDocuments()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            var today = DateOnly.FromDateTime(DateTime.Today);
+            var sale = new AddSalesControl(new Panel(), () => { });
+            sale.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
+            Assert.Null(sale.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 4, Date = today }));
+            var purchase = new AddPurchaseControl(new Panel(), () => { });
+            purchase.Lines.Add(Books.Line(Books.Oil, "Oil", "LTR", 2, 100, 18));
+            Assert.Null(purchase.Save(new InvoiceHeader { AccountId = Books.Supplier, SerialNumber = 9, Date = today }));
+
+            var window = new Form { Size = new System.Drawing.Size(1400, 1000) };
+            var gst = new GSTReportControl(new Panel());
+            window.Controls.Add(gst);
+            window.Show();
+            Ui.Field<DateTimePicker>(gst, "startDatePicker").Value = DateTime.Today.AddDays(-1);
+            Ui.Field<DateTimePicker>(gst, "endDatePicker").Value = DateTime.Today;
+            Ui.Click(gst, "Search By Date");
+            var rows = ((DataTable)Ui.Field<DataGridView>(gst, "dgvStockReport").DataSource).AsEnumerable().ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.StartsWith("Total Bill Amount => 761.00 GST Amount=> 11.00", Ui.Field<Label>(gst, "totalAmt").Text);
+
+            var summary = new DailySummaryControl(new Panel());
+            summary.LoadDaySummaryData();
+            var lines = ((DataTable)Ui.Field<DataGridView>(summary, "dgvDaySummary").DataSource).AsEnumerable().Select(r => r["transactionfile"].ToString()).ToList();
+            Assert.Contains("Sales", lines);
+            Assert.Contains("Purchase", lines);
+            window.Close();
+        }
     }
 }

@@ -30,6 +30,7 @@ namespace Velnerio.returns
         public override string BatchType => "Service";
         public override int PartySign => 1;
         public override string SystemAccount => "Service Account";
+        public override string GstRateType => "Services";
         public override string[] PartyGroups => new[] { "Sundry Debtors(Services)", "Sundry Debtors(customers)", "Cash-in-Hand", "Bank Accounts" };
 
         public override string ItemName(SQLiteConnection conn, int productId, int companyId) =>
