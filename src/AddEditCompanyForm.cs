@@ -88,17 +88,11 @@ namespace Velnerio
 
         private void AddFirstYearAndAccounts(SQLiteConnection conn, int newCompanyId)
         {
-            // The Indian financial year: 1 April to 31 March
-            DateTime today = DateTime.Today;
-            int startYear = today.Month >= 4 ? today.Year : today.Year - 1;
             int loginId = LoginID is int l && l > 0 ? l : 1;
-            Execute(conn, "INSERT INTO financial_year (start_date, end_time, Label, type, companyid, loginid) VALUES (@start, @end, @label, '', @comp, @login)",
-                ("@start", DateTimeConverter.ToUnixMilliseconds(new DateTime(startYear, 4, 1))),
-                ("@end", DateTimeConverter.ToUnixMilliseconds(new DateTime(startYear + 1, 3, 31, 23, 59, 59))),
-                ("@label", $"{startYear}-{(startYear + 1) % 100:00}"), ("@comp", newCompanyId), ("@login", loginId));
+            models.AddFinancialYear(conn, newCompanyId, loginId, DateTime.Today);
             foreach (var (name, group) in SystemAccounts)
                 Execute(conn, "INSERT INTO financial_accounts (account_name, account_type, balance, last_updated, companyid, loginid) VALUES (@name, @type, 0, @now, @comp, @login)",
-                    ("@name", name), ("@type", group), ("@now", DateTimeConverter.ToUnixMilliseconds(today)), ("@comp", newCompanyId), ("@login", loginId));
+                    ("@name", name), ("@type", group), ("@now", DateTimeConverter.ToUnixMilliseconds(DateTime.Today)), ("@comp", newCompanyId), ("@login", loginId));
         }
     }
 }

@@ -39,9 +39,12 @@ namespace Velnerio
             using (var conn = new SQLiteConnection($"Data Source={models.GetDBpath()}"))
             {
                 conn.Open();
+                var today = DateOnly.FromDateTime(DateTime.Today);
+                // A new financial year begins on 1 April: the company gets it on its first login of the year
+                if (!new models().FinancialYearsList(conn, SessionData.SelectedCompanyId).Any(y => y.start_date <= today && today <= y.end_time))
+                    models.AddFinancialYear(conn, SessionData.SelectedCompanyId, SessionData.SelectedLoginId, DateTime.Today);
                 var years = new models().FinancialYearsList(conn, SessionData.SelectedCompanyId).OrderByDescending(y => y.start_date).ToList();
                 cmbYear.DataSource = years;
-                var today = DateOnly.FromDateTime(DateTime.Today);
                 var current = years.FirstOrDefault(y => y.start_date <= today && today <= y.end_time) ?? years.FirstOrDefault();
                 if (current != null)
                 {

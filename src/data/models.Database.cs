@@ -38,6 +38,21 @@ namespace Velnerio.data
             }
         }
 
+        // The Indian financial year (1 April to 31 March) that holds the day.
+        public static void AddFinancialYear(SQLiteConnection conn, int companyId, int loginId, DateTime day)
+        {
+            int startYear = day.Month >= 4 ? day.Year : day.Year - 1;
+            using (var cmd = new SQLiteCommand("INSERT INTO financial_year (start_date, end_time, Label, type, companyid, loginid) VALUES (@start, @end, @label, '', @comp, @login)", conn))
+            {
+                cmd.Parameters.AddWithValue("@start", DateTimeConverter.ToUnixMilliseconds(new DateTime(startYear, 4, 1)));
+                cmd.Parameters.AddWithValue("@end", DateTimeConverter.ToUnixMilliseconds(new DateTime(startYear + 1, 3, 31, 23, 59, 59)));
+                cmd.Parameters.AddWithValue("@label", $"{startYear}-{(startYear + 1) % 100:00}");
+                cmd.Parameters.AddWithValue("@comp", companyId);
+                cmd.Parameters.AddWithValue("@login", loginId);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
         private static string CompanyFile(int companyId, string name)
         {
             string folder = Path.Combine(Path.GetDirectoryName(GetDBpath()), "company" + companyId);

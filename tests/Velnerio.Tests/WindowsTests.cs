@@ -43,5 +43,23 @@ namespace Velnerio.Tests
                 "Service Report", "TDS Report", "GST Collection Report", "Expiry Report" });
             Assert.Equal("", string.Join("\n", admin.Concat(reports)));
         }
+    
+        [Fact]
+        public void HomeWindowChoosesTheCurrentYearAndAddsItWhenANewYearBegins()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            db.Execute("UPDATE financial_year SET start_date = @s, end_time = @e, Label = '2025-26'",
+                ("@s", DateTimeConverter.ToUnixMilliseconds(new DateTime(2025, 4, 1))), ("@e", DateTimeConverter.ToUnixMilliseconds(new DateTime(2026, 3, 31))));
+            var home = new FinancialYear();
+            using var conn = db.Open();
+            var years = new data.models().FinancialYearsList(conn, 1);
+            var today = DateOnly.FromDateTime(DateTime.Today);
+            var current = Assert.Single(years, y => y.start_date <= today && today <= y.end_time);
+            Assert.Equal((4, 1), (current.start_date.Month, current.start_date.Day));
+            Assert.Equal(current.financial_year_id, SessionData.SelectedFinancialYearId);
+            Assert.Equal(2, years.Count);
+            home.Dispose();
+        }
     }
 }
