@@ -143,5 +143,17 @@ namespace Velnerio.Tests
             Assert.NotNull(Ui.Field<PictureBox>(new AddSignatureControl(), "picQRCode").Image);
             System.IO.File.Delete(path);
         }
+    
+        [Fact]
+        public void ItemQrCodeHoldsTheServicesCodeAndName()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            db.Execute("INSERT INTO suppliers (service_name, HSNcode, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Delivery', '9965', 250, 'NOS', 18, 0, 1, 1)");
+            var qr = new Velnerio.Sales.ItemQrCodeControl(1);
+            string png = System.IO.Path.GetTempFileName() + ".png";
+            Ui.Field<PictureBox>(qr, "picBarcode").Image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            Assert.Equal("9965|Delivery", new AddSignatureControl().ReadBarcode2(png));
+        }
     }
 }
