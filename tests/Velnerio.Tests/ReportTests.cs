@@ -45,11 +45,21 @@ namespace Velnerio.Tests
             Ui.Click(report, "Print");
             Ui.PumpUntil(() => false, 300);
 
-            using var pdf = PdfDocument.Open(models.GetPDFPath(1));
-            string text = string.Join(" ", pdf.GetPages().Select(p => p.Text));
-            Assert.Contains("Rent", text);
-            Assert.Contains("4500.00", text);
-            Assert.DoesNotContain("999.00", text);
+            using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
+            {
+                string text = string.Join(" ", pdf.GetPages().Select(p => p.Text));
+                Assert.Contains("Rent", text);
+                Assert.Contains("4500.00", text);
+                Assert.DoesNotContain("999.00", text);
+            }
+
+            Ui.SaveAs = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            string excel = Ui.SaveAs;
+            Ui.Click(report, "Download Excel");
+            using var workbook = new ClosedXML.Excel.XLWorkbook(excel);
+            var sheet = workbook.Worksheet(1);
+            Assert.Equal(("Rent", 4500m), (sheet.Cell(2, 3).GetString(), sheet.Cell(2, 4).GetValue<decimal>()));
+            Assert.True(sheet.Cell(3, 3).IsEmpty());
         }
 
         [Fact]

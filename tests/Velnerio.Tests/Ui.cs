@@ -25,7 +25,13 @@ namespace Velnerio.Tests
                     {
                         // A file dialog reads its folder on a worker thread: close it (Cancel) once that has had time to finish.
                         if (!dialogsSeen.ContainsKey(form)) dialogsSeen[form] = DateTime.Now;
-                        else if (DateTime.Now - dialogsSeen[form] > TimeSpan.FromSeconds(2)) { form.DialogResult = DialogResult.Cancel; form.Close(); }
+                        else if (DateTime.Now - dialogsSeen[form] > TimeSpan.FromSeconds(2))
+                        {
+                            var name = SaveAs == null ? null : All(form).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                            var save = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Save");
+                            if (name != null && save != null) { name.Text = SaveAs; SaveAs = null; save.PerformClick(); }
+                            else { form.DialogResult = DialogResult.Cancel; form.Close(); }
+                        }
                         continue;
                     }
                     if (!form.GetType().Name.Contains("MessageBox")) continue;
@@ -36,6 +42,12 @@ namespace Velnerio.Tests
             };
             closer.Start();
         }
+
+        // Where the next file dialog saves (the dialog is cancelled when this is null).
+        public static string SaveAs;
+
+        private static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
         public static void PumpUntil(Func<bool> done, int milliseconds = 20000)
         {
