@@ -86,6 +86,25 @@ namespace Velnerio.Tests
             var b2cs = Assert.Single(json.GetProperty("b2cs").EnumerateArray());
             Assert.Equal(240m, b2cs.GetProperty("txval").GetDecimal());
             Assert.Equal(21.6m, b2cs.GetProperty("samt").GetDecimal());
+
+            Ui.Click(gstr, "Excel");
+            using (var workbook = new ClosedXML.Excel.XLWorkbook(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGSTControl_GSTR1_052026.xlsx")))
+            {
+                var b2bSheet = workbook.Worksheet("b2b");
+                Assert.Equal(("gst_no", "29AAACR5055K1Z3"), (b2bSheet.Cell(1, 1).GetString(), b2bSheet.Cell(2, 1).GetString()));
+                Assert.True(workbook.Worksheet("b2cs").Cell(2, 1).GetString().Length > 0);
+            }
+
+            db.Execute("INSERT INTO suppliers (service_name, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Delivery', 200, 'NOS', 18, 0, 1, 1)");
+            var service = new Velnerio.returns.AddSaleServiceControl(new Panel(), () => { });
+            service.Lines.Add(Books.Line(1, "Delivery", "NOS", 1, 200, 18));
+            Assert.Null(service.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = May10 }));
+            var services = new ReturnGST2Control(new Panel());
+            services.SetMonth(new DateTime(2026, 5, 1));
+            Ui.Click(services, "JSON");
+            var serviceJson = JsonDocument.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGST2Control_GSTR1_052026.json"))).RootElement;
+            var serviceItem = Assert.Single(serviceJson.GetProperty("b2b").EnumerateArray()).GetProperty("inv")[0].GetProperty("itms")[0].GetProperty("itm_det");
+            Assert.Equal((200m, 18m), (serviceItem.GetProperty("txval").GetDecimal(), serviceItem.GetProperty("camt").GetDecimal()));
         }
 
         [Fact]
