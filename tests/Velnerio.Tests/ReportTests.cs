@@ -261,5 +261,27 @@ namespace Velnerio.Tests
             Assert.Contains("Purchase", lines);
             window.Close();
         }
+    
+        [Fact]
+        public void PdfStatementTableBecomesStatementLines()
+        {
+            string pdfPath = Path.GetTempFileName() + ".pdf";
+            using (var writer = new iText.Kernel.Pdf.PdfWriter(pdfPath))
+            using (var pdf = new iText.Kernel.Pdf.PdfDocument(writer))
+            using (var document = new iText.Layout.Document(pdf))
+            {
+                var table = new iText.Layout.Element.Table(7).UseAllAvailableWidth();
+                foreach (var cell in new[] { "Date", "Description", "Referencenumber", "PostDate", "Debit", "Credit", "Balance",
+                    "20-05-2026", "NEFT RAVI", "UTR991", "20-05-2026", "0", "600.00", "10600.00",
+                    "21-05-2026", "ATM CASH", "ATM1", "21-05-2026", "200.00", "0", "10400.00" })
+                    table.AddCell(cell);
+                document.Add(table);
+            }
+            string xlsx = Path.GetTempFileName() + ".xlsx";
+            File.WriteAllBytes(xlsx, new PDFTableExtractor().ExtractTableToExcel(pdfPath));
+            var processor = new PdfProcessor();
+            var lines = processor.ProcessBankStatement(processor.NormalizeColumns(processor.ReadExcelFile(xlsx)));
+            Assert.Equal(new[] { (600m, 0m, "UTR991"), (0m, 200m, "ATM1") }, lines.Select(l => (l.Credit, l.Debit, l.Referencenumber)));
+        }
     }
 }

@@ -55,8 +55,9 @@ namespace Velnerio.gst
         {
             foreach (DataColumn column in table.Columns)
             {
-                string name = column.ColumnName.Trim().ToLowerInvariant();
-                var match = ColumnNames.FirstOrDefault(c => c.Value.Contains(name));
+                // Headers compared without case or spaces (a PDF cell may wrap "Reference number" over two lines)
+                string name = string.Concat(column.ColumnName.Where(ch => !char.IsWhiteSpace(ch))).ToLowerInvariant();
+                var match = ColumnNames.FirstOrDefault(c => c.Value.Any(alias => alias.Replace(" ", "") == name));
                 if (match.Key != null && !table.Columns.Contains(match.Key)) column.ColumnName = match.Key;
             }
             return table;
