@@ -56,5 +56,28 @@ namespace Velnerio.Tests
             Assert.Equal((1, 600m, "UTR991"), (line.Reconciled, line.Credit, line.Referencenumber));
             window.Close();
         }
+
+        [Fact]
+        public void DeleteStatementRemovesTheUnreconciledLinesOfTheAccountAndPeriod()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            foreach (var (day, reconciled) in new[] { (20, 0), (21, 1), (22, 0) })
+                db.Execute("INSERT INTO bankstatements (Date, PostDate, Description, Referencenumber, Debit, Credit, Balance, bankaccount_id, realtedaccount_id, companyid, loginid, Reconciled) VALUES (@d, @d, 'x', 'r', 0, 10, 0, @b, 0, 1, 1, @r)",
+                    ("@d", DateTimeConverter.ToUnixMilliseconds(new DateTime(2026, 5, day))), ("@b", Bank), ("@r", reconciled));
+            Ui.CloseMessageBoxes();
+            var window = new Form { Size = new System.Drawing.Size(1400, 1000) };
+            var screen = new BankReconciliation2Control(new Panel());
+            window.Controls.Add(screen);
+            window.Show();
+            Ui.Field<ComboBox>(screen, "cmbBankList").SelectedValue = Bank;
+            Ui.Field<DateTimePicker>(screen, "startDate").Value = new DateTime(2026, 5, 20);
+            Ui.Field<DateTimePicker>(screen, "endDate").Value = new DateTime(2026, 5, 21);
+            Ui.Answer = DialogResult.Yes;
+            Call(screen, "Delete_Click", null, EventArgs.Empty);
+            using var conn = db.Open();
+            Assert.Equal(new[] { 21, 22 }, new models().BankList(1, conn).Select(l => l.Date.Day).OrderBy(d => d));
+            window.Close();
+        }
     }
 }

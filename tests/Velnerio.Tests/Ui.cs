@@ -37,11 +37,15 @@ namespace Velnerio.Tests
                     if (!form.GetType().Name.Contains("MessageBox")) continue;
                     var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
                     Messages.Add(text ?? form.Text);
-                    form.Close();
+                    if (Answer != DialogResult.None) { form.DialogResult = Answer; Answer = DialogResult.None; }
+                    else form.Close();
                 }
             };
             closer.Start();
         }
+
+        // How the next message box is answered (closed with no answer when None).
+        public static DialogResult Answer = DialogResult.None;
 
         // Where the next file dialog saves (the dialog is cancelled when this is null).
         public static string SaveAs;
