@@ -227,6 +227,14 @@ namespace Velnerio.Tests
                 .Where(r => r["ProductName"].ToString() == "Rice").Select(r => (r["Particulars"].ToString(), Convert.ToDecimal(r["PurchaseQty"]), Convert.ToDecimal(r["SalesQty"]))).ToList();
             Assert.Equal(new[] { ("Purchase", 50m, 0m), ("Sales", 0m, 10m), ("Sales Return", 0m, 2m) }, rows);
             Assert.Equal(142m, Books.Stock(db, Books.Rice));
+            Ui.CloseMessageBoxes();
+            Ui.Click(report, "Print");
+            using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
+            {
+                string text = string.Join(" ", pdf.GetPages().Select(pg => pg.Text));
+                Assert.Contains("Rice", text);
+                Assert.Contains("Sales Return", text);
+            }
             window.Close();
         }
     
@@ -282,6 +290,26 @@ namespace Velnerio.Tests
             var processor = new PdfProcessor();
             var lines = processor.ProcessBankStatement(processor.NormalizeColumns(processor.ReadExcelFile(xlsx)));
             Assert.Equal(new[] { (600m, 0m, "UTR991"), (0m, 200m, "ATM1") }, lines.Select(l => (l.Credit, l.Debit, l.Referencenumber)));
+        }
+    
+        [Fact]
+        public void StockMovementShowsTheDailyClosingThatTheYearsScreenRecords()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            SessionData.SelectedFinancialYearId = 1;
+            Ui.CloseMessageBoxes();
+            var window = new Form { Size = new System.Drawing.Size(1400, 1000) };
+            window.Controls.Add(new Velnerio.User2.FinancialYearsControl());
+            window.Show();
+            var report = new StockMovementControl();
+            window.Controls.Add(report);
+            Ui.Field<DateTimePicker>(report, "startDatePicker").Value = DateTime.Today.AddDays(-5);
+            Ui.Field<DateTimePicker>(report, "endDatePicker").Value = DateTime.Today;
+            Ui.Click(report, "Search By Date");
+            var row = ((DataTable)Ui.Field<DataGridView>(report, "dgvStockReport").DataSource).AsEnumerable().Single();
+            Assert.Equal((DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy"), 120m, 6000m), (row["movement_date2"].ToString(), Convert.ToDecimal(row["stockQty"]), Convert.ToDecimal(row["closingstock"])));
+            window.Close();
         }
     }
 }
