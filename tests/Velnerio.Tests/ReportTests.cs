@@ -311,5 +311,30 @@ namespace Velnerio.Tests
             Assert.Equal((DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy"), 120m, 6000m), (row["movement_date2"].ToString(), Convert.ToDecimal(row["stockQty"]), Convert.ToDecimal(row["closingstock"])));
             window.Close();
         }
+    
+        [Fact]
+        public void ExpiryReportListsTheBatchesExpiringInTheMonth()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            var purchase = new AddPurchaseControl(new Panel(), () => { });
+            foreach (var (batch, expiry) in new[] { ("B-JUN", new DateTime(2026, 6, 15)), ("B-SEP", new DateTime(2026, 9, 1)) })
+            {
+                var line = Books.Line(Books.Rice, "Rice", "KG", 10, 40, 5);
+                line.Batch = new batchstock { batchno = batch, slotno = "A1", mfgdate = new DateTime(2026, 5, 1), expirydate = expiry };
+                purchase.Lines.Add(line);
+            }
+            Assert.Null(purchase.Save(new InvoiceHeader { AccountId = Books.Supplier, SerialNumber = 1, Date = May10 }));
+
+            var window = new Form { Size = new System.Drawing.Size(1400, 1000) };
+            var report = new Velnerio.Purchase.ExpiryProControl();
+            window.Controls.Add(report);
+            window.Show();
+            Ui.Field<DateTimePicker>(report, "expiryPicker").Value = new DateTime(2026, 6, 10);
+            Ui.Click(report, "Search By Expiry");
+            var rows = ((DataTable)Ui.Field<DataGridView>(report, "dgvStockReport").DataSource).AsEnumerable().ToList();
+            Assert.Equal(("Rice", "B-JUN"), (rows.Single()["product_name"].ToString(), rows.Single()["batchno"].ToString()));
+            window.Close();
+        }
     }
 }
