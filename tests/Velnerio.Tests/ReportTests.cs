@@ -336,5 +336,45 @@ namespace Velnerio.Tests
             Assert.Equal(("Rice", "B-JUN"), (rows.Single()["product_name"].ToString(), rows.Single()["batchno"].ToString()));
             window.Close();
         }
+    
+        [Fact]
+        public void TdsReportAndTheLedgerExportsShowThePeriodsFigures()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
+            db.Execute("INSERT INTO tdstransactions (account_id, Amount, TransactionType, TransactionDate, Description, companyid, loginid) VALUES (@a, 75, 'TDS from Expense', @d, 'rent tds', 1, 1)",
+                ("@a", Rent), ("@d", DateTimeConverter.ToUnixMilliseconds(new DateTime(2026, 5, 12))));
+            Ui.CloseMessageBoxes();
+            var window = new Form { Size = new System.Drawing.Size(1400, 1000) };
+            var tds = new TDSReportControl();
+            window.Controls.Add(tds);
+            window.Show();
+            Ui.Field<DateTimePicker>(tds, "startDatePicker").Value = new DateTime(2026, 5, 1);
+            Ui.Field<DateTimePicker>(tds, "endDatePicker").Value = new DateTime(2026, 5, 31);
+            Ui.Click(tds, "Search By Date");
+            var row = ((DataTable)Ui.Field<DataGridView>(tds, "dgvStockReport").DataSource).AsEnumerable().Single();
+            Assert.Equal(("Rent", "75"), (row["account_name"].ToString(), Convert.ToDecimal(row["Amount"]).ToString("0")));
+            Assert.Contains("75.00", Ui.Field<Label>(tds, "totalAmt").Text);
+
+            var ledger = new AccountReportControl(new Panel());
+            window.Controls.Add(ledger);
+            Ui.Field<DateTimePicker>(ledger, "dtpStartDate").Value = new DateTime(2026, 5, 1);
+            Ui.Field<DateTimePicker>(ledger, "dtpEndDate").Value = new DateTime(2026, 5, 31);
+            Ui.Field<ComboBox>(ledger, "cmbAccount").SelectedValue = Books.Customer;
+            Ui.Click(ledger, "Export PDF");
+            using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
+            {
+                string text = string.Join(" ", pdf.GetPages().Select(pg => pg.Text));
+                Assert.Contains("RAVI STORES", text);
+                Assert.Contains("525.00", text);
+            }
+            Ui.SaveAs = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            string excel = Ui.SaveAs;
+            Ui.Click(ledger, "Export Excel");
+            using var workbook = new ClosedXML.Excel.XLWorkbook(excel);
+            Assert.Contains(workbook.Worksheet(1).CellsUsed(), c => c.GetString() == "525.00" || (c.DataType == ClosedXML.Excel.XLDataType.Number && c.GetValue<decimal>() == 525m));
+            window.Close();
+        }
     }
 }
