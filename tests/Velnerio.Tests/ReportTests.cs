@@ -261,12 +261,20 @@ namespace Velnerio.Tests
             var rows = ((DataTable)Ui.Field<DataGridView>(gst, "dgvStockReport").DataSource).AsEnumerable().ToList();
             Assert.Equal(2, rows.Count);
             Assert.StartsWith("Total Bill Amount => 761.00 GST Amount=> 11.00", Ui.Field<Label>(gst, "totalAmt").Text);
+            Ui.CloseMessageBoxes();
+            Ui.Click(gst, "Print");
+            using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
+                Assert.Contains("761.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
 
             var summary = new DailySummaryControl(new Panel());
             summary.LoadDaySummaryData();
             var lines = ((DataTable)Ui.Field<DataGridView>(summary, "dgvDaySummary").DataSource).AsEnumerable().Select(r => r["transactionfile"].ToString()).ToList();
             Assert.Contains("Sales", lines);
             Assert.Contains("Purchase", lines);
+            window.Controls.Add(summary);
+            Ui.Click(summary, "Print PDF");
+            using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
+                Assert.Contains("Sales4Ravi Stores500.000.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
             window.Close();
         }
     
