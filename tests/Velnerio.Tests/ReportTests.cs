@@ -1,5 +1,6 @@
 using System.Data;
 using System.IO;
+using System.Reflection;
 using System.Text.Json;
 using UglyToad.PdfPig;
 using Velnerio.data;
@@ -8,6 +9,7 @@ using Velnerio.purchases;
 using Velnerio.reports;
 using Velnerio.Sales;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 namespace Velnerio.Tests
 {
@@ -275,6 +277,27 @@ namespace Velnerio.Tests
             Ui.Click(summary, "Print PDF");
             using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
                 Assert.Contains("Sales4Ravi Stores500.000.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
+
+            // The sale's edit link opens that sale with its line; a period that ends before it starts shows nothing.
+            var grid = Ui.Field<DataGridView>(summary, "dgvDaySummary");
+            int saleRow = grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells["transactionfile"].Value.ToString() == "Sales").Index;
+            string opened = null;
+            var watcher = new Timer { Interval = 50 };
+            watcher.Tick += (s, e) =>
+            {
+                var edit = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Edit Sales");
+                if (edit == null) return;
+                watcher.Stop();
+                opened = edit.Text + ":" + string.Join(",", edit.Controls.OfType<AddSalesControl>().Single().Lines.Select(l => l.Name + "x" + l.Quantity.ToString("0")));
+                edit.Close();
+            };
+            watcher.Start();
+            typeof(DailySummaryControl).GetMethod("dgvDaySummary_CellClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(summary, new object[] { grid, new DataGridViewCellEventArgs(grid.Columns["Action"].Index, saleRow) });
+            Assert.Equal("Edit Sales:Ricex10", opened);
+            Ui.Field<DateTimePicker>(gst, "startDatePicker").Value = DateTime.Today.AddDays(1);
+            Ui.Click(gst, "Search By Date");
+            Assert.Empty(((DataTable)Ui.Field<DataGridView>(gst, "dgvStockReport").DataSource).Rows);
             window.Close();
         }
     
