@@ -9,6 +9,8 @@ namespace Velnerio.Tests
     [Collection("database")]
     public class TrialBalanceTests
     {
+        private const int Cash = 1, Rent = 11;
+
         [Fact]
         public void TrialBalanceDebitsEqualCreditsAfterASaleAndAPurchase()
         {
@@ -34,6 +36,48 @@ namespace Velnerio.Tests
             Assert.Equal(lines.Sum(l => l.Debit), lines.Sum(l => l.Credit));
             Assert.Contains(lines, l => l.AccountName == "GST Payable Account" && l.Debit == 155m);
             Assert.Contains(lines, l => l.AccountType == "Sundry Creditors(Suppliers)" && l.Credit == 1180m);
+            window.Close();
+        }
+
+        [Fact]
+        public void ProfitIsSalesLessPurchasesAndExpensesAndTheBalanceSheetBalances()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            SessionData.SelectedFinancialYearId = 1;
+            var today = new DateOnly(2026, 5, 10);
+            var sale = new AddSalesControl(new Panel(), () => { });
+            sale.Lines.Add(Books.Line(Books.Oil, "Oil", "LTR", 10, 120, 18));
+            Assert.Null(sale.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = today }));
+            var purchase = new AddPurchaseControl(new Panel(), () => { });
+            purchase.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 10, 40, 5));
+            Assert.Null(purchase.Save(new InvoiceHeader { AccountId = Books.Supplier, SerialNumber = 1, Date = today }));
+            var payment = new AddPaymentControl(new Panel(), () => { });
+            Ui.Field<ComboBox>(payment, "cmbParty").SelectedValue = Rent;
+            Ui.Field<ComboBox>(payment, "cmbCashBank").SelectedValue = Cash;
+            Ui.Field<DateTimePicker>(payment, "dtpDate").Value = new DateTime(2026, 5, 10);
+            Ui.Field<TextBox>(payment, "txtAmount").Text = "300";
+            Assert.Null(payment.Save());
+            Ui.CloseMessageBoxes();
+            var window = new Form { Size = new System.Drawing.Size(1400, 1000) };
+            var panel = new Panel();
+            window.Controls.Add(panel);
+            var sheet = new BalanceSheetControl(panel);
+            var profit = new ProfitandlossControl(panel);
+            panel.Controls.AddRange(new Control[] { sheet, profit });
+            window.Show();
+
+            // Sales 1200 less purchases 400 and rent 300, plus the closing stock (Rice 110 × 40 + Oil 10 × 100).
+            var rows = Ui.Field<DataGridView>(profit, "dgv").Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToList();
+            Assert.Contains("Net Profit c/o|5900.00||", rows);
+            string Amount(string grid, string name) => Ui.Field<DataGridView>(sheet, grid).Rows.Cast<DataGridViewRow>().Single(r => r.Cells[0].Value.ToString() == name).Cells[1].Value.ToString();
+            Assert.Equal(("5400.00", "-300.00", "1416.00"), (Amount("dgvAssets", "Inventory"), Amount("dgvAssets", "Cash & Cash Equivalents"), Amount("dgvAssets", "Accounts Receivable")));
+            Assert.Equal(("5900.00", "616.00"), (Amount("dgvLiabilities", "Reserve and Surplus"), Amount("dgvLiabilities", "Amount Payable")));
+            Assert.Equal("6516.00", Amount("dgvAssets", "Total Assets"));
+            Assert.Equal("6516.00", Amount("dgvLiabilities", "Total Liabilities"));
+            Ui.Click(sheet, "Print");
+            using (var pdf = UglyToad.PdfPig.PdfDocument.Open(models.GetPDFPath(1)))
+                Assert.Contains("6516.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
             window.Close();
         }
     }
