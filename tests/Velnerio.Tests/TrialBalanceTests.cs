@@ -75,6 +75,7 @@ namespace Velnerio.Tests
             Assert.Equal(("5900.00", "616.00"), (Amount("dgvLiabilities", "Reserve and Surplus"), Amount("dgvLiabilities", "Amount Payable")));
             Assert.Equal("6516.00", Amount("dgvAssets", "Total Assets"));
             Assert.Equal("6516.00", Amount("dgvLiabilities", "Total Liabilities"));
+            Assert.Equal("6516.00", Amount("dgvSummary", "Total Liabilities and Equity"));
             Ui.Click(sheet, "Print");
             using (var pdf = UglyToad.PdfPig.PdfDocument.Open(models.GetPDFPath(1)))
                 Assert.Contains("6516.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));

@@ -26,7 +26,7 @@ namespace Velnerio.data
         public decimal TotalEquity { get; set; }
 
         // Total
-        public decimal TotalLiabilitiesAndEquity { get; set; }
+        public decimal TotalLiabilitiesAndEquity => TotalLiabilities + TotalEquity;
 
         public string Previousprofit { get; set; }
         public string currentyear { get; set; }
