@@ -67,6 +67,7 @@ namespace Velnerio.reports
             AccountName = Convert.ToString(a.loan.account_name),
             AccountNumber = a.loan.account_id.ToString(),
             OpeningBalance = a.loan.balance,
+            OutstandingAmount = a.loan.balance - (pg != null ? pg.AmountPaid : 0.0m),
             CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - a.loan.balance,
 
         })
@@ -121,6 +122,7 @@ namespace Velnerio.reports
             AccountName = Convert.ToString(a.loan.account_name),
             AccountNumber = a.loan.account_id.ToString(),
             OpeningBalance = a.loan.balance,
+            OutstandingAmount = a.loan.balance - (pg != null ? pg.AmountPaid : 0.0m),
             CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - a.loan.balance
         })
         .ToList();

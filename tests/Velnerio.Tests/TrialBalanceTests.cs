@@ -11,12 +11,21 @@ namespace Velnerio.Tests
     {
         private const int Cash = 1, Rent = 11;
 
+        // Capital and a loan that bought a van, the rest kept as cash: opening balances as the account form stores them.
+        private static void OpeningBalances(TestDatabase db)
+        {
+            foreach (var (name, group, balance) in new[] { ("Asha Capital", "Capital Accounts", 5000), ("Van Loan", "Loan(Liability)", 2000), ("Van", "Fixed Assets", 3000) })
+                db.Execute("INSERT INTO financial_accounts (account_name, account_type, balance, companyid, loginid) VALUES (@n, @t, @b, 1, 1)", ("@n", name), ("@t", group), ("@b", balance));
+            db.Execute("UPDATE financial_accounts SET balance = 4000 WHERE account_name = 'Cash'");
+        }
+
         [Fact]
         public void TrialBalanceDebitsEqualCreditsAfterASaleAndAPurchase()
         {
             using var db = new TestDatabase();
             Books.Open(db);
             SessionData.SelectedFinancialYearId = 1;
+            OpeningBalances(db);
             var day = new DateOnly(2026, 5, 10);
             var sale = new AddSalesControl(new Panel(), () => { });
             sale.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
@@ -36,6 +45,9 @@ namespace Velnerio.Tests
             Assert.Equal(lines.Sum(l => l.Debit), lines.Sum(l => l.Credit));
             Assert.Contains(lines, l => l.AccountName == "GST Payable Account" && l.Debit == 155m);
             Assert.Contains(lines, l => l.AccountType == "Sundry Creditors(Suppliers)" && l.Credit == 1180m);
+            Assert.Contains(lines, l => l.AccountName == "Asha Capital" && l.Credit == 5000m);
+            Assert.Contains(lines, l => l.AccountName == "Van Loan" && l.Credit == 2000m);
+            Assert.Contains(lines, l => l.AccountName == "Van" && l.Debit == 3000m);
             window.Close();
         }
 
@@ -45,6 +57,7 @@ namespace Velnerio.Tests
             using var db = new TestDatabase();
             Books.Open(db);
             SessionData.SelectedFinancialYearId = 1;
+            OpeningBalances(db);
             var today = new DateOnly(2026, 5, 10);
             var sale = new AddSalesControl(new Panel(), () => { });
             sale.Lines.Add(Books.Line(Books.Oil, "Oil", "LTR", 10, 120, 18));
@@ -71,14 +84,14 @@ namespace Velnerio.Tests
             var rows = Ui.Field<DataGridView>(profit, "dgv").Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToList();
             Assert.Contains("Net Profit c/o|5900.00||", rows);
             string Amount(string grid, string name) => Ui.Field<DataGridView>(sheet, grid).Rows.Cast<DataGridViewRow>().Single(r => r.Cells[0].Value.ToString() == name).Cells[1].Value.ToString();
-            Assert.Equal(("5400.00", "-300.00", "1416.00"), (Amount("dgvAssets", "Inventory"), Amount("dgvAssets", "Cash & Cash Equivalents"), Amount("dgvAssets", "Accounts Receivable")));
+            Assert.Equal(("5400.00", "3700.00", "1416.00"), (Amount("dgvAssets", "Inventory"), Amount("dgvAssets", "Cash & Cash Equivalents"), Amount("dgvAssets", "Accounts Receivable")));
             Assert.Equal(("5900.00", "616.00"), (Amount("dgvLiabilities", "Reserve and Surplus"), Amount("dgvLiabilities", "Amount Payable")));
-            Assert.Equal("6516.00", Amount("dgvAssets", "Total Assets"));
-            Assert.Equal("6516.00", Amount("dgvLiabilities", "Total Liabilities"));
-            Assert.Equal("6516.00", Amount("dgvSummary", "Total Liabilities and Equity"));
+            Assert.Equal("13516.00", Amount("dgvAssets", "Total Assets"));
+            Assert.Equal("13516.00", Amount("dgvLiabilities", "Total Liabilities"));
+            Assert.Equal("13516.00", Amount("dgvSummary", "Total Liabilities and Equity"));
             Ui.Click(sheet, "Print");
             using (var pdf = UglyToad.PdfPig.PdfDocument.Open(models.GetPDFPath(1)))
-                Assert.Contains("6516.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
+                Assert.Contains("13516.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
             window.Close();
         }
     }

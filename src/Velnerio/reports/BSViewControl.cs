@@ -50,6 +50,8 @@ namespace Velnerio.reports
                 .GroupJoin(paymentAmounts, payment => payment.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, a.rg, paymentsGroup })
                 .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, pg) => new CreditorDto
                 {
+                    AccountName = a.loan.account_name,
+                    OutstandingAmount = a.loan.balance - (pg?.TotalPaymentAmount ?? 0) + (a.rg?.TotalReceiptsAmount ?? 0),
                     Amount = (decimal)(pg != null ? pg.TotalPaymentAmount : 0)
                 })
                 .ToList();
@@ -100,6 +102,8 @@ namespace Velnerio.reports
                 .GroupJoin(paymentAmounts, a => a.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, a.rg, paymentsGroup })
                 .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, pg) => new CreditorDto
                 {
+                    AccountName = a.loan.account_name,
+                    OutstandingAmount = a.loan.balance - (pg?.TotalPaymentAmount ?? 0) + (a.rg?.TotalReceiptsAmount ?? 0),
                     Amount = (decimal)(pg != null ? pg.TotalPaymentAmount : 0)
                 })
                 .ToList();

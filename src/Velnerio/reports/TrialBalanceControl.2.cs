@@ -73,6 +73,7 @@ namespace Velnerio.reports
                                         {
                                             AccountName = a.a.a.loan.account_name,
                                             OpeningBalance = a.a.a.loan.balance,
+                                            OutstandingAmount = a.a.a.loan.balance - (a.a.rg?.PaymentSum ?? 0) + (pg?.PaymentSum ?? 0),
                                             Sign = a.a.a.loan.balance < 0 ?"(-)":"(+)", 
                                             ReceiptSum = a.a.rg?.PaymentSum ?? 0,
                                             PaymentSum = pg?.PaymentSum ?? 0
@@ -158,7 +159,7 @@ namespace Velnerio.reports
                                         {
                                             AccountName = a.a.a.loan.account_name,
                                             OpeningBalance = a.a.a.loan.balance,
-                                          
+                                            OutstandingAmount = a.a.a.loan.balance - (pg?.PaymentSum ?? 0) + (a.a.rg?.PaymentSum ?? 0),
                                             Sign = a.a.a.loan.balance < 0 ? "(-)" : "(+)",
                                             ReceiptSum = a.a.rg?.PaymentSum ?? 0,
                                             PaymentSum = pg?.PaymentSum ?? 0

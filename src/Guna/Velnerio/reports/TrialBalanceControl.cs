@@ -67,7 +67,7 @@ namespace Velnerio.reports
                                     accountId = a.a.a.loan.account_id,
                                     AccountName = a.a.a.loan.account_name,
                                     AccountType = a.a.a.loan.account_type,
-                                   
+                                    OutstandingAmount = a.a.a.loan.balance - (a.a.rg?.ReceiptAmount ?? 0) + (pg?.PaymentAmount ?? 0)
                                 }).ToList();
 
                 return balances;
@@ -131,7 +131,7 @@ namespace Velnerio.reports
                                     accountId = a.a.a.loan.account_id,
                                     AccountName = a.a.a.loan.account_name,
                                     AccountType = a.a.a.loan.account_type,
-
+                                    OutstandingAmount = a.a.a.loan.balance - (a.a.rg?.ReceiptAmount ?? 0) + (pg?.PaymentAmount ?? 0)
                                 }).ToList();
 
                 return balances;
