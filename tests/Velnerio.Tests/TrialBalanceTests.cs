@@ -94,5 +94,18 @@ namespace Velnerio.Tests
                 Assert.Contains("13516.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
             window.Close();
         }
+
+        [Fact]
+        public void BalanceSheetOpensForACompanyWithNoBankAccount()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            SessionData.SelectedFinancialYearId = 1;
+            db.Execute("DELETE FROM financial_accounts WHERE account_type = 'Bank Accounts'");
+            db.Execute("UPDATE financial_accounts SET balance = 750 WHERE account_name = 'Cash'");
+            var sheet = new BalanceSheetControl(new Panel());
+            var total = Ui.Field<DataGridView>(sheet, "dgvAssets").Rows.Cast<DataGridViewRow>().Last();
+            Assert.Equal(("Total Assets", "6750.00"), (total.Cells[0].Value, total.Cells[1].Value));
+        }
     }
 }
