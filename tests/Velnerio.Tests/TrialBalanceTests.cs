@@ -83,6 +83,7 @@ namespace Velnerio.Tests
             // Sales 1200 less purchases 400 and rent 300, plus the closing stock (Rice 110 × 40 + Oil 10 × 100).
             var rows = Ui.Field<DataGridView>(profit, "dgv").Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToList();
             Assert.Contains("Net Profit c/o|5900.00||", rows);
+            Assert.Contains("Purchase Accounts|400.00|Closing Stock|5400.00", rows);
             string Amount(string grid, string name) => Ui.Field<DataGridView>(sheet, grid).Rows.Cast<DataGridViewRow>().Single(r => r.Cells[0].Value.ToString() == name).Cells[1].Value.ToString();
             Assert.Equal(("5400.00", "3700.00", "1416.00"), (Amount("dgvAssets", "Inventory"), Amount("dgvAssets", "Cash & Cash Equivalents"), Amount("dgvAssets", "Accounts Receivable")));
             Assert.Equal(("5900.00", "616.00"), (Amount("dgvLiabilities", "Reserve and Surplus"), Amount("dgvLiabilities", "Amount Payable")));

@@ -1770,6 +1770,8 @@ namespace Velnerio.reports
             var cell = new DataGridViewLinkCell();
             cell.Value = text;
             dgv.Rows[rowIndex].Cells[columnIndex] = cell;
+            // Mono's grid inserts the cell instead of replacing it: drop the old one that it pushed right.
+            if (dgv.Rows[rowIndex].Cells.Count > dgv.Columns.Count) dgv.Rows[rowIndex].Cells.RemoveAt(columnIndex + 1);
         }
         private void dgv_CellContentClick(object? sender, DataGridViewCellEventArgs e)
         {
