@@ -9,7 +9,7 @@ namespace Velnerio.Tests
     [Collection("database")]
     public class TrialBalanceTests
     {
-        private const int Cash = 1, Rent = 11;
+        private const int Cash = 1, Rent = 11, Capital = 12;
 
         // Capital and a loan that bought a van, the rest kept as cash: opening balances as the account form stores them.
         private static void OpeningBalances(TestDatabase db)
@@ -33,6 +33,13 @@ namespace Velnerio.Tests
             var purchase = new AddPurchaseControl(new Panel(), () => { });
             purchase.Lines.Add(Books.Line(Books.Oil, "Oil", "LTR", 10, 100, 18));
             Assert.Null(purchase.Save(new InvoiceHeader { AccountId = Books.Supplier, SerialNumber = 1, Date = day }));
+            // The owner brings 1000 more capital in cash.
+            var receipt = new AddReceiptControl(new Panel(), () => { });
+            Ui.Field<ComboBox>(receipt, "cmbParty").SelectedValue = Capital;
+            Ui.Field<ComboBox>(receipt, "cmbCashBank").SelectedValue = Cash;
+            Ui.Field<DateTimePicker>(receipt, "dtpDate").Value = new DateTime(2026, 5, 10);
+            Ui.Field<TextBox>(receipt, "txtAmount").Text = "1000";
+            Assert.Null(receipt.Save());
             Ui.CloseMessageBoxes();
             var window = new Form();
             var panel = new Panel();
@@ -45,9 +52,11 @@ namespace Velnerio.Tests
             Assert.Equal(lines.Sum(l => l.Debit), lines.Sum(l => l.Credit));
             Assert.Contains(lines, l => l.AccountName == "GST Payable Account" && l.Debit == 155m);
             Assert.Contains(lines, l => l.AccountType == "Sundry Creditors(Suppliers)" && l.Credit == 1180m);
-            Assert.Contains(lines, l => l.AccountName == "Asha Capital" && l.Credit == 5000m);
+            Assert.Contains(lines, l => l.AccountName == "Asha Capital" && l.Credit == 6000m);
             Assert.Contains(lines, l => l.AccountName == "Van Loan" && l.Credit == 2000m);
             Assert.Contains(lines, l => l.AccountName == "Van" && l.Debit == 3000m);
+            using (var conn = db.Open())
+                Assert.Equal((5000m, 6000m), (models.AccountLedger(conn, 1, Capital, day, day).OpeningCredit, models.AccountLedger(conn, 1, Capital, day, day).ClosingCredit));
             window.Close();
         }
 
