@@ -17,12 +17,12 @@ namespace Velnerio.data
 
         // Capital, loans taken and investments keep a credit as a positive balance, as the account form enters their
         // opening balance and the trial balance and balance sheet read them.
-        private const string CreditGroups = "'Capital Accounts', 'Loan(Liability)', 'Investment'";
+        private static readonly string[] CreditGroups = { "Capital Accounts", "Loan(Liability)", "Investment" };
 
         // Moves an account's running balance (debit positive, credit negative; the other way round for the credit groups).
         public static void PostToAccount(SQLiteConnection conn, int companyId, int accountId, decimal change)
         {
-            using (var cmd = new SQLiteCommand("UPDATE financial_accounts SET balance = balance + CASE WHEN account_type IN (" + CreditGroups + ") THEN -@change ELSE @change END WHERE account_id = @id AND companyid = @comp", conn))
+            using (var cmd = new SQLiteCommand("UPDATE financial_accounts SET balance = balance + CASE WHEN account_type IN ('" + string.Join("', '", CreditGroups) + "') THEN -@change ELSE @change END WHERE account_id = @id AND companyid = @comp", conn))
             {
                 cmd.Parameters.AddWithValue("@change", change);
                 cmd.Parameters.AddWithValue("@id", accountId);
@@ -109,7 +109,7 @@ namespace Velnerio.data
             ledger.Lines = all.Where(t => t.TransactionDate >= start && t.TransactionDate <= end).OrderBy(t => t.TransactionDate).ThenBy(t => t.Voucherno).ToList();
             ledger.Debit = ledger.Lines.Sum(t => t.debitAmount);
             ledger.Credit = ledger.Lines.Sum(t => t.creditAmount);
-            decimal closing = (CreditGroups.Contains("'" + account.account_type + "'") ? -account.balance : account.balance) - all.Where(t => t.TransactionDate > end).Sum(t => t.debitAmount - t.creditAmount);
+            decimal closing = (CreditGroups.Contains(account.account_type) ? -account.balance : account.balance) - all.Where(t => t.TransactionDate > end).Sum(t => t.debitAmount - t.creditAmount);
             decimal opening = closing - ledger.Debit + ledger.Credit;
             (ledger.OpeningDebit, ledger.OpeningCredit) = opening >= 0 ? (opening, 0m) : (0m, -opening);
             (ledger.ClosingDebit, ledger.ClosingCredit) = closing >= 0 ? (closing, 0m) : (0m, -closing);
