@@ -1,5 +1,6 @@
 using System.Data.SQLite;
 using System.Windows.Forms;
+using Velnerio.Services;
 
 namespace Velnerio
 {
@@ -18,7 +19,7 @@ namespace Velnerio
             txtPercentage = AddText("Tax %", "0");
             AddButtons();
             if (id == null) return;
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 var cmd = new SQLiteCommand("SELECT * FROM taxsettings WHERE tax_id = @id AND companyid = @comp", conn);
                 cmd.Parameters.AddWithValue("@id", id);
@@ -40,7 +41,7 @@ namespace Velnerio
                 return "Category name is required.";
             if (!IsDecimal(txtPercentage))
                 return "Tax % must be a number.";
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 string sql = taxId == null
                     ? "INSERT INTO taxsettings (tax_name, tax_percentage, companyid) VALUES (@name, @rate, @comp)"

@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio
 {
@@ -47,7 +48,7 @@ namespace Velnerio
             cmbAllowNegative = AddChoice("Allow Negative Stock", "NO", "YES");
             AddButtons();
             if (id == null) return;
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 var o = new models().GetOwnerInformation(id.Value, conn);
                 if (o == null) return;
@@ -64,7 +65,7 @@ namespace Velnerio
             if (string.IsNullOrWhiteSpace(txtCompany.Text) || string.IsNullOrWhiteSpace(txtOwner.Text) ||
                 string.IsNullOrWhiteSpace(txtState.Text) || string.IsNullOrWhiteSpace(txtStateCode.Text))
                 return "Please fill in company name, owner name, state and state code.";
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             using (var tx = conn.BeginTransaction())
             {
                 string sql = companyId == null

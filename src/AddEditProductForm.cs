@@ -2,6 +2,7 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio
 {
@@ -31,7 +32,7 @@ namespace Velnerio
             txtReorder = AddText("Reorder Level", "0");
             AddButtons();
 
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 foreach (var (combo, sql) in new[] { (cmbUnit, "SELECT name FROM units WHERE companyid = @comp"), (cmbCategory, "SELECT tax_name FROM taxsettings WHERE companyid = @comp") })
                 {
@@ -54,7 +55,7 @@ namespace Velnerio
                 return "Product name and unit are required.";
             if (!IsDecimal(txtCost, txtSale, txtGst, txtCess, txtStock) || !int.TryParse(txtDiscount.Text, out int discount) || !int.TryParse(txtReorder.Text, out int reorder))
                 return "Prices, GST %, cess % and stock must be numbers; discount % and reorder level whole numbers.";
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 string sql = productId == null
                     ? @"INSERT INTO product (product_name, sku, description, cost_price, sale_price, discount, stock, Unit, Categories, GST, cess, redl, companyid, loginid)

@@ -87,12 +87,6 @@ namespace Velnerio
         // After a good save: the dialog closes.
         protected virtual void Saved() => this.Close();
 
-        protected static SQLiteConnection OpenDatabase()
-        {
-            var conn = new SQLiteConnection("Data Source=" + models.GetDBpath());
-            conn.Open();
-            return conn;
-        }
 
         // Runs one statement with its parameters and returns the new row's id.
         protected static long Execute(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters)

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio
 {
@@ -195,19 +196,13 @@ namespace Velnerio
             this.onClose = onClose;
             documentId = id;
             Dock = DockStyle.Fill;
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
                 billType = new models().GetOwnerInformation(CompanyID, conn)?.BillType;
             InitializeUI();
             if (id != null) LoadDocument(id.Value);
             else txtNumber.Text = NextSerialNumber().ToString();
         }
 
-        private SQLiteConnection Open()
-        {
-            var conn = new SQLiteConnection("Data Source=" + models.GetDBpath());
-            conn.Open();
-            return conn;
-        }
 
         private void InitializeUI()
         {
@@ -235,7 +230,7 @@ namespace Velnerio
             txtNote = (TextBox)Field(kind.NoteColumn == "reason" ? "Reason" : "Narration", new TextBox(), 200);
             cmbMode.SelectedIndex = cmbSupply.SelectedIndex = cmbReverse.SelectedIndex = 0;
 
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             {
                 var parties = new models().FinancialList(conn, CompanyID).Where(a => kind.PartyGroups.Contains(a.account_type)).OrderBy(a => a.account_name).ToList();
                 cmbParty.DataSource = parties;
@@ -285,7 +280,7 @@ namespace Velnerio
         // Intra-State when the party's state code is the company's (or unknown), else Inter-State.
         private string SupplyTypeFor(int accountId)
         {
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             {
                 var m = new models();
                 string partyState = m.GetAccountDetailsById(accountId, CompanyID, conn)?.StateCode;
@@ -296,7 +291,7 @@ namespace Velnerio
 
         private int NextSerialNumber()
         {
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             using (var cmd = new SQLiteCommand($"SELECT IFNULL(MAX(CAST({kind.SerialColumn} AS INTEGER)), 0) + 1 FROM {kind.Table} WHERE companyid = @comp", conn))
             {
                 cmd.Parameters.AddWithValue("@comp", CompanyID);
@@ -334,7 +329,7 @@ namespace Velnerio
 
         private void LoadDocument(int id)
         {
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             {
                 var (header, lines) = kind.Load(conn, id, CompanyID);
                 if (header == null) return;
@@ -367,7 +362,7 @@ namespace Velnerio
         {
             if (header.AccountId == 0) return "Please choose the party.";
             if (Lines.Count == 0) return "Please add at least one item.";
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             using (var tx = conn.BeginTransaction())
             {
                 var m = new models();

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio
 {
@@ -48,7 +49,7 @@ namespace Velnerio
         protected ComboBox AddAccounts(string label, params string[] groups)
         {
             var combo = AddField(label, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "account_name", ValueMember = "account_id" });
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
                 combo.DataSource = new models().FinancialList(conn, CompanyID).Where(a => groups.Length == 0 || groups.Contains(a.account_type)).OrderBy(a => a.account_name).ToList();
             return combo;
         }
@@ -82,12 +83,6 @@ namespace Velnerio
         // Writes the voucher; returns why it refused, or null.
         public abstract string Save();
 
-        protected static SQLiteConnection Open()
-        {
-            var conn = new SQLiteConnection("Data Source=" + models.GetDBpath());
-            conn.Open();
-            return conn;
-        }
 
         protected long Execute(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters)
         {
@@ -104,7 +99,7 @@ namespace Velnerio
 
         protected int NextSerialNumber(string table)
         {
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             using (var cmd = new SQLiteCommand($"SELECT IFNULL(MAX(serialnumber), 0) + 1 FROM {table} WHERE companyid = @comp", conn))
             {
                 cmd.Parameters.AddWithValue("@comp", CompanyID);

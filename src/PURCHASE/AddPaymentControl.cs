@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio.purchases
 {
@@ -12,7 +13,7 @@ namespace Velnerio.purchases
         public AddPaymentControl(Panel parentPanel, Action onClose, int? id) : base("Payment", "payments", parentPanel, onClose, id)
         {
             if (id == null) return;
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             {
                 var p = new models().GetPaymentById(id.Value, CompanyID, conn);
                 if (p != null)
@@ -31,7 +32,7 @@ namespace Velnerio.purchases
         {
             string message = Validate(out decimal amount);
             if (message != null) return message;
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             using (var tx = conn.BeginTransaction())
             {
                 var old = VoucherId == null ? null : new models().GetPaymentById(VoucherId.Value, CompanyID, conn);

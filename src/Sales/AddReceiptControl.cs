@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio.Sales
 {
@@ -12,7 +13,7 @@ namespace Velnerio.Sales
         public AddReceiptControl(Panel parentPanel, Action onClose, int? id) : base("Receipt", "receipts", parentPanel, onClose, id)
         {
             if (id == null) return;
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             {
                 var r = new models().GetReceiptsById(id.Value, CompanyID, conn);
                 if (r != null && int.TryParse(r.accountname, out int party))
@@ -31,7 +32,7 @@ namespace Velnerio.Sales
         {
             string message = Validate(out decimal amount);
             if (message != null) return message;
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             using (var tx = conn.BeginTransaction())
             {
                 var old = VoucherId == null ? null : new models().GetReceiptsById(VoucherId.Value, CompanyID, conn);

@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio
 {
@@ -27,7 +28,7 @@ namespace Velnerio
             txtCategory = AddText("Category");
             AddButtons();
 
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 var cmd = new SQLiteCommand("SELECT name FROM units WHERE companyid = @comp", conn);
                 cmd.Parameters.AddWithValue("@comp", CompanyID);
@@ -55,7 +56,7 @@ namespace Velnerio
                 return "Service name is required.";
             if (!IsDecimal(txtPrice, txtGst, txtCess))
                 return "Price, GST % and Cess % must be numbers.";
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 string sql = serviceId == null
                     ? @"INSERT INTO suppliers (service_name, HSNcode, Description, cost_price, Unit, gst, category, companyid, loginid, cess)

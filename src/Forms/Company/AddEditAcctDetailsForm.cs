@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio
 {
@@ -30,7 +31,7 @@ namespace Velnerio
             txtPan = AddText("PAN");
             AddButtons();
 
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 var m = new models();
                 cmbAccount.DataSource = m.FinancialList(conn, CompanyID ?? 1).OrderBy(a => a.account_name).ToList();
@@ -49,7 +50,7 @@ namespace Velnerio
                 return "Please choose the account.";
             if (string.IsNullOrWhiteSpace(txtState.Text) || string.IsNullOrWhiteSpace(txtStateCode.Text))
                 return "State and state code are required.";
-            using (var conn = OpenDatabase())
+            using (var conn = DbHelper.GetConnection())
             {
                 string sql = detailId == null
                     ? @"INSERT INTO account_details (account_id, account_type, company_name, phone_no, address, email, City, State, StateCode, Pincode,

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio.details
 {
@@ -23,7 +24,7 @@ namespace Velnerio.details
             txtNarration = AddField("Narration", new TextBox());
             AddButtons("Contra Entry");
             if (id == null) return;
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             {
                 var c = new models().GetContraEntryById(id.Value, CompanyID, conn);
                 if (c == null) return;
@@ -44,7 +45,7 @@ namespace Velnerio.details
             if (!(cmbFrom.SelectedValue is int from) || !(cmbTo.SelectedValue is int to)) return "Please choose both accounts.";
             if (from == to) return "The two accounts must differ.";
             if (!TryAmount(txtAmount, out decimal amount)) return "Please enter an amount greater than zero.";
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             using (var tx = conn.BeginTransaction())
             {
                 var old = VoucherId == null ? null : new models().GetContraEntryById(VoucherId.Value, CompanyID, conn);

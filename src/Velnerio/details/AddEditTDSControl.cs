@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio.details
 {
@@ -25,7 +26,7 @@ namespace Velnerio.details
             txtDescription = AddField("Description", new TextBox());
             AddButtons("TDS");
             if (id == null) return;
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             {
                 var t = new models().GetTdsTransactionById(id.Value, conn, CompanyID);
                 if (t == null) return;
@@ -38,7 +39,7 @@ namespace Velnerio.details
         {
             if (!(cmbAccount.SelectedValue is int accountId)) return "Please choose the account.";
             if (!TryAmount(txtAmount, out decimal amount)) return "Please enter an amount greater than zero.";
-            using (var conn = Open())
+            using (var conn = DbHelper.GetConnection())
             using (var tx = conn.BeginTransaction())
             {
                 var m = new models();
