@@ -1,6 +1,7 @@
 using System.Data.SQLite;
 using System.IO;
 using Velnerio.data;
+using Velnerio.Services;
 
 namespace Velnerio.Tests
 {
@@ -15,12 +16,7 @@ namespace Velnerio.Tests
             Environment.SetEnvironmentVariable("VELNERIO_DB", Path);
         }
 
-        public SQLiteConnection Open()
-        {
-            var conn = new SQLiteConnection("Data Source=" + models.GetDBpath());
-            conn.Open();
-            return conn;
-        }
+        public SQLiteConnection Open() => DbHelper.GetConnection();
 
         public void Execute(string sql, params (string, object)[] args)
         {
