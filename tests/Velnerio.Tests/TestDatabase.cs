@@ -1,6 +1,5 @@
 using System.Data.SQLite;
 using System.IO;
-using Velnerio.data;
 using Velnerio.Services;
 
 namespace Velnerio.Tests
