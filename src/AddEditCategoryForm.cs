@@ -46,7 +46,7 @@ namespace Velnerio
                 string sql = taxId == null
                     ? "INSERT INTO taxsettings (tax_name, tax_percentage, companyid) VALUES (@name, @rate, @comp)"
                     : "UPDATE taxsettings SET tax_name = @name, tax_percentage = @rate WHERE tax_id = @id AND companyid = @comp";
-                Execute(conn, sql, ("@id", taxId), ("@name", txtName.Text.Trim()), ("@rate", decimal.Parse(txtPercentage.Text)), ("@comp", CompanyID));
+                DbHelper.Execute(conn, sql, ("@id", taxId), ("@name", txtName.Text.Trim()), ("@rate", decimal.Parse(txtPercentage.Text)), ("@comp", CompanyID));
             }
             return null;
         }

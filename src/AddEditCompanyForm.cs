@@ -75,7 +75,7 @@ namespace Velnerio
                     : @"UPDATE ownerinformation SET CompanyName = @1, OwnerName = @2, Address = @3, City = @4, State = @5, StateCode = @6, Pincode = @7,
                         Phoneno = @8, email = @9, GSTno = @10, PanNo = @11, Adhaarno = @12, Bankname = @13, AccNo = @14, IFSCcode = @15, Work = @16,
                         BillType = @17, AllowNegative = @18 WHERE ID = @id";
-                long id = Execute(conn, sql, ("@id", companyId), ("@1", txtCompany.Text.Trim()), ("@2", txtOwner.Text.Trim()), ("@3", txtAddress.Text.Trim()),
+                long id = DbHelper.Execute(conn, sql, ("@id", companyId), ("@1", txtCompany.Text.Trim()), ("@2", txtOwner.Text.Trim()), ("@3", txtAddress.Text.Trim()),
                     ("@4", txtCity.Text.Trim()), ("@5", txtState.Text.Trim()), ("@6", txtStateCode.Text.Trim()), ("@7", txtPincode.Text.Trim()),
                     ("@8", txtPhone.Text.Trim()), ("@9", txtEmail.Text.Trim()), ("@10", txtGst.Text.Trim().ToUpper()), ("@11", txtPan.Text.Trim().ToUpper()),
                     ("@12", txtAdhaar.Text.Trim()), ("@13", txtBank.Text.Trim()), ("@14", txtAccNo.Text.Trim()), ("@15", txtIfsc.Text.Trim().ToUpper()),
@@ -92,7 +92,7 @@ namespace Velnerio
             int loginId = LoginID is int l && l > 0 ? l : 1;
             models.AddFinancialYear(conn, newCompanyId, loginId, DateTime.Today);
             foreach (var (name, group) in SystemAccounts)
-                Execute(conn, "INSERT INTO financial_accounts (account_name, account_type, balance, last_updated, companyid, loginid) VALUES (@name, @type, 0, @now, @comp, @login)",
+                DbHelper.Execute(conn, "INSERT INTO financial_accounts (account_name, account_type, balance, last_updated, companyid, loginid) VALUES (@name, @type, 0, @now, @comp, @login)",
                     ("@name", name), ("@type", group), ("@now", DateTimeConverter.ToUnixMilliseconds(DateTime.Today)), ("@comp", newCompanyId), ("@login", loginId));
         }
     }

@@ -62,7 +62,7 @@ namespace Velnerio
                         VALUES (@name, @sku, @desc, @cost, @sale, @disc, @stock, @unit, @cat, @gst, @cess, @redl, @comp, @login)"
                     : @"UPDATE product SET product_name = @name, sku = @sku, description = @desc, cost_price = @cost, sale_price = @sale, discount = @disc,
                         stock = @stock, Unit = @unit, Categories = @cat, GST = @gst, cess = @cess, redl = @redl WHERE product_id = @id AND companyid = @comp";
-                Execute(conn, sql, ("@id", productId), ("@name", txtName.Text.Trim()), ("@sku", txtHsn.Text.Trim()), ("@desc", txtDescription.Text.Trim()),
+                DbHelper.Execute(conn, sql, ("@id", productId), ("@name", txtName.Text.Trim()), ("@sku", txtHsn.Text.Trim()), ("@desc", txtDescription.Text.Trim()),
                     ("@cost", decimal.Parse(txtCost.Text)), ("@sale", decimal.Parse(txtSale.Text)), ("@disc", discount), ("@stock", decimal.Parse(txtStock.Text)),
                     ("@unit", cmbUnit.Text.Trim()), ("@cat", cmbCategory.Text.Trim()), ("@gst", decimal.Parse(txtGst.Text)), ("@cess", decimal.Parse(txtCess.Text)),
                     ("@redl", reorder), ("@comp", CompanyID), ("@login", LoginID));

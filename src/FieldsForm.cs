@@ -88,17 +88,6 @@ namespace Velnerio
         protected virtual void Saved() => this.Close();
 
 
-        // Runs one statement with its parameters and returns the new row's id.
-        protected static long Execute(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters)
-        {
-            using (var cmd = new SQLiteCommand(sql, conn))
-            {
-                foreach (var (name, value) in parameters) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
-                cmd.ExecuteNonQuery();
-            }
-            return conn.LastInsertRowId;
-        }
-
         protected static bool IsDecimal(params TextBox[] boxes) => boxes.All(b => decimal.TryParse(b.Text, out _));
 
         protected override void Dispose(bool disposing)

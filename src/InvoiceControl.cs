@@ -422,16 +422,8 @@ namespace Velnerio
             return null;
 
             (string, object)[] Params(List<(string, object)> values) => values.Select((v, i) => ("@p" + i, v.Item2)).ToArray();
-            long Exec(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters)
-            {
-                using (var cmd = new SQLiteCommand(sql, conn))
-                {
-                    cmd.Parameters.AddWithValue("@comp", CompanyID);
-                    foreach (var (name, value) in parameters) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
-                    cmd.ExecuteNonQuery();
-                }
-                return conn.LastInsertRowId;
-            }
+            long Exec(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters) =>
+                DbHelper.Execute(conn, sql, parameters.Append(("@comp", CompanyID)).ToArray());
         }
 
         // Moves the product's stock by the line's quantity in the product's base unit; returns that quantity.

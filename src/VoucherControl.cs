@@ -84,18 +84,8 @@ namespace Velnerio
         public abstract string Save();
 
 
-        protected long Execute(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters)
-        {
-            using (var cmd = new SQLiteCommand(sql, conn))
-            {
-                cmd.Parameters.AddWithValue("@comp", CompanyID);
-                cmd.Parameters.AddWithValue("@login", LoginID);
-                cmd.Parameters.AddWithValue("@id", VoucherId);
-                foreach (var (name, value) in parameters) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
-                cmd.ExecuteNonQuery();
-            }
-            return conn.LastInsertRowId;
-        }
+        protected long Execute(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters) =>
+            DbHelper.Execute(conn, sql, parameters.Concat(new (string, object)[] { ("@comp", CompanyID), ("@login", LoginID), ("@id", VoucherId) }).ToArray());
 
         protected int NextSerialNumber(string table)
         {

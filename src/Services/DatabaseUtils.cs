@@ -30,5 +30,16 @@ namespace Velnerio.Services
             conn.Open();
             return conn;
         }
+
+        // Runs one statement with its parameters and returns the new row's id.
+        public static long Execute(SQLiteConnection conn, string sql, params (string Name, object Value)[] parameters)
+        {
+            using (var cmd = new SQLiteCommand(sql, conn))
+            {
+                foreach (var (name, value) in parameters) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+                cmd.ExecuteNonQuery();
+            }
+            return conn.LastInsertRowId;
+        }
     }
 }

@@ -63,7 +63,7 @@ namespace Velnerio
                         VALUES (@name, @hsn, @desc, @price, @unit, @gst, @cat, @comp, @login, @cess)"
                     : @"UPDATE suppliers SET service_name = @name, HSNcode = @hsn, Description = @desc, cost_price = @price,
                         Unit = @unit, gst = @gst, category = @cat, cess = @cess WHERE supplier_id = @id AND companyid = @comp";
-                Execute(conn, sql, ("@id", serviceId), ("@name", txtName.Text.Trim()), ("@hsn", txtHsn.Text.Trim()), ("@desc", txtDescription.Text.Trim()),
+                DbHelper.Execute(conn, sql, ("@id", serviceId), ("@name", txtName.Text.Trim()), ("@hsn", txtHsn.Text.Trim()), ("@desc", txtDescription.Text.Trim()),
                     ("@price", decimal.Parse(txtPrice.Text)), ("@unit", cmbUnit.Text.Trim()), ("@gst", decimal.Parse(txtGst.Text)),
                     ("@cat", txtCategory.Text.Trim()), ("@comp", CompanyID), ("@login", LoginID), ("@cess", decimal.Parse(txtCess.Text)));
             }

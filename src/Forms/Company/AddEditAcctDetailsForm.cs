@@ -57,7 +57,7 @@ namespace Velnerio
                         gst_no, adhaar_no, panno, companyid, loginid) VALUES (@acc, @type, @1, @2, @3, @4, @5, @6, @7, @8, @9, @10, @11, @comp, @login)"
                     : @"UPDATE account_details SET account_id = @acc, account_type = @type, company_name = @1, phone_no = @2, address = @3, email = @4,
                         City = @5, State = @6, StateCode = @7, Pincode = @8, gst_no = @9, adhaar_no = @10, panno = @11 WHERE detail_id = @id AND companyid = @comp";
-                Execute(conn, sql, ("@id", detailId), ("@acc", account.account_id), ("@type", account.account_type), ("@1", txtCompany.Text.Trim()),
+                DbHelper.Execute(conn, sql, ("@id", detailId), ("@acc", account.account_id), ("@type", account.account_type), ("@1", txtCompany.Text.Trim()),
                     ("@2", txtPhone.Text.Trim()), ("@3", txtAddress.Text.Trim()), ("@4", txtEmail.Text.Trim()), ("@5", txtCity.Text.Trim()),
                     ("@6", txtState.Text.Trim()), ("@7", txtStateCode.Text.Trim()), ("@8", txtPincode.Text.Trim()), ("@9", txtGst.Text.Trim().ToUpper()),
                     ("@10", txtAdhaar.Text.Trim()), ("@11", txtPan.Text.Trim().ToUpper()), ("@comp", CompanyID), ("@login", LoginID));
