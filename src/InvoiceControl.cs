@@ -217,7 +217,7 @@ namespace Velnerio
                 header.Controls.Add(box);
                 return control;
             }
-            cmbParty = (ComboBox)Field("Party *", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "account_name", ValueMember = "account_id" }, 220);
+            cmbParty = (ComboBox)Field("Party *", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "account_name", ValueMember = "account_id", BindingContext = new BindingContext() }, 220);
             txtNumber = (TextBox)Field("Number", new TextBox(), 80);
             dtpDate = (DateTimePicker)Field("Date", new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "dd/MM/yyyy" }, 120);
             cmbMode = (ComboBox)Field("Mode", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, 90);

@@ -243,8 +243,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{liability.AccountName}",
                         AccountType = "Current Liabilities",
-                        Debit = 0,
-                        Credit = liability.OutstandingAmount > 0 ? liability.OutstandingAmount : Math.Abs(liability.OutstandingAmount)
+                        Debit = liability.OutstandingAmount < 0 ? Math.Abs(liability.OutstandingAmount) : 0,
+                        Credit = liability.OutstandingAmount > 0 ? liability.OutstandingAmount : 0
                     };
 
                     trialBalanceData.Add(llooan);
@@ -701,8 +701,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{liability.AccountName}",
                         AccountType = "Current Liabilities",
-                        Debit = 0,
-                        Credit = liability.OutstandingAmount > 0 ? liability.OutstandingAmount : Math.Abs(liability.OutstandingAmount)
+                        Debit = liability.OutstandingAmount < 0 ? Math.Abs(liability.OutstandingAmount) : 0,
+                        Credit = liability.OutstandingAmount > 0 ? liability.OutstandingAmount : 0
                     };
 
                     trialBalanceData.Add(llooan);

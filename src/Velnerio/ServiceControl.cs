@@ -257,7 +257,7 @@ public class ServiceControl : UserControl
                 $"HSNcode LIKE '%{searchText}%' OR " +
                 $"category LIKE '%{searchText}%' OR " +
                 $"Description LIKE '%{searchText}%'  OR " +
-                $"cost_price LIKE '%{searchText}%'  ";
+                $"CONVERT(cost_price, 'System.String') LIKE '%{searchText}%'  ";
 
 
         }

@@ -528,7 +528,7 @@ sale. Reverse_charge AS reverse_charge,
 salesItem. GSTper AS rate,             
 sale. total_amount AS invoice_value,             
 accdet. StateCode AS state_code,             
-(sale. total_amount - sale. gst_amount - sale. cess_amount) AS tax_value,             
+SUM(salesItem. subtotal) AS tax_value,             
 sale. cess_amount AS cess_amount         
 FROM Sales AS sale         
 INNER JOIN Account_Details AS accdet ON sale. account_id = accdet.account_id        
@@ -541,6 +541,7 @@ AND sale. companyid = @companyId
 AND sale. gst_amount > 0             
 AND accdet. gst_no IS NOT NULL             
 AND accdet. gst_no != ''
+GROUP BY sale. sale_id, salesItem. GSTper
 
 ", conn))
             {

@@ -38,6 +38,7 @@ AND cpd. type = 'Services'
 WHERE sale. companyid = @companyId       
 AND sale. service_date BETWEEN @startDate AND @endDate       
 AND sale. gst_amount > 0
+AND (accdet.gst_no IS NULL OR accdet.gst_no = '-')
 
 
 ", conn))

@@ -59,8 +59,8 @@ namespace Velnerio.reports
                                               product_id = g.Key,
                                               PurchasedQty = g.Sum(x => x.PurchasedQty),
                                               Date = g.Max(x => x.Date),
-                                              AveragePurchase = g.Sum(x => x.PurchasedCost)/ g.Sum(x => x.PurchasedQty),
-                                              AverageCostPrice = (g.Sum(x => x.PurchasedQty) * g.Sum(x => x.PurchasedCost)) / g.Sum(x => x.PurchasedQty),
+                                              AverageCostPrice = g.Sum(x => x.PurchasedCost)/ g.Sum(x => x.PurchasedQty),
+                                              AveragePurchase = (g.Sum(x => x.PurchasedQty) * g.Sum(x => x.PurchasedCost)) / g.Sum(x => x.PurchasedQty),
                                               ProductName = g.Max(x => x.ProductName)
                                           })
                                           .ToList();
@@ -95,8 +95,8 @@ namespace Velnerio.reports
                                               product_id = g.Key,
                                               PurchasedQty = g.Sum(x => x.PurchasedQty),
                                               Date = g.Max(x => x.Date),
-                                              AveragePurchase = g.Sum(x => x.PurchasedCost) / g.Sum(x => x.PurchasedQty),
-                                              AverageCostPrice = (g.Sum(x => x.PurchasedQty) * g.Sum(x => x.PurchasedCost)) / g.Sum(x => x.PurchasedQty),
+                                              AverageCostPrice = g.Sum(x => x.PurchasedCost) / g.Sum(x => x.PurchasedQty),
+                                              AveragePurchase = (g.Sum(x => x.PurchasedQty) * g.Sum(x => x.PurchasedCost)) / g.Sum(x => x.PurchasedQty),
 
                                               ProductName = g.Max(x => x.ProductName)
                                           })
@@ -131,8 +131,8 @@ namespace Velnerio.reports
                                             product_id = g.Key,
                                             Date = g.Max(x => x.Date),
                                             SoldQty = g.Sum(x => x.SoldQty),
-                                            AverageSales = g.Sum(x => x.SoldCostprice)/ g.Sum(x => x.SoldQty),
-                                            AverageSalePrice = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
+                                            AverageSalePrice = g.Sum(x => x.SoldCostprice)/ g.Sum(x => x.SoldQty),
+                                            AverageSales = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
                                             ProductName = g.Max(x => x.ProductName)
                                         })
                                         .ToList();
@@ -168,8 +168,8 @@ namespace Velnerio.reports
                                                  product_id = g.Key,
                                                  Date = g.Max(x => x.Date),
                                                  SoldQty = g.Sum(x => x.SoldQty),
-                                                 AverageSales = g.Sum(x => x.SoldCostprice) / g.Sum(x => x.SoldQty),
-                                                 AverageSalePrice = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
+                                                 AverageSalePrice = g.Sum(x => x.SoldCostprice) / g.Sum(x => x.SoldQty),
+                                                 AverageSales = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
 
                                                  ProductName = g.Max(x => x.ProductName)
                                              })
@@ -204,8 +204,8 @@ namespace Velnerio.reports
                                             product_id = g.Key,
                                             Date = g.Max(x => x.Date),
                                             SoldQty = g.Sum(x => x.SoldQty),
-                                            AverageSales = g.Sum(x => x.SoldCostprice) / g.Sum(x => x.SoldQty),
-                                            AverageSalePrice = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
+                                            AverageSalePrice = g.Sum(x => x.SoldCostprice) / g.Sum(x => x.SoldQty),
+                                            AverageSales = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
                                             ProductName = g.Max(x => x.ProductName)
                                         })
                                         .ToList();
@@ -229,8 +229,8 @@ namespace Velnerio.reports
                                             product_id = g.Key,
                                             Date = g.Max(x => x.Date),
                                             SoldQty = g.Sum(x => x.SoldQty),
-                                            AverageSales = g.Sum(x => x.SoldCostprice) / g.Sum(x => x.SoldQty),
-                                            AverageSalePrice = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
+                                            AverageSalePrice = g.Sum(x => x.SoldCostprice) / g.Sum(x => x.SoldQty),
+                                            AverageSales = (g.Sum(x => x.SoldQty) * g.Sum(x => x.SoldCostprice)) / g.Sum(x => x.SoldQty),
                                             ProductName = g.Max(x => x.ProductName)
                                         })
                                         .ToList();

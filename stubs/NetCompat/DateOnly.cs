@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace System
 {
-    public readonly struct DateOnly : IComparable<DateOnly>, IEquatable<DateOnly>, IComparable
+    public readonly struct DateOnly : IComparable<DateOnly>, IEquatable<DateOnly>, IComparable, IFormattable
     {
         private readonly DateTime _date;
 

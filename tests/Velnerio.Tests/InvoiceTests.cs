@@ -71,7 +71,9 @@ namespace Velnerio.Tests
             Books.Open(db);
             var salesReturn = new AddSalesReturnControl(new Panel(), () => { });
             salesReturn.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 3, 50, 5));
-            Assert.Null(salesReturn.Save(Header(Books.Customer, 1)));
+            var returnHeader = Header(Books.Customer, 1);
+            returnHeader.Reference = "1";
+            Assert.Null(salesReturn.Save(returnHeader));
             var purchaseReturn = new AddPurchaseReturnControl(new Panel(), () => { });
             purchaseReturn.Lines.Add(Books.Line(Books.Oil, "Oil", "LTR", 5, 100, 18));
             Assert.Null(purchaseReturn.Save(Header(Books.Supplier, 1)));
@@ -87,6 +89,30 @@ namespace Velnerio.Tests
             Assert.Equal(472m, m.GetInvoiceById(1, 1, conn).total_amount);
             Assert.Equal("Delivery", new AddSaleServiceControl(new Panel(), () => { }, 1).Lines.Single().Name);
             Assert.Equal(157.5m, m.GetSalesReturnById(1, 1, conn).amount);
+            Assert.Equal("1", Ui.Field<TextBox>(new AddSalesReturnControl(new Panel(), () => { }, 1), "txtReference").Text);
+        }
+
+        [Fact]
+        public void ReopenedSaleShowsItsPartyAndSavedUnchangedKeepsItsPostings()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            var sale = new AddSalesControl(new Panel(), () => { });
+            sale.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 2, 50, 5));
+            Assert.Null(sale.Save(Header(Books.Customer, 1)));
+            Ui.CloseMessageBoxes();
+            var window = new Form();
+            var edit = new AddSalesControl(new Panel(), () => { }, 1);
+            window.Controls.Add(edit);
+            window.Show();
+            Assert.Equal(Books.Customer, Ui.Field<ComboBox>(edit, "cmbParty").SelectedValue);
+            Ui.Click(edit, "Save");
+            window.Close();
+            Assert.Contains("Sales saved.", Ui.Messages);
+            using var conn = db.Open();
+            var m = new models();
+            Assert.Equal(Books.Customer, m.GetSalesById(conn, 1, 1).account_id);
+            Assert.Equal((105m, 0m), (m.FinancialList(conn, 1).Single(a => a.account_id == Books.Customer).balance, m.FinancialList(conn, 1).Single(a => a.account_name == "Cash").balance));
         }
 
         [Fact]

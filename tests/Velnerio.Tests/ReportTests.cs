@@ -218,16 +218,24 @@ namespace Velnerio.Tests
             salesReturn.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 2, 50, 5));
             Assert.Null(salesReturn.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = May10.AddDays(2) }));
 
+            SessionData.SelectedFinancialYearId = 1;
             var window = new Form();
             var report = new StockReportControl();
             window.Controls.Add(report);
             window.Show();
+            // Search over the financial year shows what the opening view shows for it.
+            string Shown() => string.Join("\n", ((DataTable)Ui.Field<DataGridView>(report, "dgvStockReport").DataSource).AsEnumerable().Select(r => string.Join("|", r.ItemArray)));
+            string opening = Shown();
+            Ui.Field<DateTimePicker>(report, "startDatePicker").Value = new DateTime(2026, 4, 1);
+            Ui.Field<DateTimePicker>(report, "endDatePicker").Value = new DateTime(2027, 3, 31);
+            Ui.Click(report, "Search By Date");
+            Assert.Equal(opening, Shown());
             Ui.Field<DateTimePicker>(report, "startDatePicker").Value = new DateTime(2026, 5, 1);
             Ui.Field<DateTimePicker>(report, "endDatePicker").Value = new DateTime(2026, 5, 31);
             Ui.Click(report, "Search By Date");
             var rows = ((DataTable)Ui.Field<DataGridView>(report, "dgvStockReport").DataSource).AsEnumerable()
-                .Where(r => r["ProductName"].ToString() == "Rice").Select(r => (r["Particulars"].ToString(), Convert.ToDecimal(r["PurchaseQty"]), Convert.ToDecimal(r["SalesQty"]))).ToList();
-            Assert.Equal(new[] { ("Purchase", 50m, 0m), ("Sales", 0m, 10m), ("Sales Return", 0m, 2m) }, rows);
+                .Where(r => r["ProductName"].ToString() == "Rice").Select(r => (r["Particulars"].ToString(), Convert.ToDecimal(r["PurchaseQty"]), Convert.ToDecimal(r["SalesQty"]), Convert.ToDecimal(r["PurchaseInward"]) + Convert.ToDecimal(r["SalesOutward"]))).ToList();
+            Assert.Equal(new[] { ("Purchase", 50m, 0m, 2000m), ("Sales", 0m, 10m, 500m), ("Sales Return", 0m, 2m, 100m) }, rows);
             Assert.Equal(142m, Books.Stock(db, Books.Rice));
             Ui.CloseMessageBoxes();
             Ui.Click(report, "Print");
@@ -340,6 +348,9 @@ namespace Velnerio.Tests
             Ui.Click(report, "Search By Date");
             var row = ((DataTable)Ui.Field<DataGridView>(report, "dgvStockReport").DataSource).AsEnumerable().Single();
             Assert.Equal((DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy"), 120m, 6000m), (row["movement_date2"].ToString(), Convert.ToDecimal(row["stockQty"]), Convert.ToDecimal(row["closingstock"])));
+            Ui.Click(report, "Print");
+            using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
+                Assert.Contains(DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy") + "6,000.00120", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
             window.Close();
         }
     
@@ -387,6 +398,9 @@ namespace Velnerio.Tests
             var row = ((DataTable)Ui.Field<DataGridView>(tds, "dgvStockReport").DataSource).AsEnumerable().Single();
             Assert.Equal(("Rent", "75"), (row["account_name"].ToString(), Convert.ToDecimal(row["Amount"]).ToString("0")));
             Assert.Contains("75.00", Ui.Field<Label>(tds, "totalAmt").Text);
+            Ui.Click(tds, "Print");
+            using (var pdf = PdfDocument.Open(models.GetPDFPath(1)))
+                Assert.Contains("12/05/2026Rent75", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
 
             var ledger = new AccountReportControl(new Panel());
             window.Controls.Add(ledger);

@@ -55,6 +55,15 @@ namespace Velnerio.Tests
             Assert.Contains(lines, l => l.AccountName == "Asha Capital" && l.Credit == 6000m);
             Assert.Contains(lines, l => l.AccountName == "Van Loan" && l.Credit == 2000m);
             Assert.Contains(lines, l => l.AccountName == "Van" && l.Debit == 3000m);
+            // Search and Print build the lines again: GST Payable stays in debit and the sides stay equal.
+            Ui.Field<DateTimePicker>(report, "dtpStartDate").Value = new DateTime(2026, 4, 1);
+            Ui.Field<DateTimePicker>(report, "dtpEndDate").Value = new DateTime(2027, 3, 31);
+            foreach (var button in new[] { "Search", "Print" })
+            {
+                Ui.Click(report, button);
+                Assert.Equal(report.trialBalanceData.Sum(l => l.Debit), report.trialBalanceData.Sum(l => l.Credit));
+                Assert.Contains(report.trialBalanceData, l => l.AccountName == "GST Payable Account" && l.Debit == 155m);
+            }
             using (var conn = db.Open())
                 Assert.Equal((5000m, 6000m), (models.AccountLedger(conn, 1, Capital, day, day).OpeningCredit, models.AccountLedger(conn, 1, Capital, day, day).ClosingCredit));
             window.Close();

@@ -189,6 +189,7 @@ namespace Velnerio.reports
             panel.Controls.Add(dgvStockReport);
            
             searchButton.Click += SearchButton_Click;
+            printbutton.Click += (s, e) => GridReportPdf.Print(CompanyID ?? 1, "Date-wise Stock Movement Report", StartDate1, EndDate1, dgvStockReport, null, "StockMovementReport.pdf");
         }
 
         private void SearchButton_Click(object sender, EventArgs e)
@@ -219,7 +220,6 @@ namespace Velnerio.reports
                           .ToList();
 
             DataTable dataTable = ConvertToDataTable(sortedTxs);
-            dgvStockReport.DataSource = dataTable;
 
             if (dataTable.Columns.Contains("movement_date"))
             {
@@ -235,6 +235,7 @@ namespace Velnerio.reports
                     }
                 }
             }
+            dgvStockReport.DataSource = dataTable;
         
             // Set DefaultCellStyle after columns are fully initialized
 

@@ -175,6 +175,7 @@ namespace Velnerio.reports
             searchButton.Click += SearchButton_Click;
             textsearch.TextChanged += Textsearch_TextChanged;
             printExcel.Click += PrintExcel_Click;
+            printButton.Click += PrintButton_Click;
         }
 
         private void PrintExcel_Click(object sender, EventArgs e)
@@ -201,6 +202,7 @@ namespace Velnerio.reports
 
         private void PrintButton_Click(object sender, EventArgs e)
         {
+            GridReportPdf.Print(CompanyID ?? 1, "Date-Wise TDS Trans Report", StartDate1, EndDate1, dgvStockReport, totalAmt.Text, "TDSReport.pdf");
         }
 
         private void SearchButton_Click(object sender, EventArgs e)
