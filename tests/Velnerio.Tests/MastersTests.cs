@@ -80,6 +80,10 @@ namespace Velnerio.Tests
             Ui.Field<TextBox>(service, "txtPrice").Text = "250";
             Ui.Field<TextBox>(service, "txtGst").Text = "18";
             Save(service);
+            db.Execute("INSERT INTO suppliers (service_name, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Plumbing', 500, 'NOS', 18, 0, 1, 1)");
+            var services = new ServiceControl();
+            Ui.Field<TextBox>(services, "textsearch").Text = "250";
+            Assert.Equal("Delivery", ((System.Data.DataTable)Ui.Field<DataGridView>(services, "dgvProducts").DataSource).DefaultView.Cast<System.Data.DataRowView>().Single()["service_name"]);
             var details = Open(new AddEditAcctDetailsForm());
             Ui.Field<ComboBox>(details, "cmbAccount").SelectedValue = Books.Customer;
             Ui.Field<TextBox>(details, "txtGst").Text = "29aaacr5055k1z3";
@@ -154,6 +158,14 @@ namespace Velnerio.Tests
             string png = System.IO.Path.GetTempFileName() + ".png";
             Ui.Field<PictureBox>(qr, "picBarcode").Image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
             Assert.Equal("9965|Delivery", new AddSignatureControl().ReadBarcode2(png));
+            // Download: the label sheet as a PDF with the code and its QR image.
+            Ui.CloseMessageBoxes();
+            Ui.SaveAs = System.IO.Path.GetTempFileName() + ".pdf";
+            string pdfPath = Ui.SaveAs;
+            Ui.Field<Button>(qr, "btnGenerate").PerformClick();
+            using var pdf = UglyToad.PdfPig.PdfDocument.Open(pdfPath);
+            Assert.Contains("9965|Delivery", pdf.GetPage(1).Text);
+            Assert.NotEmpty(pdf.GetPage(1).GetImages());
         }
     }
 }

@@ -71,7 +71,7 @@ namespace Velnerio.Tests
             Books.Open(db);
             db.Execute("UPDATE ownerinformation SET GSTno = '29AABCA1234C1Z3'");
             db.Execute("INSERT INTO account_details (account_id, account_type, company_name, gst_no, State, StateCode, companyid, loginid) VALUES (@a, 'Sundry Debtors(customers)', 'Ravi Stores', '29AAACR5055K1Z3', 'Karnataka', '29', 1, 1)", ("@a", Books.Customer));
-            Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
+            Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5), Books.Line(Books.Oil, "Oil", "LTR", 1, 120, 18));
             Sell(Cash, 2, Books.Line(Books.Oil, "Oil", "LTR", 2, 120, 18));
             Ui.CloseMessageBoxes();
             var gstr = new ReturnGSTControl(new Panel());
@@ -88,12 +88,19 @@ namespace Velnerio.Tests
             var b2cs = Assert.Single(json.GetProperty("b2cs").EnumerateArray());
             Assert.Equal(240m, b2cs.GetProperty("txval").GetDecimal());
             Assert.Equal(21.6m, b2cs.GetProperty("samt").GetDecimal());
+            // The HSN summary names the items' headings from the master the schema loads.
+            Assert.Equal(new[] { ("1006", "Rice"), ("1508", "Ground-nut oil and its fractions, whether or not refined, but not chemically modified") },
+                json.GetProperty("hsn").GetProperty("data").EnumerateArray().Select(h => (h.GetProperty("hsn_sc").GetString(), h.GetProperty("desc").GetString())));
 
             Ui.Click(gstr, "Excel");
             using (var workbook = new ClosedXML.Excel.XLWorkbook(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGSTControl_GSTR1_052026.xlsx")))
             {
                 var b2bSheet = workbook.Worksheet("b2b");
                 Assert.Equal(("gst_no", "29AAACR5055K1Z3"), (b2bSheet.Cell(1, 1).GetString(), b2bSheet.Cell(2, 1).GetString()));
+                // One row per rate of the invoice, each with that rate's taxable value.
+                int Column(string name) => b2bSheet.Row(1).CellsUsed().Single(c => c.GetString() == name).Address.ColumnNumber;
+                Assert.Equal(new[] { (5m, 500m), (18m, 120m) }, b2bSheet.RowsUsed().Skip(1).Select(r => (r.Cell(Column("rate")).GetValue<decimal>(), r.Cell(Column("tax_value")).GetValue<decimal>())));
+                Assert.Equal("1006", workbook.Worksheet("hsn").Cell(2, 1).GetString());
                 Assert.True(workbook.Worksheet("b2cs").Cell(2, 1).GetString().Length > 0);
             }
 
@@ -107,6 +114,7 @@ namespace Velnerio.Tests
             var serviceJson = JsonDocument.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGST2Control_GSTR1_052026.json"))).RootElement;
             var serviceItem = Assert.Single(serviceJson.GetProperty("b2b").EnumerateArray()).GetProperty("inv")[0].GetProperty("itms")[0].GetProperty("itm_det");
             Assert.Equal((200m, 18m), (serviceItem.GetProperty("txval").GetDecimal(), serviceItem.GetProperty("camt").GetDecimal()));
+            Assert.Empty(serviceJson.GetProperty("b2cs").EnumerateArray());
         }
 
         [Fact]
