@@ -164,7 +164,7 @@ namespace Velnerio.Tests
             string pdfPath = Ui.SaveAs;
             Ui.Field<Button>(qr, "btnGenerate").PerformClick();
             using var pdf = UglyToad.PdfPig.PdfDocument.Open(pdfPath);
-            Assert.Contains("9965|Delivery", pdf.GetPage(1).Text);
+            Assert.Contains("9965|DeliveryPrice ₹250.00/ per NOS", pdf.GetPage(1).Text);
             Assert.NotEmpty(pdf.GetPage(1).GetImages());
         }
     }

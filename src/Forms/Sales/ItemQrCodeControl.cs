@@ -37,7 +37,7 @@ namespace Velnerio.Sales
         List<string> Unitnames;
         private string BasicUnit;
         private int SelectedProID;
-        private decimal conversion;
+        private decimal conversion = 1;
         private System.ComponentModel.IContainer components;
 
         public ItemQrCodeControl(int? salesid = null)
