@@ -540,7 +540,7 @@ sale. sale_date BETWEEN @startDate AND @endDate
 AND sale. companyid = @companyId            
 AND sale. gst_amount > 0             
 AND accdet. gst_no IS NOT NULL             
-AND accdet. gst_no != ''
+AND accdet. gst_no NOT IN ('', '-')
 GROUP BY sale. sale_id, salesItem. GSTper
 
 ", conn))

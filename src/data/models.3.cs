@@ -30,7 +30,7 @@ AND sale. sale_date BETWEEN @startDate AND @endDate
 AND sale. gst_amount > 0      
 AND sale. total_amount > 100000      
 AND sale. Supply_Type = 'Inter-State'      
-AND (accdet. gst_no IS NULL OR accdet. gst_no = '-')      
+AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')      
 AND own. StateCode != COALESCE(accdet. StateCode, cpd. stateCode)
 
 ";
@@ -83,7 +83,7 @@ AND sale. sale_date BETWEEN @startDate AND @endDate
 AND sale. gst_amount > 0     AND
 ((sale. Supply_Type = 'Intra-State' AND sale. total_amount <= 250000) OR         
 (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))    
-AND accdet. account_id IS NULL 
+AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')
 GROUP BY      
 own. StateCode, salesItem. GSTper, sale. Supply_Type, sale. Reverse_charge
 ";
@@ -431,7 +431,7 @@ AND sale. service_date <= @endDate
 AND sale. companyid = @companyId     
 AND sale. gst_amount > 0    
 AND accdet. gst_no IS NOT NULL    
-AND accdet. gst_no != ''";
+AND accdet. gst_no NOT IN ('', '-')";
 
             using (var command = new SQLiteCommand(query, conn))
             {
@@ -497,7 +497,7 @@ AND sale. service_date <= @endDate
 AND sale. Supply_Type = 'Inter-State'     
 AND sale. gst_amount > 0     
 AND sale. total_amount > 100000     
-AND (accdet. gst_no IS NULL OR accdet. gst_no = '-')     
+AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')     
 AND own. StateCode != COALESCE(accdet. StateCode, cpd. stateCode)
 ";
 

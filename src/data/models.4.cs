@@ -38,7 +38,7 @@ AND cpd. type = 'Services'
 WHERE sale. companyid = @companyId       
 AND sale. service_date BETWEEN @startDate AND @endDate       
 AND sale. gst_amount > 0
-AND (accdet.gst_no IS NULL OR accdet.gst_no = '-')
+AND (accdet.gst_no IS NULL OR accdet.gst_no = '-' OR accdet.gst_no = '')
 
 
 ", conn))
@@ -83,7 +83,7 @@ sale. Reverse_charge AS reverse_charge,
 salesItem. GSTper AS rate,            
 sale. total_amount AS invoice_value,            
 accdet. StateCode AS state_code,            
-(sale. total_amount - sale. gst_amount - sale. cess_amount) AS tax_value,            
+SUM(salesItem. subtotal) AS tax_value,            
 sale. cess_amount AS cess_amount         
 FROM invoice AS sale         
 INNER JOIN Account_Details AS accdet ON sale. account_id = accdet. account_id         
@@ -95,7 +95,8 @@ sale. service_date BETWEEN @startDate AND @endDate
 AND sale. companyid = @companyId            
 AND sale. gst_amount > 0            
 AND accdet. gst_no IS NOT NULL            
-AND accdet. gst_no != ''
+AND accdet. gst_no NOT IN ('', '-')
+GROUP BY sale. invoice_id, salesItem. GSTper
 ", conn))
             {
                 cmd.Parameters.AddWithValue("@companyId", companyId);
@@ -150,7 +151,7 @@ AND sale. service_date BETWEEN @startDate AND @endDate
 AND sale. gst_amount > 0       
 AND sale. total_amount > 100000       
 AND sale. Supply_Type = 'INTER'       
-AND (accdet. gst_no IS NULL OR accdet. gst_no = '-')       
+AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')       
 AND own. StateCode != COALESCE(accdet. StateCode, cpd. stateCode)
 ", conn))
             {
@@ -203,7 +204,7 @@ AND sale. service_date BETWEEN @startDate AND @endDate
 AND sale. gst_amount > 0     AND 
 ((sale. Supply_Type = 'Intra-State' AND sale. total_amount <= 250000) OR         
 (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))     
-AND accdet. account_id IS NULL 
+AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')
 
 GROUP BY     
 own. StateCode, salesItem. GSTper, sale. Supply_Type, sale. Reverse_charge

@@ -110,7 +110,7 @@ namespace Velnerio.reports
                                   into ucm
                                   from uc in ucm.DefaultIfEmpty()
                                   where s.sale_date >= startDate
-                                  && s.sale_date < endDate
+                                  && s.sale_date <= endDate
                                   && si.companyid == Companyid
                                   && s.companyid == Companyid
                                   && product.companyid == Companyid
@@ -147,7 +147,7 @@ namespace Velnerio.reports
                                into ucm
                                from uc in ucm.DefaultIfEmpty()
                                where s.Date >= startDate
-                               && s.Date < endDate
+                               && s.Date <= endDate
                                && si.companyid == Companyid
                                && s.companyid == Companyid
                                && product.companyid == Companyid
@@ -183,7 +183,7 @@ namespace Velnerio.reports
                                   into ucm
                                   from uc in ucm.DefaultIfEmpty()
                                   where s.ManufactureDate >= startDate
-                                  && s.ManufactureDate < endDate
+                                  && s.ManufactureDate <= endDate
                                   && si.companyid == Companyid
                                   && s.companyid == Companyid
                                   && product.companyid == Companyid
@@ -212,7 +212,7 @@ namespace Velnerio.reports
                 var productionItems = (from product in db.ProductList(con, Companyid)
                                        join s in db.ManufactureList(Companyid, con) on product.product_id equals s.ProductItemId
                                            where s.ManufactureDate >= startDate
-                                           && s.ManufactureDate < endDate
+                                           && s.ManufactureDate <= endDate
                                            && s.companyid == Companyid
                                            && s.companyid == Companyid
                                            && product.companyid == Companyid

@@ -104,9 +104,9 @@ namespace Velnerio.Tests
                 Assert.True(workbook.Worksheet("b2cs").Cell(2, 1).GetString().Length > 0);
             }
 
-            db.Execute("INSERT INTO suppliers (service_name, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Delivery', 200, 'NOS', 18, 0, 1, 1)");
+            db.Execute("INSERT INTO suppliers (service_name, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Delivery', 200, 'NOS', 18, 0, 1, 1), ('Packing', 100, 'NOS', 5, 0, 1, 1)");
             var service = new Velnerio.returns.AddSaleServiceControl(new Panel(), () => { });
-            service.Lines.Add(Books.Line(1, "Delivery", "NOS", 1, 200, 18));
+            service.Lines.AddRange(new[] { Books.Line(1, "Delivery", "NOS", 1, 200, 18), Books.Line(2, "Packing", "NOS", 1, 100, 5) });
             Assert.Null(service.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = May10 }));
             var services = new ReturnGST2Control(new Panel());
             services.SetMonth(new DateTime(2026, 5, 1));
@@ -115,6 +115,37 @@ namespace Velnerio.Tests
             var serviceItem = Assert.Single(serviceJson.GetProperty("b2b").EnumerateArray()).GetProperty("inv")[0].GetProperty("itms")[0].GetProperty("itm_det");
             Assert.Equal((200m, 18m), (serviceItem.GetProperty("txval").GetDecimal(), serviceItem.GetProperty("camt").GetDecimal()));
             Assert.Empty(serviceJson.GetProperty("b2cs").EnumerateArray());
+            Ui.Click(services, "Excel");
+            using (var workbook = new ClosedXML.Excel.XLWorkbook(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGST2Control_GSTR1_052026.xlsx")))
+                Assert.Equal(new[] { (5m, 100m), (18m, 200m) }, workbook.Worksheet("b2b").RowsUsed().Skip(1).Select(r => (r.Cell(9).GetValue<decimal>(), r.Cell(10).GetValue<decimal>())));
+        }
+
+        [Fact]
+        public void Gstr1TakesAPartyWithAnEmptyGstinAsUnregistered()
+        {
+            using var db = new TestDatabase();
+            Books.Open(db);
+            // Details saved with the GSTIN left empty, as the details form stores them.
+            db.Execute("INSERT INTO account_details (account_id, account_type, company_name, gst_no, State, StateCode, companyid, loginid) VALUES (@a, 'Sundry Debtors(customers)', 'Ravi Stores', '', 'Karnataka', '29', 1, 1)", ("@a", Books.Customer));
+            Sell(Books.Customer, 1, Books.Line(Books.Oil, "Oil", "LTR", 2, 120, 18));
+            db.Execute("INSERT INTO suppliers (service_name, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Delivery', 200, 'NOS', 18, 0, 1, 1)");
+            var service = new Velnerio.returns.AddSaleServiceControl(new Panel(), () => { });
+            service.Lines.Add(Books.Line(1, "Delivery", "NOS", 1, 200, 18));
+            Assert.Null(service.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = May10 }));
+            Ui.CloseMessageBoxes();
+            foreach (var (gstr, taxable) in new[] { (new ReturnGSTControl(new Panel()), 240m), (new ReturnGST2Control(new Panel()), 200m) })
+            {
+                gstr.SetMonth(new DateTime(2026, 5, 1));
+                Ui.Click(gstr, "JSON");
+                Ui.Click(gstr, "Excel");
+                string file = Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), gstr.GetType().Name + "_GSTR1_052026");
+                var json = JsonDocument.Parse(File.ReadAllText(file + ".json")).RootElement;
+                Assert.Empty(json.GetProperty("b2b").EnumerateArray());
+                Assert.Equal(taxable, Assert.Single(json.GetProperty("b2cs").EnumerateArray()).GetProperty("txval").GetDecimal());
+                using var workbook = new ClosedXML.Excel.XLWorkbook(file + ".xlsx");
+                Assert.False(workbook.Worksheet("b2b").RowsUsed().Any());
+                Assert.Equal(taxable, workbook.Worksheet("b2cs").Cell(2, 4).GetValue<decimal>());
+            }
         }
 
         [Fact]
@@ -224,7 +255,7 @@ namespace Velnerio.Tests
             Sell(Books.Customer, 1, Books.Line(Books.Rice, "Rice", "KG", 10, 50, 5));
             var salesReturn = new Velnerio.returns.AddSalesReturnControl(new Panel(), () => { });
             salesReturn.Lines.Add(Books.Line(Books.Rice, "Rice", "KG", 2, 50, 5));
-            Assert.Null(salesReturn.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = May10.AddDays(2) }));
+            Assert.Null(salesReturn.Save(new InvoiceHeader { AccountId = Books.Customer, SerialNumber = 1, Date = May10 }));
 
             SessionData.SelectedFinancialYearId = 1;
             var window = new Form();
@@ -239,7 +270,8 @@ namespace Velnerio.Tests
             Ui.Click(report, "Search By Date");
             Assert.Equal(opening, Shown());
             Ui.Field<DateTimePicker>(report, "startDatePicker").Value = new DateTime(2026, 5, 1);
-            Ui.Field<DateTimePicker>(report, "endDatePicker").Value = new DateTime(2026, 5, 31);
+            // The period includes its end day, the day of every movement here.
+            Ui.Field<DateTimePicker>(report, "endDatePicker").Value = new DateTime(2026, 5, 10);
             Ui.Click(report, "Search By Date");
             var rows = ((DataTable)Ui.Field<DataGridView>(report, "dgvStockReport").DataSource).AsEnumerable()
                 .Where(r => r["ProductName"].ToString() == "Rice").Select(r => (r["Particulars"].ToString(), Convert.ToDecimal(r["PurchaseQty"]), Convert.ToDecimal(r["SalesQty"]), Convert.ToDecimal(r["PurchaseInward"]) + Convert.ToDecimal(r["SalesOutward"]))).ToList();

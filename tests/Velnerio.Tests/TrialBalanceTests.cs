@@ -66,6 +66,10 @@ namespace Velnerio.Tests
             }
             using (var conn = db.Open())
                 Assert.Equal((5000m, 6000m), (models.AccountLedger(conn, 1, Capital, day, day).OpeningCredit, models.AccountLedger(conn, 1, Capital, day, day).ClosingCredit));
+            // The balance sheet of the same books: the current liabilities net to a debit and lower the liabilities.
+            var sheet = new BalanceSheetControl(panel);
+            string Amount(string grid, string name) => Ui.Field<DataGridView>(sheet, grid).Rows.Cast<DataGridViewRow>().Single(r => r.Cells[0].Value.ToString() == name).Cells[1].Value.ToString();
+            Assert.Equal(Amount("dgvAssets", "Total Assets"), Amount("dgvSummary", "Total Liabilities and Equity"));
             window.Close();
         }
 

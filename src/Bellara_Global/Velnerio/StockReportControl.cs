@@ -150,7 +150,7 @@ namespace Velnerio.reports
                                       equals new { PurchaseItemId = uc.Productid, PurchaseUnit = uc.ConvertedUnit, type = uc.type } into normalizeGroup
                                   from uc in normalizeGroup.DefaultIfEmpty()
                                   where s.sale_date >= startDate
-                                        && s.sale_date < endDate && si.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
+                                        && s.sale_date <= endDate && si.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
                                   let normalizedQty = (uc != null) && (uc.BaseUnit != si.Unit)
                                   ? si.quantity * uc.ConversionFactor
                                   : si.quantity
@@ -183,7 +183,7 @@ namespace Velnerio.reports
                                             equals new { PurchaseItemId = uc.Productid, PurchaseUnit = uc.ConvertedUnit, type = uc.type } into normalizeGroup
                                         from uc in normalizeGroup.DefaultIfEmpty()
                                         where s.Date >= startDate
-                                              && s.Date < endDate && si.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
+                                              && s.Date <= endDate && si.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
                                         let normalizedQty = (uc != null) && (uc.BaseUnit != si.Unit)
                                         ? si.quantity * uc.ConversionFactor
                                         : si.quantity
@@ -216,7 +216,7 @@ namespace Velnerio.reports
                                             equals new { PurchaseItemId = uc.Productid, PurchaseUnit = uc.ConvertedUnit, type = uc.type } into normalizeGroup
                                         from uc in normalizeGroup.DefaultIfEmpty()
                                         where s.ManufactureDate >= startDate
-                                              && s.ManufactureDate < endDate && si.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
+                                              && s.ManufactureDate <= endDate && si.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
                                         let normalizedQty = (uc != null) && (uc.BaseUnit != si.Unit)
                                         ? si.QuantityUsed * uc.ConversionFactor
                                         : si.QuantityUsed
@@ -245,7 +245,7 @@ namespace Velnerio.reports
                                        join s in model.ManufactureList(Companyid, conn)
                                        on product.product_id equals s.ProductItemId
                                        where s.ManufactureDate >= startDate
-                                             && s.ManufactureDate < endDate && s.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
+                                             && s.ManufactureDate <= endDate && s.companyid == Companyid && s.companyid == Companyid && product.companyid == Companyid
                                        select new
                                        {
                                            Date = s.ManufactureDate,

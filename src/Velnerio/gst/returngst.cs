@@ -28,7 +28,7 @@ namespace Velnerio.gst
                     .SelectMany(a => a.accGroup.DefaultIfEmpty(), (a, accdet) => new { a, accdet })
                     .GroupJoin(mdl.CashPartyDetailsList(companyid, db), a => new { related_id = a.a.a.a.a.sale.sales_Rid, type = "SalesReturn" }, cpd => new { cpd.related_id, type = cpd.type }, (a, cpdGroup) => new { a, cpdGroup })
                     .SelectMany(a => a.cpdGroup.DefaultIfEmpty(), (a, cpd) => new { a, cpd })
-                    .Where(a => a.a.a.a.a.a.a.sale.Date >= startDate1 && a.a.a.a.a.a.a.sale.Date <= endDate1 && a.a.a.a.a.a.a.sale.Supply_Type == "Inter-State" && a.a.a.a.a.a.a.sale.gst_amount > 0 && a.a.a.accdet != null && a.a.a.a.a.own.StateCode != a.a.a.accdet.StateCode && (a.a.a.accdet.gst_no == "-" || a.a.a.accdet.gst_no == null))
+                    .Where(a => a.a.a.a.a.a.a.sale.Date >= startDate1 && a.a.a.a.a.a.a.sale.Date <= endDate1 && a.a.a.a.a.a.a.sale.Supply_Type == "Inter-State" && a.a.a.a.a.a.a.sale.gst_amount > 0 && a.a.a.accdet != null && a.a.a.a.a.own.StateCode != a.a.a.accdet.StateCode && (a.a.a.accdet.gst_no == "-" || string.IsNullOrEmpty(a.a.a.accdet.gst_no)))
                     .Select(a => new
                     {
                         a.a.a.a.a.a.a.sale.serialnumber,
@@ -53,7 +53,7 @@ namespace Velnerio.gst
                     .GroupJoin(mdl.CashPartyDetailsList(companyid, db), a => new { related_id = a.a.a.a.a.purchase.purchase_Rid, type = "PurchaseReturn" }, cpd => new { cpd.related_id, type = cpd.type }, (a, cpdGroup) => new { a, cpdGroup })
                     .SelectMany(a => a.cpdGroup.DefaultIfEmpty(), (a, cpd) => new { a, cpd })
                     .Where(a => a.a.a.a.a.a.a.purchase.Date >= startDate1 && a.a.a.a.a.a.a.purchase.Date <= endDate1 && a.a.a.accdet != null && a.a.a.a.a.a.a.purchase.gst_amount > 0
-                    && a.a.a.a.a.a.a.purchase.Supply_Type == "Inter-State" && a.a.a.a.a.own.StateCode != a.a.a.accdet.StateCode && (a.a.a.accdet.gst_no == "-" || a.a.a.accdet.gst_no == null))
+                    && a.a.a.a.a.a.a.purchase.Supply_Type == "Inter-State" && a.a.a.a.a.own.StateCode != a.a.a.accdet.StateCode && (a.a.a.accdet.gst_no == "-" || string.IsNullOrEmpty(a.a.a.accdet.gst_no)))
                     .Select(a => new
                     {
                         a.a.a.a.a.a.a.purchase.serialnumber,

@@ -199,7 +199,7 @@ namespace Velnerio.reports
         .Where(x =>
         {
             // Check if the sale date falls within the range
-            bool isWithinDateRange = x.a.sale.sale_date >= startDate && x.a.sale.sale_date < endDate;
+            bool isWithinDateRange = x.a.sale.sale_date >= startDate && x.a.sale.sale_date <= endDate;
             bool isCorrectCompany = x.a.purchaseDetail.companyid == Companyid &&
                                     x.a.sale.companyid == Companyid &&
                                     x.a.product.companyid == Companyid;
@@ -261,7 +261,7 @@ namespace Velnerio.reports
         .Where(x =>
         {
             // Check if the return date falls within the range
-            bool isWithinDateRange = x.a.sale.Date >= startDate && x.a.sale.Date < endDate;
+            bool isWithinDateRange = x.a.sale.Date >= startDate && x.a.sale.Date <= endDate;
             bool isCorrectCompany = x.a.purchaseDetail.companyid == Companyid &&
                                     x.a.sale.companyid == Companyid &&
                                     x.a.product.companyid == Companyid;
@@ -323,7 +323,7 @@ namespace Velnerio.reports
         .Where(x =>
         {
             // Check if the manufacture date falls within the range
-            bool isWithinDateRange = x.a.sale.ManufactureDate >= startDate && x.a.sale.ManufactureDate < endDate;
+            bool isWithinDateRange = x.a.sale.ManufactureDate >= startDate && x.a.sale.ManufactureDate <= endDate;
             bool isCorrectCompany = x.a.purchaseDetail.companyid == Companyid &&
                                     x.a.sale.companyid == Companyid &&
                                     x.a.product.companyid == Companyid;
@@ -362,7 +362,7 @@ namespace Velnerio.reports
         {
 
             // Check if the manufacture date falls within the range
-            bool isWithinDateRange = a.purchaseDetail.ManufactureDate >= startDate && a.purchaseDetail.ManufactureDate < endDate;
+            bool isWithinDateRange = a.purchaseDetail.ManufactureDate >= startDate && a.purchaseDetail.ManufactureDate <= endDate;
             bool isCorrectCompany = a.purchaseDetail.companyid == Companyid &&
                                     a.purchaseDetail.companyid == Companyid &&
                                     a.product.companyid == Companyid;

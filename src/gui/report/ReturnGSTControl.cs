@@ -130,7 +130,7 @@ namespace Velnerio.gst
                          where salesReturn.Date >= start && salesReturn.Date <= end
                          && salesReturn.Supply_Type == "Inter-State" && salesReturn.gst_amount > 0
                          && accdet is not null && own.StateCode != accdet.StateCode &&
-                         (accdet.gst_no == "-" || accdet.gst_no == null)
+                         (accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no))
                          select new
                          {
                              salesReturn.serialnumber,
@@ -163,7 +163,7 @@ namespace Velnerio.gst
                          where purchaseReturn.Date >= start && purchaseReturn.Date <= end && purchaseReturn.gst_amount > 0
                          && purchaseReturn.Supply_Type == "Inter-State" && accdet is not null
                          && own.StateCode != accdet.StateCode &&
-                         (accdet.gst_no == "-" || accdet.gst_no == null)
+                         (accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no))
                          select new
                          {
                              purchaseReturn.serialnumber,
@@ -363,7 +363,7 @@ namespace Velnerio.gst
                           && sale.total_amount > 100000
                           && accdet is not null &&
                           owm.StateCode != accdet.StateCode &&
-                          (accdet.gst_no == "-" || accdet.gst_no == null)
+                          (accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no))
                           select new
                           {
                               StateCode = accdet != null ? accdet.StateCode : cpd != null ? cpd.stateCode : null,
@@ -432,7 +432,7 @@ namespace Velnerio.gst
                              where sale.sale_date >= start && sale.sale_date <= end && sale.gst_amount > 0
                              &&
                              (
-                             (accdet is null || accdet.gst_no == "-")
+                             (accdet is null || accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no))
                              &&
                              ((sale.Supply_Type == "Intra-State" && sale.total_amount <= 250000) ||
                              (sale.Supply_Type == "Inter-State") && sale.total_amount <= 100000)

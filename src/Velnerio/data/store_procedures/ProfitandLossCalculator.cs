@@ -46,7 +46,7 @@ namespace Velnerio.data
                 }
                 else
                 {
-                    Hgh = financialccounts;
+                    Hgh = -financialccounts;
                 }
                 return Hgh - tdsbalance + paymentamount - receiptamount;
                  
