@@ -16,7 +16,7 @@ namespace Velnerio.data
 'INV/' || sale. serialnumber AS invoice_no,         
 sale. sale_date AS invoice_date,        
 COALESCE(accdet. StateCode, cpd. stateCode) AS state_code,         
-ROUND(sale. total_amount - sale. gst_amount - sale. cess_amount, 2) AS taxable_value,        
+ROUND(SUM(salesItem. subtotal), 2) AS taxable_value,        
 ROUND(sale. cess_amount, 2) AS cess_amount,        
 ROUND(salesItem. GSTper, 2) AS rate,         
 ROUND(sale. total_amount, 2) AS invoice_value     
@@ -32,7 +32,7 @@ AND sale. total_amount > 100000
 AND sale. Supply_Type = 'Inter-State'      
 AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')      
 AND own. StateCode != COALESCE(accdet. StateCode, cpd. stateCode)
-
+GROUP BY sale. sale_id, salesItem. GSTper
 ";
 
             using (SQLiteCommand command = new SQLiteCommand(query, conn))
@@ -66,7 +66,7 @@ AND own. StateCode != COALESCE(accdet. StateCode, cpd. stateCode)
             List<B2CSExcel> b2cs = new List<B2CSExcel>();
             string query = @"
 SELECT      
-own. StateCode AS state_code,     
+COALESCE(accdet. StateCode, cpd. stateCode, own. StateCode) AS state_code,     
 CASE          
 WHEN sale. Supply_Type IN ('Intra-State', 'Inter-State', 'SEZ Supplies') THEN 'OE'         
 ELSE 'E'     
@@ -77,6 +77,7 @@ ROUND(SUM(salesItem. cessamount), 2) AS cess_amount FROM Sales AS sale
 INNER JOIN Sales_item AS salesItem ON sale. sale_id = salesItem. sale_id 
 INNER JOIN Product AS product ON salesItem. product_id = product. product_id 
 LEFT JOIN Account_Details AS accdet ON sale. account_id = accdet. account_id 
+LEFT JOIN Cashpartydetails AS cpd ON cpd. related_id = sale. sale_id AND cpd. companyid = sale. companyid AND cpd. type = 'Sales' 
 INNER JOIN OwnerInformation AS own ON sale.companyid = own.ID WHERE     
 sale. companyid = @companyId     
 AND sale. sale_date BETWEEN @startDate AND @endDate    
@@ -85,7 +86,7 @@ AND sale. gst_amount > 0     AND
 (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))    
 AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')
 GROUP BY      
-own. StateCode, salesItem. GSTper, sale. Supply_Type, sale. Reverse_charge
+state_code, salesItem. GSTper, sale. Supply_Type, sale. Reverse_charge
 ";
 
             using (SQLiteCommand command = new SQLiteCommand(query, conn))

@@ -38,6 +38,7 @@ AND cpd. type = 'Services'
 WHERE sale. companyid = @companyId       
 AND sale. service_date BETWEEN @startDate AND @endDate       
 AND sale. gst_amount > 0
+AND ((sale. Supply_Type = 'Intra-State' AND sale. total_amount <= 250000) OR (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))
 AND (accdet.gst_no IS NULL OR accdet.gst_no = '-' OR accdet.gst_no = '')
 
 
@@ -137,7 +138,7 @@ GROUP BY sale. invoice_id, salesItem. GSTper
 'INV/' || sale. serialnumber AS invoice_no,         
 sale. service_date AS invoice_date,         
 COALESCE(accdet. StateCode, cpd. stateCode) AS state_code,         
-ROUND(sale. total_amount - sale. gst_amount - sale. cess_amount, 2) AS taxable_value,       
+ROUND(SUM(salesItem. subtotal), 2) AS taxable_value,       
 ROUND(sale. cess_amount, 2) AS cess_amount,         
 ROUND(salesItem. GSTper, 2) AS rate,         
 ROUND(sale. total_amount, 2) AS invoice_value     
@@ -150,9 +151,10 @@ JOIN OwnerInformation own ON sale. companyid = own. ID     WHERE sale. companyid
 AND sale. service_date BETWEEN @startDate AND @endDate       
 AND sale. gst_amount > 0       
 AND sale. total_amount > 100000       
-AND sale. Supply_Type = 'INTER'       
+AND sale. Supply_Type = 'Inter-State'       
 AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')       
 AND own. StateCode != COALESCE(accdet. StateCode, cpd. stateCode)
+GROUP BY sale. invoice_id, salesItem. GSTper
 ", conn))
             {
                 cmd.Parameters.AddWithValue("@companyId", companyId);
@@ -186,7 +188,7 @@ AND own. StateCode != COALESCE(accdet. StateCode, cpd. stateCode)
             List<B2CSExcel> billList = new List<B2CSExcel>();
             using (SQLiteCommand cmd = new SQLiteCommand($@"
 SELECT      
-own. StateCode AS state_code,     
+COALESCE(accdet. StateCode, cpd. stateCode, own. StateCode) AS state_code,     
 CASE          
 WHEN sale. Supply_Type IN ('Intra-State', 'Inter-State', 'SEZ Supplies') THEN 'OE'        
 ELSE 'E'    
@@ -198,6 +200,7 @@ FROM invoice AS sale
 INNER JOIN serviceitems AS salesItem ON sale. invoice_id = salesItem. sale_id 
 INNER JOIN suppliers AS product ON salesItem. supplier_id = product. supplier_id 
 LEFT JOIN Account_Details AS accdet ON sale. account_id = accdet. account_id 
+LEFT JOIN Cashpartydetails AS cpd ON cpd. related_id = sale. invoice_id AND cpd. companyid = sale. companyid AND cpd. type = 'Services' 
 INNER JOIN OwnerInformation AS own ON sale. companyid = own. ID WHERE      
 sale. companyid = @companyId     
 AND sale. service_date BETWEEN @startDate AND @endDate     
@@ -207,7 +210,7 @@ AND sale. gst_amount > 0     AND
 AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')
 
 GROUP BY     
-own. StateCode, salesItem. GSTper, sale. Supply_Type, sale. Reverse_charge
+state_code, salesItem. GSTper, sale. Supply_Type, sale. Reverse_charge
 ", conn))
             {
                 cmd.Parameters.AddWithValue("@companyId", companyId);

@@ -358,7 +358,7 @@ namespace Velnerio.gst
                           on new { id = sale.sale_id, type = "Sales" } equals new { id = cpd.related_id, type = cpd.type } into cpdGroup
                           from cpd in cpdGroup.DefaultIfEmpty()
                           where sale.sale_date >= start && sale.sale_date <= end
-                          && sale.Supply_Type == "Inter-State" && cpd != null && cpd.type == "Sales"
+                          && sale.Supply_Type == "Inter-State"
                           && sale.gst_amount > 0
                           && sale.total_amount > 100000
                           && accdet is not null &&
