@@ -121,7 +121,7 @@ namespace Velnerio.reports
         ID = s.serialnumber,
         Date = s.sale_date,
         Amount = s.total_amount,
-        SalesWithoutGST = s.gst_amount,
+        SalesWithoutGST = s.total_amount,
         GSTAmount = s.gst_amount,
         TotalAmount = s.total_amount,
         Details = s.detail
@@ -194,7 +194,7 @@ namespace Velnerio.reports
         ID = s.serialnumber,
         Date = s.service_date,
         Amount = s.total_amount,
-        SalesWithoutGST = s.gst_amount,
+        SalesWithoutGST = s.total_amount,
         GSTAmount = s.gst_amount,
         TotalAmount = s.total_amount,
         Details = s.detail
@@ -354,7 +354,7 @@ namespace Velnerio.reports
     ID = s.serialnumber,
     Date = s.sale_date,
     Amount = s.total_amount,
-    SalesWithoutGST = s.gst_amount,
+    SalesWithoutGST = s.total_amount,
     GSTAmount = s.gst_amount,
     TotalAmount = s.total_amount,
     Details = s.detail
@@ -480,7 +480,7 @@ namespace Velnerio.reports
     ID = s.serialnumber,
     Date = s.service_date,
     Amount = s.total_amount,
-    SalesWithoutGST = s.gst_amount,
+    SalesWithoutGST = s.total_amount,
     GSTAmount = s.gst_amount,
     TotalAmount = s.total_amount,
     Details = s.detail
@@ -556,7 +556,7 @@ namespace Velnerio.reports
 
 
                         var bankAccountIds = executor.FinancialList(conn, companyid)
-    .Where(a => a.account_type != AccountType)
+    .Where(a => a.account_type == AccountType)
     .Select(a => a.account_id)
     .ToList();
 
@@ -590,7 +590,7 @@ namespace Velnerio.reports
         ID = s.serialnumber,
         Date = s.sale_date,
         Amount = s.total_amount,
-        SalesWithoutGST = s.gst_amount,
+        SalesWithoutGST = s.total_amount,
         GSTAmount = s.gst_amount,
         TotalAmount = s.total_amount,
         Details = s.detail
@@ -718,7 +718,7 @@ namespace Velnerio.reports
         ID = s.invoice_id,
         Date = s.service_date,
         Amount = s.total_amount,
-        SalesWithoutGST = s.gst_amount,
+        SalesWithoutGST = s.total_amount,
         GSTAmount = s.gst_amount,
         TotalAmount = s.total_amount,
         Details = s.detail
@@ -1146,7 +1146,7 @@ namespace Velnerio.reports
                                 Voucherno = purch.serialnumber,
                                 Transaction_type = "Receipts   \nrefno:-" + purch.Chequeno,
                                 TransactionDate = purch.date,
-                                debitAmount = purch.amount_paid,
+                                creditAmount = purch.amount_paid,
                                 transactionfile = "Receipts",
                                 originalID = purch.receipts_id,
                                 Description = purch.description
@@ -1304,7 +1304,7 @@ namespace Velnerio.reports
                                 Voucherno = purch.serialnumber,
                                 Transaction_type = "Receipts  \nrefno:-" + purch.Chequeno,
                                 TransactionDate = purch.date,
-                                debitAmount = purch.amount_paid,
+                                creditAmount = purch.amount_paid,
                                 transactionfile = "Receipts",
                                 originalID = purch.receipts_id,
                                 Description = purch.description
