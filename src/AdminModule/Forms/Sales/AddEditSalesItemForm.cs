@@ -519,6 +519,7 @@ public partial class AddEditSalesItemForm : Form
         }
         catch (Exception ex)
         {
+            isProgrammaticChange = false;
             MessageBox.Show($"Error calculating fields: {ex.Message}", "Error",
                           MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
@@ -563,7 +564,7 @@ public partial class AddEditSalesItemForm : Form
             BillType = billtype;
             decimal costprice = 0;
             if (BillType== "Price Inclusive"){
-                if(salesItem.GSTper > 0)
+                if(salesItem.GSTper + salesItem.cessper > 0)
                 {
                     decimal gstper = salesItem.GSTper;
                     decimal cessper = salesItem.cessper;
