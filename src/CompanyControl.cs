@@ -7,6 +7,7 @@ using Guna.UI2.WinForms;
 using System.Drawing.Drawing2D;
 using FontAwesome.Sharp;
 using System.Drawing;
+using System.Text.RegularExpressions;
 
 namespace Velnerio
 {
@@ -259,6 +260,7 @@ namespace Velnerio
             if (dt != null)
             {
                 string searchText = textsearch.Text.Trim().Replace("'", "''"); // escape single quotes
+                searchText = Regex.Replace(searchText, @"[\[\]\*%]", "[$0]");
                 dt.DefaultView.RowFilter =
                     $"OwnerName LIKE '%{searchText}%' " +
                     $"OR CompanyName LIKE '%{searchText}%' " +
