@@ -212,7 +212,7 @@ namespace Velnerio.data
 
             var indirectExpensesListtds4 = from s in models.TdsTransactionListById(cn,companyid)
                                            join account in models.FinancialList(cn,companyid) on s.account_id equals account.account_id
-                                           where s.TransactionDate >= startDate && s.TransactionDate <= endDate && s.companyid == companyid && account.account_type == "Indirect Income"
+                                           where s.TransactionDate >= startDate && s.TransactionDate <= endDate && s.companyid == companyid && account.account_type == "Income Indirect"
                                            && s.TransactionType == "TDS from Income"
                                            select new { s.account_id, s.TransactionType, s.ID, ID2 = s.ID, s.TransactionDate, TotalAmount = s.Amount };
 
@@ -267,7 +267,7 @@ namespace Velnerio.data
                 }
                 else if(diff<0)
                 {
-                    this.valuechecker = -diff;
+                    this.valuechecker = diff;
                     this.NetLoss =Math.Abs( diff);
                     this.NetProfit = -1;
                     this.NetTotal = GrossProfitB + IndirectIncome + NetLoss;
