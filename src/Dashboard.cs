@@ -228,7 +228,14 @@ namespace Velnerio
 
             outerPanel.Controls.Add(tablePanel);
 
-            await AddSalesChartWebViewAsync(outerPanel, Months, SalesData);
+            try
+            {
+                await AddSalesChartWebViewAsync(outerPanel, Months, SalesData);
+            }
+            catch (Exception)
+            {
+                // chart is optional; continue without it
+            }
 
 
         }
