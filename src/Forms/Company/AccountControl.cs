@@ -2,6 +2,7 @@ using Velnerio.data;
 using FontAwesome.Sharp;
 using System.Data;
 using System.Data.SQLite;
+using System.Text.RegularExpressions;
 
 namespace Velnerio
 {
@@ -224,7 +225,7 @@ namespace Velnerio
         {
             if (dgvProducts.DataSource is DataTable dt)
             {
-                string filter = textsearch.Text.Trim().Replace("'", "''"); // sanitize
+                string filter = Regex.Replace(textsearch.Text.Trim().Replace("'", "''"), @"[\[\]\*%]", "[$0]"); // sanitize
                 dt.DefaultView.RowFilter =
                     $"account_name LIKE '%{filter}%' " +
                     $"OR CONVERT(balance, 'System.String') LIKE '%{filter}%' " +
