@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.Windows.Forms;
 using Velnerio.data;
 using FontAwesome.Sharp;
+using System.Text.RegularExpressions;
 
 namespace Velnerio
 {
@@ -218,6 +219,7 @@ namespace Velnerio
             if (dgvProducts.DataSource is DataTable dt)
             {
                 string filter = textsearch.Text.Trim().Replace("'", "''"); // sanitize
+                filter = Regex.Replace(filter, @"[\[\]\*%]", "[$0]");
                 dt.DefaultView.RowFilter = 
                     $"account_name LIKE '%{filter}%' " +
                     $"OR account_type LIKE '%{filter}%' " +
