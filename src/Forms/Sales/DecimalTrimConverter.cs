@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -14,7 +15,7 @@ namespace Velnerio.Sales
             if (decimal.Truncate(value) == value)
                 writer.WriteRawValue(value.ToString("0"), skipInputValidation: false);
             else
-                writer.WriteRawValue(value.ToString("0.##"), skipInputValidation: false);
+                writer.WriteRawValue(value.ToString("0.############################", CultureInfo.InvariantCulture), skipInputValidation: false);
         }
     }
 }
