@@ -246,7 +246,8 @@ namespace Velnerio.Sales
             string selectedPrinter = cmbPrinters.SelectedItem.ToString();
             int copies = (int)numCopies.Value;
 
-            PrintQrCodeLabelStrip(txtItemCode.Text.Trim(), selectedPrinter);
+            for (int i = 0; i < copies; i++)
+                PrintQrCodeLabelStrip(txtItemCode.Text.Trim(), selectedPrinter);
         }
 
         private void BtnGenerate_Click(object sender, EventArgs e)
@@ -309,9 +310,11 @@ namespace Velnerio.Sales
             using var data1 = image.Encode(SKEncodedImageFormat.Png, 100);
             using var stream = new MemoryStream();
             data1.SaveTo(stream);
+            stream.Position = 0;
+            using var decoded = new Bitmap(stream);
 
-            pictureBox.Image = new Bitmap(stream);
-            currentbitmap = new Bitmap(stream);
+            pictureBox.Image = new Bitmap(decoded);
+            currentbitmap = new Bitmap(decoded);
         }
 
         private byte[] BitmapToEscPos(Bitmap bitmap)
