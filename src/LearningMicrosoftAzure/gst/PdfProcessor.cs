@@ -43,7 +43,7 @@ namespace Velnerio.gst
             {
                 var rows = workbook.Worksheet(1).RowsUsed().ToList();
                 if (rows.Count == 0) return table;
-                foreach (var cell in rows[0].CellsUsed()) table.Columns.Add(cell.GetString().Trim());
+                foreach (var cell in rows[0].Cells(1, rows[0].LastCellUsed().Address.ColumnNumber)) table.Columns.Add(cell.GetString().Trim());
                 foreach (var row in rows.Skip(1))
                     table.Rows.Add(Enumerable.Range(1, table.Columns.Count).Select(i => (object)row.Cell(i).GetFormattedString()).ToArray());
             }
