@@ -15,6 +15,7 @@ namespace Velnerio.gst
         private int? CompanyID,LoginID,YearID;
 
         private ComboBox cmbBankList;
+        private bool _uploadSucceeded;
 
         public BankUploadControl(Panel panel)
         {
@@ -154,6 +155,7 @@ namespace Velnerio.gst
                 int companyid = this.CompanyID ?? 1;
                 int loginid = this.LoginID ?? 1;
                 string extension = Path.GetExtension(sourcePath).ToLower();
+                _uploadSucceeded = false;
                 if (extension == ".csv")
                 {
                     ProcessCsvFile(companyid, bankid, loginid, sourcePath);
@@ -171,7 +173,8 @@ namespace Velnerio.gst
                     MessageBox.Show("Only CSV, Excel (.xlsx/.xls), and PDF files are supported.");
                     return;
                 }
-                MessageBox.Show($"File '{sourcePath}' uploaded successfully.");
+                if (_uploadSucceeded)
+                    MessageBox.Show($"File '{sourcePath}' uploaded successfully.");
             };
             layout.Controls.Add(new Label(), 0, 4);
             layout.Controls.Add(btnUpload, 1, 4);
@@ -202,13 +205,13 @@ namespace Velnerio.gst
         private void ProcessCsvFile(int companyid, int bankid, int loginid, string filePath)
         {
             PdfProcessor processor = new PdfProcessor();
+            try
+            {
             // Load and normalize (your existing methods)
             DataTable csvTable = processor.LoadCsvToDataTable(filePath);
             csvTable = processor.NormalizeColumns(csvTable);
             csvTable = processor.ProcessAmountType(csvTable);
             csvTable = processor.ProcessAmountType2(csvTable);
-            try
-            {
                 // Call your existing logic
                 List<BankStatement> bankStatements = processor.ProcessBankStatement(csvTable);
 
@@ -258,6 +261,7 @@ namespace Velnerio.gst
                 }
 
 
+                _uploadSucceeded = true;
                 MessageBox.Show("Bank statement processed and saved successfully.");
                 var transactionview = new BankReconciliation1(_parentPanel);
                transactionview.Dock = DockStyle.Fill; // Ensure it replicates the panels width
@@ -328,6 +332,7 @@ namespace Velnerio.gst
 
                 }
 
+                _uploadSucceeded = true;
                 MessageBox.Show("Bank statement processed and saved successfully.", "Success", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 var transactionview = new BankReconciliation1(_parentPanel);
                 transactionview.Dock = DockStyle.Fill; // Ensure it replicates the panels width
@@ -356,6 +361,7 @@ namespace Velnerio.gst
                     if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
                         File.WriteAllBytes(saveFileDialog.FileName, excelBytes);
+                        _uploadSucceeded = true;
 
                         MessageBox.Show($"Excel file saved successfully at:\n{saveFileDialog.FileName}", "Success", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
