@@ -42,7 +42,7 @@ namespace Velnerio.Tests
             using (var conn = db.Open())
             {
                 var m = new models();
-                Assert.Equal(("RB-1", 1000m), (Assert.Single(m.ManufactureList(1, conn)).batchno, m.ManufactureList(1, conn)[0].TotalCost));
+                Assert.Equal(("RB-1", 1280m), (Assert.Single(m.ManufactureList(1, conn)).batchno, m.ManufactureList(1, conn)[0].TotalCost));
                 Assert.Equal(2, m.ManufactureItemsList(1, conn).Count);
             }
             Assert.Equal(2, Ui.Field<List<ManufacturingRawMaterial>>(Screen(1), "manuitems").Count);

@@ -733,7 +733,10 @@ namespace Velnerio.manufacture3
                     myGrid.Columns[colName].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
                 }
             }
-            totalraw.Value = cleanData.Sum(r => r.total);
+            decimal rawTotal = cleanData.Sum(r => r.total);
+            if (rawTotal > totalraw.Maximum)
+                totalraw.Maximum = rawTotal;
+            totalraw.Value = rawTotal;
             totalraw.Enabled = false;
         }
 
@@ -904,7 +907,7 @@ namespace Velnerio.manufacture3
         {
             btnAdd.Enabled = false;
             models model = new models();
-            decimal totalCost = manuitems.Sum(r => r.total);
+            decimal totalCost = manuitems.Sum(r => r.total) + manuexpense.Sum(r => r.Amount) + manuexcise.Sum(r => r.BEDAmount + r.NCCRAmount);
             int productid = Convert.ToInt32(productname.SelectedValue);
             string manufactdate = manudate.Value.Date.ToString("dd/MM/yyyy");
             string exprydate = expirydate.Value.Date.ToString("dd/MM/yyyy");
@@ -1031,7 +1034,7 @@ namespace Velnerio.manufacture3
                             var productitem = model.ProductList(con, CompanyID ?? 1).FirstOrDefault(p => p.product_id == productid && p.companyid == (CompanyID ?? 1));
                             if (productitem != null)
                             {
-                                productitem.stock += (int)qtyproduced;
+                                productitem.stock += qtyproduced;
                                 productitem.cost_price = costperunit;
                                 model.UpdateProduct(productitem, con, CompanyID ?? 1);
                             }
@@ -1097,7 +1100,7 @@ namespace Velnerio.manufacture3
                             {
                                 Logger.Error("Rollback failed!", rollEx);
                             }
-                            throw;
+                            btnAdd.Enabled = true;
                         }
                     }
                 }
@@ -1119,10 +1122,11 @@ namespace Velnerio.manufacture3
                     var originalecise = model.ManufactureCExciseList(CompanyID ?? 1, con)
                                         .Where(p => p.ManufactureProcessId == originalManupro.Id && p.companyid == CompanyID)
                                         .ToList();
+                    var trans = con.BeginTransaction();
                     var productitem = model.ProductList(con, CompanyID ?? 1).FirstOrDefault(p => p.product_id == originalManupro.ProductItemId  && p.companyid == CompanyID);
                     if (productitem != null)
                     {
-                        productitem.stock -= (int)originalManupro.QuantityProduced;
+                        productitem.stock -= originalManupro.QuantityProduced;
                         productitem.cost_price = 0;
                         model.UpdateProduct(productitem, con, CompanyID ?? 1);
                     }
@@ -1185,7 +1189,7 @@ namespace Velnerio.manufacture3
                   
 
 
-                    using (var trans = con.BeginTransaction())
+                    using (trans)
                     {
                         try
                         {
@@ -1335,7 +1339,7 @@ namespace Velnerio.manufacture3
                             {
                                 Logger.Error("Rollback failed!", rollEx);
                             }
-                            throw;
+                            btnAdd.Enabled = true;
                         }
                     }
                 }
@@ -1436,6 +1440,8 @@ namespace Velnerio.manufacture3
              decimal totalR = totalraw.Value;
              decimal totalX = totalexcise.Value;
             decimal total = totalE + totalX + totalR;
+            if (total > totalcost.Maximum)
+                totalcost.Maximum = total;
             totalcost.Value = total;
             if (totalProduced > 0)
             {
