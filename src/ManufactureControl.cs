@@ -486,7 +486,7 @@ namespace Velnerio.manufacture3
         // Event for edit and delete buttons
         private void DgvProducts_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (dgvProducts.Columns[e.ColumnIndex] is DataGridViewButtonColumn)
+            if (e.RowIndex >= 0 && dgvProducts.Columns[e.ColumnIndex] is DataGridViewButtonColumn)
             {
                 int id = Convert.ToInt32(((DataRowView)dgvProducts.Rows[e.RowIndex].DataBoundItem)["Id"]);
                 var columnName = dgvProducts.Columns[e.ColumnIndex].Name;
@@ -550,9 +550,9 @@ namespace Velnerio.manufacture3
                 // ---------------------------
                 // 1. Read and format date inputs
                 // ---------------------------
-                string fromDate = startDate.Value.Date.ToString("dd/MM/yyyy");
+                string fromDate = startDate.Value.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
-                string toDate = endDate.Value.Date.ToString("dd/MM/yyyy");
+                string toDate = endDate.Value.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
                 DateTime StartDate1 = DateTime.MinValue;
                 DateTime EndDate1 = DateTime.MinValue;
