@@ -139,7 +139,7 @@ namespace Velnerio.reports
                                 ServiceAmount = service?.TotalAmount ?? 0,
                                 SalesReturnAmount = saleR?.TotalAmount ?? 0,
                                 PurchaseReturnAmount = purR?.TotalAmount ?? 0,
-                                net_balance = creditor.balance + (pg?.TotalAmount ?? 0) + (sales?.TotalAmount ?? 0) + (service?.TotalAmount ?? 0) - (receipt?.TotalAmountPaid ?? 0) - (payment?.TotalAmountPaid ?? 0) - (saleR?.TotalAmount ?? 0) + (purR?.TotalAmount ?? 0)
+                                net_balance = creditor.balance + (pg?.TotalAmount ?? 0) + (sales?.TotalAmount ?? 0) + (service?.TotalAmount ?? 0) - (receipt?.TotalAmountPaid ?? 0) - (payment?.TotalAmountPaid ?? 0) - (saleR?.TotalAmount ?? 0) - (purR?.TotalAmount ?? 0)
 
 
 
