@@ -114,7 +114,7 @@ namespace Velnerio.reports
                 dt.Columns.Add("OutstandingAmount",typeof(decimal));
                 foreach (var item in receipts)
                 {
-                    dt.Rows.Add(item.AccountName, Math.Abs(item.OutstandingAmount));
+                    dt.Rows.Add(item.AccountName, item.OutstandingAmount);
                 }
                 dt.Rows.Add("TOTAL OUTSTANDING", total);
                 dgvdetails.DataSource = dt;
@@ -132,7 +132,7 @@ namespace Velnerio.reports
                 dt.Columns.Add("OutstandingAmount", typeof(decimal));
                 foreach (var item in receipts)
                 {
-                    dt.Rows.Add(item.AccountName, Math.Abs(item.OutstandingAmount));
+                    dt.Rows.Add(item.AccountName, item.OutstandingAmount);
                 }
                 dt.Rows.Add("TOTAL OUTSTANDING", total);
                 dgvdetails.DataSource = dt;
@@ -149,7 +149,7 @@ namespace Velnerio.reports
                 dt.Columns.Add("OutstandingAmount", typeof(decimal));
                 foreach (var item in receipts)
                 {
-                    dt.Rows.Add(item.AccountName, Math.Abs(item.OutstandingAmount));
+                    dt.Rows.Add(item.AccountName, item.OutstandingAmount);
                 }
                 dt.Rows.Add("TOTAL OUTSTANDING", total);
                 dgvdetails.DataSource = dt;
@@ -167,7 +167,7 @@ namespace Velnerio.reports
                 dt.Columns.Add("OutstandingAmount", typeof(decimal));
                 foreach (var item in receipts)
                 {
-                    dt.Rows.Add(item.AccountName, Math.Abs(item.OutstandingAmount));
+                    dt.Rows.Add(item.AccountName, item.OutstandingAmount);
                 }
                 dt.Rows.Add("TOTAL OUTSTANDING", total);
                 dgvdetails.DataSource = dt;
@@ -185,7 +185,7 @@ namespace Velnerio.reports
                 dt.Columns.Add("OutstandingAmount", typeof(decimal));
                 foreach (var item in purchases)
                 {
-                    dt.Rows.Add(item.AccountName, Math.Abs(item.OutstandingAmount));
+                    dt.Rows.Add(item.AccountName, item.OutstandingAmount);
                 }
                 foreach (var item in pruchasereturn)
                 {
@@ -208,7 +208,7 @@ namespace Velnerio.reports
                 dt.Columns.Add("OutstandingAmount", typeof(decimal));
                 foreach (var item in sales)
                 {
-                    dt.Rows.Add(item.AccountName, Math.Abs(item.OutstandingAmount));
+                    dt.Rows.Add(item.AccountName, item.OutstandingAmount);
                 }
                 foreach (var item in salesreturn)
                 {
