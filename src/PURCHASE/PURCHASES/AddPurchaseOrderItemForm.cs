@@ -50,6 +50,8 @@ namespace Velnerio.purchases
             if (salesItem != null)
             {
                 BillType = billtype;
+                gst.Value = salesItem.GSTper;
+                cess.Value = salesItem.cessper;
                 decimal basicprice = 0;
                 if (BillType == "Price Inclusive")
                 {
@@ -104,10 +106,9 @@ namespace Velnerio.purchases
                 discountvalue.Value = salesItem.discount;
                 subtotal.Value = salesItem.TotalPrice;
                 Netamount.Value = salesItem.Netamount;
-                gst.Value = salesItem.GSTper;
                 gstvalue.Value = salesItem.GSTamount;
-                cess.Value = salesItem.cessper;
                 cessvalue.Value = salesItem.cessamount;
+                Detail.Text = salesItem.Detail;
             }
         }
 
