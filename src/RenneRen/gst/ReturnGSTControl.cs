@@ -107,9 +107,10 @@ namespace Velnerio.gst
                     g.Reverse_charge,
                     g.Invoice_type,
                     g.Supply_Type,
-                    g.Ntty
+                    g.Ntty,
+                    g.GSTper
                 })
-                .SelectMany(grp => grp.Select(x => new CDNRExcel
+                .Select(grp => new CDNRExcel
                 {
                     gst_no = grp.Key.gst_no,
                     receiver_name = "",
@@ -120,10 +121,10 @@ namespace Velnerio.gst
                     reverse_charge = grp.Key.Reverse_charge,
                     note_supply_type = grp.Key.Supply_Type,
                     note_value = Math.Round(grp.Key.amount, 2, MidpointRounding.AwayFromZero),
-                    rate = Math.Round(x.GSTper, 2, MidpointRounding.AwayFromZero),
-                    taxable_value = Math.Round(x.subtotal, 2, MidpointRounding.AwayFromZero),
-                    cess_amount = Math.Round(x.cessamount, 2, MidpointRounding.AwayFromZero)
-                })).ToList();
+                    rate = Math.Round(grp.Key.GSTper, 2, MidpointRounding.AwayFromZero),
+                    taxable_value = Math.Round(grp.Sum(x => x.subtotal), 2, MidpointRounding.AwayFromZero),
+                    cess_amount = Math.Round(grp.Sum(x => x.cessamount), 2, MidpointRounding.AwayFromZero)
+                }).ToList();
 
                 return mt;
             }
