@@ -512,7 +512,8 @@ namespace Velnerio.returns
                         if (stockAvailable - requiredQty < 0)
                         {
                             MessageBox.Show("In Sufficient Stock");
-                            quantity.Value = stockAvailable;
+                            decimal allowedQty = requiredQty != 0 ? Math.Floor(stockAvailable * quantity.Value / requiredQty) : stockAvailable;
+                            quantity.Value = Math.Max(quantity.Minimum, Math.Min(quantity.Maximum, allowedQty));
                             return;
                         }
                     }
@@ -857,7 +858,7 @@ namespace Velnerio.returns
             {
                 connectionDatabase.Open();
 
-                return model.getProductById(productid, connectionDatabase, CompanyID ?? 1).product_name;
+                return model.getProductById(productid, connectionDatabase, CompanyID ?? 1)?.product_name ?? "";
             }
 
         }
