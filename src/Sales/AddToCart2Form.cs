@@ -127,6 +127,8 @@ namespace Velnerio.Sales
             _parent = parent;
             loadunit(product.supplier_id);
             cmbUnit.SelectedIndexChanged += CmbUnit_SelectedIndexChanged;
+            txtQty.TextChanged += DiscountperTextBox_TextChanged;
+            txtPrice.TextChanged += DiscountperTextBox_TextChanged;
 
             btnClose.Click += Close_Click;
             if (discount.Controls[1] is TextBox discountper)
@@ -157,6 +159,7 @@ namespace Velnerio.Sales
             {
                 conversionFactor = 1;
             }
+            DiscountperTextBox_TextChanged(sender, e);
         }
 
         private void DiscountvalueTextBox_TextChanged(object sender, EventArgs e)
@@ -211,7 +214,7 @@ namespace Velnerio.Sales
                 // User typed Discount %, so recalc Discount Value
                 discountValThere = basePrice * qty * conversionFactor * discountPercent / 100;
 
-                    discountvalue.Value = discountValThere;
+                    discountvalue.Value = Math.Max(discountvalue.Minimum, Math.Min(discountvalue.Maximum, discountValThere));
             }
             else
             {
@@ -222,7 +225,7 @@ namespace Velnerio.Sales
                     ? discountValThere * 100 / lineBase
                     : 0;
 
-                    discount.Value = discountPercent;
+                    discount.Value = Math.Max(discount.Minimum, Math.Min(discount.Maximum, discountPercent));
             }
 
             isProgrammaticChange = false;
