@@ -88,6 +88,7 @@ namespace Velnerio.Sales
             {
                 panel.Click += (s, e) => OnProductClick?.Invoke(product);
                 pic.Click += (s, e) => OnProductClick?.Invoke(product);
+                pic.Disposed += (s, e) => logo?.Dispose();
                 nameLabel.Click += (s, e) => OnProductClick?.Invoke(product);
                 priceLabel.Click += (s, e) => OnProductClick?.Invoke(product);
                 panel.Controls.Add(priceLabel);
