@@ -156,7 +156,7 @@ namespace Velnerio.data
                                             Amount = c.amount
                                         }).ToList().Sum(p => p.Amount);
 
-                var opening = models.FinancialList(connection, companyid).FirstOrDefault(p => p.account_type == "Cash-in-Hand" && p.companyid == companyid).balance;
+                var opening = models.FinancialList(connection, companyid).FirstOrDefault(p => p.account_type == "Cash-in-Hand" && p.companyid == companyid)?.balance ?? 0;
                 var closing = SalesAccounts + cashpaymentQuery + contraEntryCash1 + ServiceAccounts - PurchaseAccounts - cashpaymentpurchase - contraEntryCash;
                 var result = opening - closing;
 
