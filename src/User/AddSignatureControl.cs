@@ -224,6 +224,7 @@ namespace Velnerio.User2
                     try
                     {
                         barcodeText = ReadBarcode(sourcePath);
+                        if (barcodeText == "No QR code detected") throw new Exception(barcodeText);
                     }
                     catch (Exception ex)
                     {
