@@ -364,7 +364,8 @@ namespace Velnerio.User2
                                   
                                 }
 
-                                grpOpeningStock.Visible = false;
+                                grpOpeningStock.Visible = checkfy == null;
+                                btnAddOpeningStock.Enabled = checkfy == null;
 
                             }
 
@@ -498,7 +499,7 @@ namespace Velnerio.User2
                     add.loginid = this.LoginID ?? 1;
                     add.status = "NO";
 
-                    long unixtime = DateTimeConverter.ToUnixMilliseconds(DateTime.ParseExact(today.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture));
+                    long unixtime = DateTimeConverter.ToUnixMilliseconds(DateTime.ParseExact(today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.InvariantCulture));
                   
 
 
@@ -685,7 +686,7 @@ namespace Velnerio.User2
                         lastClosedSavePLLossatclosingyear.lastupdatedstock = DateOnly.FromDateTime(DateTime.Today);
                         lastClosedSavePLLossatclosingyear.type = v > 0 ? "Profit" : (v < 0 ? "Loss" : "Normal");
 
-                        long plUnixTimestamp = DateTimeConverter.ToUnixMilliseconds(DateTime.ParseExact(DateOnly.FromDateTime(DateTime.Today).ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture));
+                        long plUnixTimestamp = DateTimeConverter.ToUnixMilliseconds(DateTime.ParseExact(DateOnly.FromDateTime(DateTime.Today).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.InvariantCulture));
                         string pl_Status = v > 0 ? "Profit" : (v < 0 ? "Loss" : "Normal");
 
 
