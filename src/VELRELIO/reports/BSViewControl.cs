@@ -159,8 +159,8 @@ namespace Velnerio.reports
                                         Balance = creditor.balance,
                                         Totals = (pg?.TotalAmount ?? 0)
                                                 + (serv?.TotalAmount ?? 0) - (purR?.TotalAmount ?? 0)  -
-                                                ((pay?.TotalPaid ?? 0) + (sl?.TotalAmount ?? 0) +
-                                                (recp?.TotalPaid ?? 0) - (saleR?.TotalAmount ?? 0)),
+                                                ((pay?.TotalPaid ?? 0) - (sl?.TotalAmount ?? 0) +
+                                                (recp?.TotalPaid ?? 0) + (saleR?.TotalAmount ?? 0)),
                                     };
 
                 return result.ToList();
