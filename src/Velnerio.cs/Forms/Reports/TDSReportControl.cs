@@ -14,6 +14,7 @@ using System.Data.SQLite;
 using Velnerio.data;
 using System.Drawing.Drawing2D;
 using Microsoft.Web.WebView2.Core;
+using System.Text.RegularExpressions;
 
 namespace Velnerio.reports
 {
@@ -196,6 +197,7 @@ namespace Velnerio.reports
             if (table != null)
             {
                 string search = textsearch.Text.Trim().Replace("'", "''");
+                search = Regex.Replace(search, @"[\[\]\*%]", "[$0]");
                 table.DefaultView.RowFilter = $"account_name LIKE '%{search}%' OR Amount LIKE '%{search}%'  OR Detail LIKE '%{search}%' OR Type LIKE '%{search}%'  ";
             }
         }
