@@ -615,7 +615,7 @@ namespace Velnerio.reports
 
         private void dgvDaySummary_CellClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex >= 0 && dgvDaySummary.Columns[e.ColumnIndex].Name == "Action")
+            if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && dgvDaySummary.Columns[e.ColumnIndex].Name == "Action")
             {
                 int recordId = Convert.ToInt32(dgvDaySummary.Rows[e.RowIndex].Cells["originalID"].Value);
                 string transactionType = dgvDaySummary.Rows[e.RowIndex].Cells["transactionfile"].Value?.ToString();
