@@ -40,6 +40,10 @@ namespace Velnerio
             {
                 LoadAccountsEdit();
             }
+            else
+            {
+                LoadAccountsAdd();
+            }
             
             LoadProductData();
         }
@@ -249,7 +253,7 @@ namespace Velnerio
            
             string type = AccountType.SelectedItem.ToString();
             decimal balance = Balance.Value;
-            string datTimeStr = datePicker.Value.Date.ToString("dd/MM/yyyy HH:mm:ss");
+            string datTimeStr = datePicker.Value.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             if (string.IsNullOrEmpty(datTimeStr))
             {
                 datTimeStr = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
