@@ -53,9 +53,9 @@ namespace Velnerio.Sales
             InitializeUI(salesItem);
             this.loadingitem = salesItem;
 
+            this.BillType = billtype;
             if (salesItem != null)
             {
-                this.BillType = billtype;
 
                 decimal costpricebeforeprocess = 0;
                
@@ -97,6 +97,7 @@ namespace Velnerio.Sales
                 decimal convertedPrice = costpricebeforeprocess * conversionFactor;
                 dummyprice.Value = convertedPrice;
                 quantity.Value = salesItem.quantity;
+                Detail.Text = salesItem.Detail;
                 discount.Value = salesItem.discountper;
                 discountvalue.Value = salesItem.discount;
                 subtotal.Value = salesItem.subtotal;
@@ -663,6 +664,7 @@ namespace Velnerio.Sales
             }
             catch (Exception ex)
             {
+                isProgrammaticChange = false;
                 MessageBox.Show("Error calculating fields: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -672,6 +674,10 @@ namespace Velnerio.Sales
         {
             LoadProductData();
             isFormLoaded = true;
+            if (loadingitem == null)
+            {
+                ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+            }
 
         }
 
