@@ -83,6 +83,7 @@ namespace Velnerio.returns
                 decimal dumpprc = saleprice * conversionfactor;
                 dummyprice.Value = dumpprc;
                 quantity.Value = salesItem.quantity;
+                Detail.Text = salesItem.Detail ?? "";
                 discount.Value = salesItem.discountper;
                 discountvalue.Value = salesItem.discount;
                 subtotal.Value = salesItem.subtotal;
