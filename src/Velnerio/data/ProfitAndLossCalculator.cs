@@ -80,7 +80,7 @@ public partial class ProfitAndLossCalculator
                                                         payment => Convert.ToInt32(payment.account_id),
                                                         account => account.account_id,
                                                         (payment, account) => new { payment, account })
-                                                  .Where(a => a.payment.payment_date >= today.AddDays(-Convert.ToDouble(profitandloss.Vat_Period)) && a.payment.payment_date <= today && a.account.category == AccountCategory.CurrentAssets.ToString())
+                                                  .Where(a => a.payment.payment_date >= today.AddDays(-Convert.ToDouble(profitandloss.Vat_Period)) && a.payment.payment_date <= today && a.account.category == AccountCategory.CurrentLiabilities.ToString())
                                                   .GroupBy(a => a.payment.account_id, a => a.payment)
                                                   .Select(paymentGroup => new
                                                   {
@@ -281,7 +281,7 @@ public partial class ProfitAndLossCalculator
             {
                 CreditorId = pmb.creditor.account_id,
                 Name = pmb.creditor.account_name,
-                Balance = pmb.creditor.balance + pmb.PGAmount + (pur?.Amount ?? 0) + pmb.slAmount + pmb.paymentsAmount
+                Balance = pmb.creditor.balance + pmb.PGAmount - (pur?.Amount ?? 0) + pmb.slAmount + pmb.paymentsAmount
                    - pmb.servAmount - pmb.srAmount
             }).ToList();
         }
