@@ -459,8 +459,8 @@ namespace Velnerio.details
             using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + dbpath))
             {
                 conn.Open();
-                string fromDate = startDate.Value.Date.ToString("dd/MM/yyyy");
-                string toDate = endDate.Value.Date.ToString("dd/MM/yyyy");
+                string fromDate = startDate.Value.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                string toDate = endDate.Value.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                 // Convert to DateTime (validate format)
                 DateTime fromDateTime = DateTime.MinValue;
                 DateTime toDateTime = DateTime.MinValue;
