@@ -807,6 +807,7 @@ namespace Velnerio.gst
 
                     var match = SortedTransactions
             .Where(l =>
+                l.MatchStatus != "Matched" &&
                 Math.Abs((statement.Date.ToDateTime(TimeOnly.MinValue) - l.TransactionDate.ToDateTime(TimeOnly.MinValue)).Days) <= 3 &&
                 statement.Credit == l.debitAmount &&
                 statement.Debit == l.creditAmount)                
@@ -838,6 +839,7 @@ namespace Velnerio.gst
                 {
                     var matchList = SortedTransactions
                      .Where(l =>
+                         l.MatchStatus != "Matched" &&
                          Math.Abs((statement.Date.ToDateTime(TimeOnly.MinValue) - l.TransactionDate.ToDateTime(TimeOnly.MinValue)).Days) <= 3 &&
                          statement.Credit == l.debitAmount &&
                          statement.Debit == l.creditAmount)
