@@ -309,7 +309,7 @@ namespace Velnerio.reports
                 }
 
                 var cashinhandbal = Models.FinancialList(conn, Companyid).FirstOrDefault(p => p.account_type == "Cash-in-Hand" && p.companyid == Companyid);
-                decimal cashinhand = cashinhandbal.balance;
+                decimal cashinhand = cashinhandbal?.balance ?? 0;
                 decimal bankaccounts = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Bank Accounts" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal loansandadvances = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Loans & Advances(Asset)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal deposits = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Deposits(Assets)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
@@ -489,7 +489,7 @@ namespace Velnerio.reports
                 }
 
                 var cashinhandbal = Models.FinancialList(conn, Companyid).FirstOrDefault(p => p.account_type == "Cash-in-Hand" && p.companyid == Companyid);
-                decimal cashinhand = cashinhandbal.balance;
+                decimal cashinhand = cashinhandbal?.balance ?? 0;
                 decimal bankaccounts = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Bank Accounts" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal loansandadvances = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Loans & Advances(Asset)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal deposits = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Deposits(Assets)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
@@ -677,7 +677,7 @@ namespace Velnerio.reports
                 }
 
                 var cashinhandbal = Models.FinancialList(conn, Companyid).FirstOrDefault(p => p.account_type == "Cash-in-Hand" && p.companyid == Companyid);
-                decimal cashinhand = cashinhandbal.balance;
+                decimal cashinhand = cashinhandbal?.balance ?? 0;
                 decimal bankaccounts = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Bank Accounts" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal loansandadvances = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Loans & Advances(Asset)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal deposits = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Deposits(Assets)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
@@ -1025,7 +1025,7 @@ namespace Velnerio.reports
                 }
 
                 var cashinhandbal = Models.FinancialList(conn, Companyid).FirstOrDefault(p => p.account_type == "Cash-in-Hand" && p.companyid == Companyid);
-                decimal cashinhand = cashinhandbal.balance;
+                decimal cashinhand = cashinhandbal?.balance ?? 0;
                 decimal bankaccounts = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Bank Accounts" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal loansandadvances = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Loans & Advances(Asset)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
                 decimal deposits = Models.FinancialList(conn, Companyid).Where(p => p.account_type == "Deposits(Assets)" && p.companyid == Companyid).ToList().Sum(p => p.balance);
