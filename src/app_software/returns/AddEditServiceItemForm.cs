@@ -110,6 +110,7 @@ namespace Velnerio.returns
                 gstvalue.Value = salesItem.GSTamount;
                 cess.Value = salesItem.cessper;
                 cessvalue.Value = salesItem.cessamount;
+                CalculateAllFields();
 
             }
         }
@@ -575,7 +576,7 @@ namespace Velnerio.returns
                 }
                 BasicUnit = baseunit;
                 SelectedProID = selectedProducts.supplier_id;
-                numCostPrice.Value = (decimal)selectedProducts.cost_price;
+                numCostPrice.Value = Math.Max(numCostPrice.Minimum, (decimal)selectedProducts.cost_price);
                 dummyprice.Value = (decimal)selectedProducts.cost_price;
                 Unit.DataSource = Unitnames;
                 quantity.Value = 1;
@@ -678,6 +679,7 @@ namespace Velnerio.returns
             }
             catch (Exception es)
             {
+                isProgrammaticChange = false;
                 MessageBox.Show("Error calculating fields: " + es.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
