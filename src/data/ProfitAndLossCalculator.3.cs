@@ -228,7 +228,7 @@ account => account.account_id,
                                 .ToList()
                                 .Sum(p => p.Total);
 
-                decimal bank = models.FinancialList(con, companyid).FirstOrDefault(p => p.account_type == "Bank Accounts" && p.companyid == companyid)?.balance ?? 0;
+                decimal bank = models.FinancialList(con, companyid).Where(p => p.account_type == "Bank Accounts" && p.companyid == companyid).ToList().Sum(p => p.balance);
                 decimal deposits = Sales + receiptsInBank + depoists + ServiceAccounts - purchasesInCash - paymentInBank - withrawal;
                 return bank - deposits;
 
