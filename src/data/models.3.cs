@@ -17,7 +17,7 @@ namespace Velnerio.data
 sale. sale_date AS invoice_date,        
 COALESCE(accdet. StateCode, cpd. stateCode) AS state_code,         
 ROUND(SUM(salesItem. subtotal), 2) AS taxable_value,        
-ROUND(sale. cess_amount, 2) AS cess_amount,        
+ROUND(SUM(salesItem. cessamount), 2) AS cess_amount,        
 ROUND(salesItem. GSTper, 2) AS rate,         
 ROUND(sale. total_amount, 2) AS invoice_value     
 FROM Sales sale     
@@ -82,7 +82,7 @@ INNER JOIN OwnerInformation AS own ON sale.companyid = own.ID WHERE
 sale. companyid = @companyId     
 AND sale. sale_date BETWEEN @startDate AND @endDate    
 AND sale. gst_amount > 0     AND
-((sale. Supply_Type = 'Intra-State' AND sale. total_amount <= 250000) OR         
+((sale. Supply_Type = 'Intra-State') OR         
 (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))    
 AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')
 GROUP BY      
@@ -139,7 +139,7 @@ AND accdet. gst_no IS NOT NULL
 AND accdet. gst_no != ''     
 AND sales. Date BETWEEN @startDate AND @endDate     
 AND sales. companyid = @companyId  
-UNION  
+UNION ALL  
 SELECT     
 accdet. gst_no,     
 accdet. company_name AS receiver_name,     
@@ -222,7 +222,7 @@ AND sales. Supply_Type = 'Inter-State'
 AND sales. gst_amount > 0    
 AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')    
 AND own.StateCode != COALESCE(accdet.StateCode, cpd.stateCode) 
-UNION 
+UNION ALL 
 SELECT    
 'INV/' || purchase. serialnumber AS note_number,    
 purchase. Date AS note_date,    
@@ -288,21 +288,9 @@ si. Unit AS uqc,
 si. GSTper AS rt,     
 SUM(si. quantity) AS qty,    
 ROUND(SUM(si. subtotal), 2) AS txval,     
-CASE          
-WHEN SUM(CASE WHEN s. Supply_Type = 'Inter-State' THEN 1 ELSE 0 END) > 0         
-THEN ROUND(SUM(si. GSTamount), 2)         
-ELSE 0      
-END AS iamt,      
-CASE          
-WHEN SUM(CASE WHEN s. Supply_Type = 'Inter-State' THEN 1 ELSE 0 END) = 0        
-THEN ROUND(SUM(si. GSTamount) / 2.0, 2)       
-ELSE 0      
-END AS camt,     
-CASE          
-WHEN SUM(CASE WHEN s. Supply_Type = 'Inter-State' THEN 1 ELSE 0 END) = 0       
-THEN ROUND(SUM(si. GSTamount) / 2.0, 2)        
-ELSE 0      
-END AS samt,      
+ROUND(SUM(CASE WHEN s. Supply_Type = 'Inter-State' THEN si. GSTamount ELSE 0 END), 2) AS iamt,      
+ROUND(SUM(CASE WHEN s. Supply_Type = 'Inter-State' THEN 0 ELSE si. GSTamount END) / 2.0, 2) AS camt,     
+ROUND(SUM(CASE WHEN s. Supply_Type = 'Inter-State' THEN 0 ELSE si. GSTamount END) / 2.0, 2) AS samt,      
 ROUND(SUM(si. cessamount), 2) AS csamt,      
 ROUND(SUM(si. subtotal + si. GSTamount + si. cessamount), 2) AS [val]  
 FROM Sales s INNER JOIN Sales_item si ON s. sale_id = si. sale_id 
@@ -311,7 +299,7 @@ INNER JOIN HSN_SAC h ON p. sku = h. HSN_CD  WHERE
 s. companyid = @companyId     
 AND s. sale_date BETWEEN @startDate AND @endDate   
 AND s. gst_amount > 0  
-GROUP BY      p. sku, p. product_name, si. GSTper, si. Unit, h. HSN_Description, s. Supply_Type
+GROUP BY      p. sku, si. GSTper, si. Unit, h. HSN_Description
 
 ";
 
