@@ -38,7 +38,7 @@ AND cpd. type = 'Services'
 WHERE sale. companyid = @companyId       
 AND sale. service_date BETWEEN @startDate AND @endDate       
 AND sale. gst_amount > 0
-AND ((sale. Supply_Type = 'Intra-State' AND sale. total_amount <= 250000) OR (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))
+AND ((sale. Supply_Type = 'Intra-State') OR (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))
 AND (accdet.gst_no IS NULL OR accdet.gst_no = '-' OR accdet.gst_no = '')
 
 
@@ -85,7 +85,7 @@ salesItem. GSTper AS rate,
 sale. total_amount AS invoice_value,            
 accdet. StateCode AS state_code,            
 SUM(salesItem. subtotal) AS tax_value,            
-sale. cess_amount AS cess_amount         
+SUM(salesItem. cessamount) AS cess_amount         
 FROM invoice AS sale         
 INNER JOIN Account_Details AS accdet ON sale. account_id = accdet. account_id         
 INNER JOIN serviceitems AS salesItem ON sale. invoice_id = salesItem. sale_id         
@@ -139,7 +139,7 @@ GROUP BY sale. invoice_id, salesItem. GSTper
 sale. service_date AS invoice_date,         
 COALESCE(accdet. StateCode, cpd. stateCode) AS state_code,         
 ROUND(SUM(salesItem. subtotal), 2) AS taxable_value,       
-ROUND(sale. cess_amount, 2) AS cess_amount,         
+ROUND(SUM(salesItem. cessamount), 2) AS cess_amount,         
 ROUND(salesItem. GSTper, 2) AS rate,         
 ROUND(sale. total_amount, 2) AS invoice_value     
 FROM invoice sale     
@@ -205,7 +205,7 @@ INNER JOIN OwnerInformation AS own ON sale. companyid = own. ID WHERE
 sale. companyid = @companyId     
 AND sale. service_date BETWEEN @startDate AND @endDate     
 AND sale. gst_amount > 0     AND 
-((sale. Supply_Type = 'Intra-State' AND sale. total_amount <= 250000) OR         
+((sale. Supply_Type = 'Intra-State') OR         
 (sale. Supply_Type = 'Inter-State' AND sale. total_amount <= 100000))     
 AND (accdet. gst_no IS NULL OR accdet. gst_no = '-' OR accdet. gst_no = '')
 
