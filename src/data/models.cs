@@ -76,7 +76,7 @@ namespace Velnerio.data
                             Id = Convert.ToInt32(reader["Id"]),
                             account_id = Convert.ToInt32(reader["account_id"]),
                             OrderNumber = reader["OrderNumber"]?.ToString(),
-                            Order_date = DateOnly.FromDateTime(DateTimeOffset.FromUnixTimeMilliseconds(reader.GetInt64("Order_date")).DateTime),
+                            Order_date = DateOnly.FromDateTime(DateTimeOffset.FromUnixTimeMilliseconds(reader.GetInt64("Order_date")).LocalDateTime),
                             Status = reader["Status"]?.ToString(),
                             total_amount = Convert.ToDecimal(reader["total_amount"]),
                             gst_amount = Convert.ToDecimal(reader["gst_amount"]),
