@@ -129,8 +129,8 @@ namespace Velnerio.gst
                          from cpd in cpdGroup.DefaultIfEmpty()
                          where salesReturn.Date >= start && salesReturn.Date <= end
                          && salesReturn.Supply_Type == "Inter-State" && salesReturn.gst_amount > 0
-                         && accdet is not null && own.StateCode != accdet.StateCode &&
-                         (accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no))
+                         && (accdet is null || own.StateCode != accdet.StateCode &&
+                         (accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no)))
                          select new
                          {
                              salesReturn.serialnumber,
@@ -224,7 +224,7 @@ namespace Velnerio.gst
                          };
 
             var hsnEntries = query5.Where(x => x.sale.sale_date >= start && x.sale.sale_date <= end && x.sale.gst_amount > 0)
-            .GroupBy(x => new { x.product.sku, x.product.Categories, x.salesItem.Unit, x.salesItem.GSTper, x.sale.Supply_Type })
+            .GroupBy(x => new { x.product.sku, x.product.Categories, x.salesItem.Unit, x.salesItem.GSTper })
             .Select(g => new
             {
                 Hsn_sc = g.Key.sku != null ? g.Key.sku : "N/A",
@@ -233,9 +233,9 @@ namespace Velnerio.gst
                 QTY = g.Sum(e => e.salesItem.quantity),
                 Txval = Math.Round(g.Sum(e => e.salesItem.subtotal), 2, MidpointRounding.AwayFromZero),
                 rate = Math.Round(g.Key.GSTper, 2, MidpointRounding.AwayFromZero),
-                Iamt = g.Any(e => e.sale.Supply_Type == "Inter-State") ? Math.Round(g.Sum(e => e.salesItem.GSTamount), 2, MidpointRounding.AwayFromZero) : 0,
-                Camt = g.Any(e => e.sale.Supply_Type == "Inter-State") ? 0 : Math.Round(g.Sum(e => e.salesItem.GSTamount / 2), 2, MidpointRounding.AwayFromZero),
-                Samt = g.Any(e => e.sale.Supply_Type == "Inter-State") ? 0 : Math.Round(g.Sum(e => e.salesItem.GSTamount / 2), 2, MidpointRounding.AwayFromZero),
+                Iamt = Math.Round(g.Where(e => e.sale.Supply_Type == "Inter-State").Sum(e => e.salesItem.GSTamount), 2, MidpointRounding.AwayFromZero),
+                Camt = Math.Round(g.Where(e => e.sale.Supply_Type != "Inter-State").Sum(e => e.salesItem.GSTamount / 2), 2, MidpointRounding.AwayFromZero),
+                Samt = Math.Round(g.Where(e => e.sale.Supply_Type != "Inter-State").Sum(e => e.salesItem.GSTamount / 2), 2, MidpointRounding.AwayFromZero),
                 Csamt = Math.Round(g.Sum(e => e.salesItem.cessamount), 2, MidpointRounding.AwayFromZero),
                 invtxval = Math.Round(g.Sum(e => e.salesItem.subtotal) + g.Sum(e => e.salesItem.cessamount) + g.Sum(e => e.salesItem.GSTamount), 2, MidpointRounding.AwayFromZero),
             })
@@ -361,9 +361,9 @@ namespace Velnerio.gst
                           && sale.Supply_Type == "Inter-State"
                           && sale.gst_amount > 0
                           && sale.total_amount > 100000
-                          && accdet is not null &&
+                          && (accdet is null ? cpd is not null :
                           owm.StateCode != accdet.StateCode &&
-                          (accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no))
+                          (accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no)))
                           select new
                           {
                               StateCode = accdet != null ? accdet.StateCode : cpd != null ? cpd.stateCode : null,
@@ -434,7 +434,7 @@ namespace Velnerio.gst
                              (
                              (accdet is null || accdet.gst_no == "-" || string.IsNullOrEmpty(accdet.gst_no))
                              &&
-                             ((sale.Supply_Type == "Intra-State" && sale.total_amount <= 250000) ||
+                             ((sale.Supply_Type == "Intra-State") ||
                              (sale.Supply_Type == "Inter-State") && sale.total_amount <= 100000)
                              )
                              select new
@@ -451,7 +451,7 @@ namespace Velnerio.gst
             Select(grp => new B2CS
             {
                 sply_ty = grp.Key.Supply_Type,
-                pos = grp.Key.StateCode.Substring(0, 2),
+                pos = grp.Key.StateCode.Length >= 2 ? grp.Key.StateCode.Substring(0, 2) : grp.Key.StateCode,
                 typ = grp.Key.Supply_Type == "Intra-State" || grp.Key.Supply_Type == "Inter-State" || grp.Key.Supply_Type == "SEZ Supplies" ? "OE" : "E",
                 txval = Math.Round(grp.Sum(g => g.SalesItem.subtotal), 2, MidpointRounding.AwayFromZero),
                 rt = Math.Round(grp.Key.GSTper, 2, MidpointRounding.AwayFromZero),
