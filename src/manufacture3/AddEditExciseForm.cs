@@ -190,6 +190,10 @@ namespace Velnerio.manufacture3
         {
             LoadProductData();
             isFormLoaded = true;
+            if (loadingitem == null)
+            {
+                ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+            }
         }
         private void Close_Click(object sender, EventArgs e)
         {
@@ -519,6 +523,10 @@ namespace Velnerio.manufacture3
                     decimal bedp = workingQty != 0 ? (bedam * 100m) / workingQty : 0;
                     bedper.Value = bedp;
                 }
+                else if (isFormLoaded)
+                {
+                    bedamount.Value = bedpers / 100m * workingQty;
+                }
                 if (nccrper.Focused)
                 {
                     decimal nccdper = nccrper.Value;
@@ -530,6 +538,10 @@ namespace Velnerio.manufacture3
                     decimal nccdam = nccramount.Value;
                     decimal nccdper = workingQty != 0 ? (nccdam * 100m) / workingQty : 0;
                     nccrper.Value = nccdper;
+                }
+                else if (isFormLoaded)
+                {
+                    nccramount.Value = nccrper.Value / 100m * workingQty;
                 }
             }
             catch (Exception ex)
