@@ -315,7 +315,7 @@ namespace Velnerio.manufacture3
                         if (stock-enteredqua < 0)
                         {
                             MessageBox.Show("In Sufficient Stock");
-                            quantity.Value = stock;
+                            quantity.Value = (con != null && selectedUnit == con.ConvertedUnit) ? Math.Floor(stock / con.ConversionFactor) : stock;
                             return;
                         }
                     }
@@ -465,6 +465,7 @@ namespace Velnerio.manufacture3
             Unitnames = new List<string>();
 
             string baseunit = getBaseUnitById(productid);
+            BasicUnit = baseunit;
             conversions = getUnitConversionsByProductId(productid, baseunit, "Product");
             Unitnames.Add(baseunit);
             if (conversions.Count > 0)
@@ -526,6 +527,7 @@ namespace Velnerio.manufacture3
                 }
                 decimal realQuantity = quantity * converstionfactor;
                 decimal total = costpriceadjusted * realQuantity;
+                if (total > subtotal.Maximum) subtotal.Maximum = total;
                 subtotal.Value = total;
             }
             catch (Exception ex)
