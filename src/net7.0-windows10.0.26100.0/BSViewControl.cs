@@ -49,7 +49,7 @@ namespace Velnerio.reports
                         Type = a.a.a.loan.account_type,
                         CategoryName = a.a.a.loan.account_type,
                         FirstAmt = a.a.a.loan.balance,
-                        Debits = (paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0)==0? a.a.a.loan.balance:((paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0))
+                        Debits = a.a.a.loan.balance - (a.a.receiptsSum?.AmountPaidSum ?? 0) + (paymentsSum?.AmountPaidSum ?? 0)
                     }).ToList();
 
                 return result;
@@ -95,7 +95,7 @@ namespace Velnerio.reports
                         Type = a.a.a.loan.account_type,
                         CategoryName = a.a.a.loan.account_type,
                         FirstAmt = a.a.a.loan.balance,
-                        Debits = (paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0) == 0 ? a.a.a.loan.balance : ((paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0))
+                        Debits = a.a.a.loan.balance - (paymentsSum?.AmountPaidSum ?? 0) + (a.a.receiptsSum?.AmountPaidSum ?? 0)
                     }).ToList();
 
                 return result;
