@@ -334,7 +334,7 @@ namespace Velnerio.reports
                     }
 
                     var salRec = model.SalesListById(connection, parameters.Companyid)
-                                .Where(s => s.account_id != parameters.accountId)
+                                .Where(s => s.account_id == parameters.accountId)
                            .Select(s => new
                            {
                                ID = s.sale_id,
@@ -465,7 +465,7 @@ namespace Velnerio.reports
                         });
                     }
 
-                    var salRecc = model.InvoiceListById(parameters.Companyid, connection).Where(s => s.account_id != parameters.accountId)
+                    var salRecc = model.InvoiceListById(parameters.Companyid, connection).Where(s => s.account_id == parameters.accountId)
                           .Select(s => new
                           {
                               ID = s.invoice_id,
@@ -525,7 +525,7 @@ namespace Velnerio.reports
 
 
                     var purchases = model.PurchasesListById(parameters.Companyid, connection
-                        ).Where(p => p.account_id != parameters.accountId)
+                        ).Where(p => p.account_id == parameters.accountId)
                         .Select(p => new
                         {
                             ID = p.purchase_id,
@@ -578,7 +578,7 @@ namespace Velnerio.reports
                     }
 
                     var sales = model.SalesListById(connection, parameters.Companyid)
-                                .Where(s => s.account_id != parameters.accountId)
+                                .Where(s => s.account_id == parameters.accountId)
                            .Select(s => new
                            {
                                ID = s.sale_id,
