@@ -85,7 +85,7 @@ namespace Velnerio.reports
                         });
                     }
 
-                    var payments = model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID).ToList();
+                    var payments = model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.payment_date >= startDate && v.payment_date <= endDate).ToList();
                     decimal payAmount = payments.Sum(p => p.amount_paid);
                     foreach (var p in payments)
                     {
@@ -149,7 +149,7 @@ namespace Velnerio.reports
                         });
                     }
 
-                    var receipts = model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID).ToList();
+                    var receipts = model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.date >= startDate && v.date <= endDate).ToList();
                     decimal recAmount = receipts.Sum(p => p.amount_paid);
                     foreach (var p in receipts)
                     {
@@ -695,7 +695,7 @@ namespace Velnerio.reports
                 // **If the account is a Capital Account, fetch Payments and Receipts**
                 if (AccountType == "Capital Accounts")
                 {
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.equity_capital == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.equity_capital == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -711,7 +711,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.equity_capital == true).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.equity_capital == true && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -778,7 +778,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.tax_account == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.tax_account == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -794,7 +794,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.tax_account == true).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.tax_account == true && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -856,7 +856,7 @@ namespace Velnerio.reports
                         });
                     }
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -872,7 +872,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -932,7 +932,7 @@ namespace Velnerio.reports
                 // **If the account is a Deposits(Assets), fetch Payments and Receipts**
                 if (AccountType == "Deposits(Assets)")
                 {
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_asset == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_asset == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -948,7 +948,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_asset == true).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_asset == true && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1010,7 +1010,7 @@ namespace Velnerio.reports
                         });
                     }
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.expense_direct == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.expense_direct == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1073,7 +1073,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.income_direct == true).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.income_direct == true && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1109,7 +1109,7 @@ namespace Velnerio.reports
                 if (AccountType == "Duties & Taxes")
                 {
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.tax_account == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.tax_account == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1171,7 +1171,7 @@ namespace Velnerio.reports
                         });
                     }
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.expense_indirect == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.expense_indirect == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1234,7 +1234,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.income_indirect == true).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.income_indirect == true && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1270,7 +1270,7 @@ namespace Velnerio.reports
                 if (AccountType == "Fixed Assets")
                 {
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.fixed_asset == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.fixed_asset == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1306,7 +1306,7 @@ namespace Velnerio.reports
                 if (AccountType == "Loans & Advances(Asset)")
                 {
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_loRA == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_loRA == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1322,7 +1322,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_loRA == true).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.deposit_loRA == true && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1358,7 +1358,7 @@ namespace Velnerio.reports
                 if (AccountType == "Loan(Liability)")
                 {
                     // **Fetch Receipts**
-                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.loan_liablity == true).ToList())
+                    foreach (var purch in model.ReceiptsListById(cpyID, cn).Where(v => v.account_id == accID && v.loan_liablity == true && v.date >= startDate && v.date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1374,7 +1374,7 @@ namespace Velnerio.reports
                     }
 
                     // **Fetch Payments**
-                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.loan_liablity == true).ToList())
+                    foreach (var purch in model.PaymentListById(cpyID, cn).Where(v => v.account_id == accID && v.loan_liablity == true && v.payment_date >= startDate && v.payment_date <= endDate).ToList())
                     {
                         transactions.Add(new Transaction
                         {
@@ -1935,7 +1935,7 @@ namespace Velnerio.reports
 
 
                     var gstpurch = model.PaymentListById(cpyID, cn)
-             .Where(v => v.account_id == accountId.account_id && v.payment_date >= startDate && v.payment_date <= endDate )
+             .Where(v => v.account_id == accountId?.account_id && v.payment_date >= startDate && v.payment_date <= endDate )
              .ToList();
                     foreach (var purch in gstpurch) 
                     {
@@ -1961,7 +1961,7 @@ namespace Velnerio.reports
                         
 
                         var gstrecrep = model.ReceiptsListById(cpyID, cn)
-              .Where(v => v.account_id == accountIdrep.account_id && v.date >= startDate && v.date <= endDate)
+              .Where(v => v.account_id == accountIdrep?.account_id && v.date >= startDate && v.date <= endDate)
               .ToList();
                     foreach (var purch in gstrecrep) 
                     {
