@@ -78,7 +78,7 @@ namespace Velnerio.reports
                     {
                         AccountName = a.a.a.a.a.asset.account_name,
                         AmountPaid = a.a.pg?.TotalAmount ?? 0,
-                        AmountDue = a.a.pg?.TotalAmount ?? 0
+                        AmountDue = (receipt?.TotalAmount ?? 0) + (a.a.a.a.tg?.TotalAmount ?? 0)
                     }).ToList();
 
                 return CurrentAssets;
