@@ -146,7 +146,7 @@ namespace Velnerio.reports
                 var ClDrServiceList = GetDebtorServiceList(StartDate, EndDate, Company_ID);
                 if (ClDrServiceList.Any())
                 {
-                    var ClDrSDebtors = ClDrServiceList;
+                    var ClDrSDebtors = ClDrServiceList.Where(p => p.OutstandingAmount > 0).ToList();
                     var dt = new DataTable();
                     dt.Columns.Add("PartyName");
                     dt.Columns.Add("OutstandingAmount", typeof(decimal));
