@@ -230,9 +230,8 @@ namespace Velnerio.reports
             string expense = cmbExpenseType.SelectedItem?.GetType().GetProperty("Value")?.GetValue(cmbExpenseType.SelectedItem)?.ToString();
             var selectedAcc = cmbPaymentMethod.SelectedItem as financial_accounts;
             if (selectedAcc == null) return;
-            string mode = selectedAcc.account_type;
 
-            OnPostDownloadExcelAsync(StartDate, EndDate, expense, mode);
+            OnPostDownloadExcelAsync(StartDate, EndDate, expense, selectedAcc.account_id);
 
 
         }
@@ -387,7 +386,6 @@ namespace Velnerio.reports
             string expense = cmbExpenseType.SelectedItem?.GetType().GetProperty("Value")?.GetValue(cmbExpenseType.SelectedItem)?.ToString();
             var selectedAcc = cmbPaymentMethod.SelectedItem as financial_accounts;
             if (selectedAcc == null) return;
-            string mode = selectedAcc.account_type;
 
 
             var dbModel = new models();
@@ -423,7 +421,7 @@ namespace Velnerio.reports
                                  })
                                 .Where(x => x.p.payment_date >= StartDate1 && x.p.payment_date <= EndDate1 && x.p.companyid == Companyid
                                        && x.a.companyid == Companyid && (x.a.account_type == expense || x.a.account_name== "TDS Payable Account")&&
-                                       x.contra.account_type ==mode )
+                                       x.contra.account_id == selectedAcc.account_id )
                                .OrderBy(x => x.p.payment_date)
                                      .Select(x => new IndirectExpenseReportVM
                                      {
@@ -479,7 +477,7 @@ namespace Velnerio.reports
                                  where p.payment_date >= StartDate1 && p.payment_date <= EndDate1
                                        && p.companyid == Companyid
                                        && a.companyid == Companyid && (a.account_type == expense || a.account_name == "TDS Payable Account") &&
-                                       contra.account_type == mode
+                                       contra.account_id == selectedAcc.account_id
                                  select new
                                  {
                                      p,
@@ -488,7 +486,7 @@ namespace Velnerio.reports
                                  })
                                 .Where(x => x.p.payment_date >= StartDate1 && x.p.payment_date <= EndDate1 && x.p.companyid == Companyid
                                        && x.a.companyid == Companyid && (x.a.account_type == expense || x.a.account_name == "TDS Payable Account")&&
-                                       x.contra.account_type == mode)
+                                       x.contra.account_id == selectedAcc.account_id)
                                .OrderBy(x => x.p.payment_date)
                                      .Select(x => new IndirectExpenseReportVM
                                      {
@@ -693,7 +691,7 @@ namespace Velnerio.reports
                 }
             }
         }
-        private void OnPostDownloadExcelAsync(DateOnly startDate, DateOnly endDate,string expense,string mode)
+        private void OnPostDownloadExcelAsync(DateOnly startDate, DateOnly endDate,string expense,int accountId)
         {
 
 
@@ -716,7 +714,7 @@ namespace Velnerio.reports
                   where p.payment_date >= startDate && p.payment_date <= endDate
                         && p.companyid == companyId
                         && a.companyid == companyId && (a.account_type == expense || a.account_name == "TDS Payable Account") &&
-                        contra.account_type == mode
+                        contra.account_id == accountId
                   select new
                   {
                       p,
@@ -724,7 +722,7 @@ namespace Velnerio.reports
                       contra
                   }).Where(x => x.p.payment_date >= startDate && x.p.payment_date <= endDate && x.p.companyid == companyId
                         && x.a.companyid == companyId && (x.a.account_type == expense || x.a.account_name == "TDS Payable Account") &&
-                       x.contra.account_type == mode)
+                       x.contra.account_id == accountId)
                  .OrderBy(x => x.p.payment_date)
                        .Select(x => new IndirectExpenseReportVM
                        {
