@@ -688,7 +688,7 @@ namespace Velnerio.reports
                     // Add rows
                     foreach (var p in gst_rates)
                     {
-                        table.AddCell((p.related_id).ToString());
+                        table.AddCell(p.serialnumber.ToString());
                         table.AddCell(p.type);
                         table.AddCell(p.date);
                         table.AddCell(p.account_id);
@@ -832,7 +832,7 @@ namespace Velnerio.reports
         }
         private void dgvDaySummary_CellClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex >= 0)
+            if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
             {
                 if (dgvStockReport.Columns[e.ColumnIndex].Name == "Action")
                 {
