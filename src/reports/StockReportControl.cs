@@ -194,8 +194,8 @@ namespace Velnerio.reports
                                   {
                                       Date = s.ManufactureDate,
                                       si.PurchaseItemId,
-                                      SoldQty = si.QuantityUsed,
-                                      SoldCostprice = si.QuantityUsed * si.Cost,
+                                      SoldQty = normalizedQty,
+                                      SoldCostprice = normalizedQty * si.Cost,
                                       ProductName = product.product_name
                                   })
                                         .GroupBy(x => x.PurchaseItemId)
