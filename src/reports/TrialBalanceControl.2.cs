@@ -147,7 +147,7 @@ public partial class TrialBalanceControl : UserControl
                     AccountName = "Cash",
                     AccountType = "Cash",
                     Debit = cashamount > 0 ? cashamount : 0,
-                    Credit = 0
+                    Credit = cashamount < 0 ? Math.Abs(cashamount) : 0
                 };
                 trialBalanceData.Add(trialItem11);
 
@@ -160,7 +160,7 @@ public partial class TrialBalanceControl : UserControl
                         AccountName = bank.AccountName,
                         AccountType = "Bank Accounts",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0
                     };
                     trialBalanceData.Add(trialItem);
                 }
@@ -173,7 +173,7 @@ public partial class TrialBalanceControl : UserControl
                         AccountName = bank.AccountName,
                         AccountType = "Loans & Advances(Asset)",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0
                     };
                     trialBalanceData.Add(trialItem);
                 }
@@ -186,7 +186,7 @@ public partial class TrialBalanceControl : UserControl
                         AccountName = bank.AccountName,
                         AccountType = "Deposits(Assets)",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0
                     };
                     trialBalanceData.Add(trialItem);
                 }
@@ -199,7 +199,7 @@ public partial class TrialBalanceControl : UserControl
                         AccountName = bank.AccountName,
                         AccountType = "Current Assets",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0
                     };
                     trialBalanceData.Add(trialItem);
                 }
@@ -212,7 +212,7 @@ public partial class TrialBalanceControl : UserControl
                         AccountName = d.AccountName,
                         AccountType = "Fixed Assets",
                         Debit = d.OutstandingAmount > 0 ? d.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = d.OutstandingAmount < 0 ? Math.Abs(d.OutstandingAmount) : 0
                     };
                     trialBalanceData.Add(trialItem);
                 }
@@ -224,8 +224,8 @@ public partial class TrialBalanceControl : UserControl
                     {
                         AccountName = d.AccountName,
                         AccountType = "Loan(Liability)",
-                        Debit = 0,
-                        Credit= d.OutstandingAmount >0 ? d.OutstandingAmount: Math.Abs(d.OutstandingAmount),
+                        Debit = d.OutstandingAmount < 0 ? Math.Abs(d.OutstandingAmount) : 0,
+                        Credit = d.OutstandingAmount > 0 ? d.OutstandingAmount : 0,
                     };
                     trialBalanceData.Add(trialItem);
                 }
@@ -237,8 +237,8 @@ public partial class TrialBalanceControl : UserControl
                     {
                         AccountName = bank.AccountName,
                         AccountType = "Investment",
-                        Debit = 0,
-                        Credit=bank.OutstandingAmount >0 ? bank.OutstandingAmount: Math.Abs(bank.OutstandingAmount),
+                        Debit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0,
+                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0,
                     };
                     trialBalanceData.Add(trialItem);
                 }
@@ -263,8 +263,8 @@ public partial class TrialBalanceControl : UserControl
                     {
                         AccountName = bank.AccountName,
                         AccountType = "Capital Accounts",
-                        Debit = 0,
-                        Credit=bank.OutstandingAmount >0 ? bank.OutstandingAmount: Math.Abs(bank.OutstandingAmount)
+                        Debit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0,
+                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0
                     };
                     trialBalanceData.Add(trialItem);
                 }
