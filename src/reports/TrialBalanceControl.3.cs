@@ -61,14 +61,14 @@ namespace Velnerio.reports
                 var loanDetails = loans
         .GroupJoin(receipts, loan => loan.account_id, receipt => receipt.AccountId, (loan, receiptsGroup) => new { loan, receiptsGroup })
         .SelectMany(a => a.receiptsGroup.DefaultIfEmpty(), (a, rg) => new { a.loan, rg })
-        .GroupJoin(payments, a => a.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, paymentsGroup })
+        .GroupJoin(payments, a => a.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, a.rg, paymentsGroup })
         .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, pg) => new CreditorDto
         {
             AccountName = Convert.ToString(a.loan.account_name),
             AccountNumber = a.loan.account_id.ToString(),
             OpeningBalance = a.loan.balance,
-            OutstandingAmount = a.loan.balance - (pg != null ? pg.AmountPaid : 0.0m),
-            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - a.loan.balance,
+            OutstandingAmount = a.loan.balance - (pg != null ? pg.AmountPaid : 0.0m) + (a.rg != null ? a.rg.AmountPaid : 0.0m),
+            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - (a.rg != null ? a.rg.AmountPaid : 0.0m) - a.loan.balance,
 
         })
         .ToList();               
@@ -116,14 +116,14 @@ namespace Velnerio.reports
                 var loanDetails = loans
         .GroupJoin(receipts, loan => loan.account_id, receipt => receipt.AccountId, (loan, receiptsGroup) => new { loan, receiptsGroup })
         .SelectMany(a => a.receiptsGroup.DefaultIfEmpty(), (a, rg) => new { a.loan, rg })
-        .GroupJoin(payments, a => a.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, paymentsGroup })
+        .GroupJoin(payments, a => a.loan.account_id, payment => payment.AccountId, (a, paymentsGroup) => new { a.loan, a.rg, paymentsGroup })
         .SelectMany(a => a.paymentsGroup.DefaultIfEmpty(), (a, pg) => new CreditorDto
         {
             AccountName = Convert.ToString(a.loan.account_name),
             AccountNumber = a.loan.account_id.ToString(),
             OpeningBalance = a.loan.balance,
-            OutstandingAmount = a.loan.balance - (pg != null ? pg.AmountPaid : 0.0m),
-            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - a.loan.balance
+            OutstandingAmount = a.loan.balance - (pg != null ? pg.AmountPaid : 0.0m) + (a.rg != null ? a.rg.AmountPaid : 0.0m),
+            CurrentBalance = (pg != null ? pg.AmountPaid : 0.0m) - (a.rg != null ? a.rg.AmountPaid : 0.0m) - a.loan.balance
         })
         .ToList();
 
