@@ -298,7 +298,7 @@ namespace Velnerio.reports
                     AccountName = "Cash",
                     AccountType = "Cash",
                     Debit = cashAmount > 0 ? cashAmount : 0.0M,
-                    Credit = 0.0M
+                    Credit = cashAmount < 0 ? Math.Abs(cashAmount) : 0.0M
                 };
                 trialBalanceData.Add(assetItem1);
 
@@ -312,7 +312,7 @@ namespace Velnerio.reports
                         AccountName = bank.AccountName,
                         AccountType = "Bank Accounts",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M,
-                        Credit = 0.0M
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M
 
                     };
                     trialBalanceData.Add(bankItem);
@@ -328,7 +328,7 @@ namespace Velnerio.reports
                         AccountName = bank.AccountName,
                         AccountType = "Loans & Advances(Asset)",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M,
-                        Credit = 0.0M
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M
 
                     };
                     trialBalanceData.Add(bankItem);
@@ -344,7 +344,7 @@ namespace Velnerio.reports
                         AccountName = bank.AccountName,
                         AccountType = "Deposits(Assets)",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M,
-                        Credit = 0.0M
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M
 
                     };
                     trialBalanceData.Add(bankItem);
@@ -360,7 +360,7 @@ namespace Velnerio.reports
                         AccountName = bank.AccountName,
                         AccountType = "Current Assets",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M,
-                        Credit = 0.0M
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M
                     };
                     trialBalanceData.Add(bankItem);
                 }
@@ -375,7 +375,7 @@ namespace Velnerio.reports
                         AccountName = bank.AccountName,
                         AccountType = "Fixed Assets",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M,
-                        Credit = 0.0M
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M
 
                     };
                     trialBalanceData.Add(bankItem);
@@ -391,8 +391,8 @@ namespace Velnerio.reports
 
                         AccountName = bank.AccountName,
                         AccountType = "Loan(Liability)",
-                        Debit = 0.0M,
-                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : Math.Abs(bank.OutstandingAmount)
+                        Debit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M,
+                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M
 
                     };
                     trialBalanceData.Add(bankItem);
@@ -408,8 +408,8 @@ namespace Velnerio.reports
 
                         AccountName = bank.AccountName,
                         AccountType = "Investment",
-                        Debit = 0.0M,
-                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : Math.Abs(bank.OutstandingAmount)
+                        Debit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0.0M,
+                        Credit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0.0M
 
                     };
                     trialBalanceData.Add(bankItem);
