@@ -11,6 +11,7 @@ using System.Globalization;
 using FontAwesome.Sharp;
 using System.Data.Common;
 using Velnerio.data;
+using System.Text.RegularExpressions;
 
 namespace Velnerio.manufacture3
 {
@@ -352,6 +353,7 @@ namespace Velnerio.manufacture3
             if (dt != null)
             {
                 string filter = textsearch.Text.Trim().Replace("'", "''");
+                filter = Regex.Replace(filter, @"[\[\]\*%]", "[$0]");
 
                 dt.DefaultView.RowFilter = $"ProductItemId LIKE '%{filter}%' OR QuantityProduced LIKE '%{filter}%' OR batchno LIKE '%{filter}%' ";
             }

@@ -13,6 +13,7 @@ using iText.Layout.Element;
 using iText.Layout.Properties;
 using DeviceRgb = iText.Kernel.Colors.DeviceRgb;
 using Image = iText.Layout.Element.Image;
+using System.Text.RegularExpressions;
 
 namespace Velnerio.reports
 {
@@ -211,6 +212,7 @@ namespace Velnerio.reports
             if (dt != null)
             {
                 string filterValue = textsearch.Text.Trim().Replace("'", "''");
+                filterValue = Regex.Replace(filterValue, @"[\[\]\*%]", "[$0]");
                 dt.DefaultView.RowFilter = $"AccountName LIKE '%{filterValue}%' OR VoucherNo LIKE '%{filterValue}%'  OR CashAmount LIKE '%{filterValue}%' OR BankAmount LIKE '%{filterValue}%' OR PaymentMethod LIKE '%{filterValue}%' OR Description LIKE '%{filterValue}%'";
             }
         }

@@ -24,6 +24,7 @@ using iText.Kernel.Colors;
 using Color = System.Drawing.Color;
 using System.Drawing.Printing;
 using Document = iText.Layout.Document;
+using System.Text.RegularExpressions;
 
 
 
@@ -330,6 +331,7 @@ namespace Velnerio.reports
             if (dgvStockReport.DataSource is DataTable table)
             {
                 string filterText = textsearch.Text.Trim().Replace("'", "''"); // escape quotes
+                filterText = Regex.Replace(filterText, @"[\[\]\*%]", "[$0]");
 
                 // Filter across multiple columns (optional)
                 table.DefaultView.RowFilter =

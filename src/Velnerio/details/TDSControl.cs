@@ -12,6 +12,7 @@ using SkiaSharp;
 using System.Data.Common;
 using System.Globalization;
 using Convert = System.Convert;
+using System.Text.RegularExpressions;
 
 namespace Velnerio.details
 {
@@ -299,6 +300,7 @@ namespace Velnerio.details
             if (dgvProducts.DataSource is DataTable dt)
             {
                 string filter = this.textsearch.Text.Trim().Replace("'", "''");
+                filter = Regex.Replace(filter, @"[\[\]\*%]", "[$0]");
 
                 dt.DefaultView.RowFilter =
                     $"account_name LIKE '%{filter}%' " +

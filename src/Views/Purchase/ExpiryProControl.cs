@@ -7,6 +7,7 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Windows.Forms.VisualStyles;
 using static Velnerio.data.models;
+using System.Text.RegularExpressions;
 
 namespace Velnerio.Purchase
 {
@@ -229,6 +230,7 @@ namespace Velnerio.Purchase
             if (dgvStockReport.DataSource is DataTable dt)
             {
                 string filterText = textsearch.Text.Trim().Replace("'", "''"); // escape single quotes
+                filterText = Regex.Replace(filterText, @"[\[\]\*%]", "[$0]");
 
                 dt.DefaultView.RowFilter =
                     $"product_name LIKE '%{filterText}%'  OR quantity LIKE '%{filterText}%' OR batchno LIKE '%{filterText}%' OR slotno LIKE '%{filterText}%'  ";
