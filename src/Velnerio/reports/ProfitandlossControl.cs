@@ -370,7 +370,7 @@ namespace Velnerio.reports
                      .Where(a => a.s.TransactionDate >= startDate &&
                                  a.s.TransactionDate <= endDate &&
                                  a.s.companyid == CompanyID &&
-                                 a.account.account_type == "Indirect Income" &&
+                                 a.account.account_type == "Income Indirect" &&
                                  a.s.TransactionType == "TDS from Income")
                      .Select(a => new
                      {
@@ -674,7 +674,7 @@ namespace Velnerio.reports
                     .Where(a => a.s.TransactionDate >= startDate &&
                                 a.s.TransactionDate <= endDate &&
                                 a.s.companyid == CompanyID &&
-                                a.account.account_type == "Indirect Income" &&
+                                a.account.account_type == "Income Indirect" &&
                                 a.s.TransactionType == "TDS from Income")
                     .Select(a => new
                     {
@@ -1043,7 +1043,7 @@ namespace Velnerio.reports
                  .Where(a => a.s.TransactionDate >= startDate &&
                              a.s.TransactionDate <= endDate &&
                              a.s.companyid == CompanyID &&
-                             a.account.account_type == "Indirect Income" &&
+                             a.account.account_type == "Income Indirect" &&
                              a.s.TransactionType == "TDS from Income")
                  .Select(a => new
                  {
@@ -1355,7 +1355,7 @@ namespace Velnerio.reports
                     .Where(a => a.s.TransactionDate >= startDate &&
                                 a.s.TransactionDate <= endDate &&
                                 a.s.companyid == CompanyID &&
-                                a.account.account_type == "Indirect Income" &&
+                                a.account.account_type == "Income Indirect" &&
                                 a.s.TransactionType == "TDS from Income")
                     .Select(a => new
                     {
