@@ -730,6 +730,7 @@ namespace Velnerio
             }
             catch (Exception ex)
             {
+                isProgrammaticChange = false;
                 MessageBox.Show($"Error calculating fields: {ex.Message}", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

@@ -711,6 +711,7 @@ namespace Velnerio.returns
             }
             catch (Exception ex)
             {
+                isProgrammaticChange = false;
                 MessageBox.Show("Error calculating fields: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

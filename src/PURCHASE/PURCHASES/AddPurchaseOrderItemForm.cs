@@ -686,6 +686,7 @@ namespace Velnerio.purchases
             }
             catch (Exception ex)
             {
+                isProgrammaticChange = false;
                 MessageBox.Show("Error calculating fields: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

@@ -588,6 +588,7 @@ namespace Velnerio.returns
             }
             catch (Exception ex)
             {
+                isProgrammaticChange = false;
                 MessageBox.Show("Error calculating fields: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
