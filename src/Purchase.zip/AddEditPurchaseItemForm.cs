@@ -68,7 +68,7 @@ namespace Velnerio
                 decimal costpriceadjusted = 0;
                 if (BillType == "Price Inclusive")
                 {
-                    if (purchaseItem.GSTper > 0)
+                    if (purchaseItem.GSTper + purchaseItem.cessper > 0)
                     {
                         decimal gstPercent = purchaseItem.GSTper;
                         decimal cessPercent = purchaseItem.cessper;

@@ -72,7 +72,7 @@ namespace Velnerio.returns
                 decimal newcostpriceincludinggst = 0;
                 if (BillType == "Price Inclusive")
                 {
-                    if (purchaseItem.GSTper > 0)
+                    if (purchaseItem.GSTper + purchaseItem.cessper > 0)
                     {
                         decimal totalgst = purchaseItem.GSTper;
                         decimal gstcess = purchaseItem.cessper;

@@ -84,7 +84,7 @@ namespace Velnerio.returns
                 decimal basePriceforsales = 0;
                 if (BillType == "Price Inclusive")
                 {
-                    if (purchaseItem.GSTper > 0)
+                    if (purchaseItem.GSTper + purchaseItem.cessper > 0)
                     {
                         decimal gst = purchaseItem.GSTper;
                         decimal cess = purchaseItem.cessper;

@@ -55,7 +55,7 @@ namespace Velnerio.purchases
                 decimal basicprice = 0;
                 if (BillType == "Price Inclusive")
                 {
-                    if (salesItem.GSTper > 0)
+                    if (salesItem.GSTper + salesItem.cessper > 0)
                     {
                         decimal gstPercent = salesItem.GSTper;
                         decimal cessPercent = salesItem.cessper;

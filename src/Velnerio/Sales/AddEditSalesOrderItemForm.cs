@@ -62,7 +62,7 @@ namespace Velnerio.Sales
                
                 if (this.BillType == "Price Inclusive")
                 {
-                    if (salesItem.GSTper > 0)
+                    if (salesItem.GSTper + salesItem.cessper > 0)
                     {
                         decimal srate = (salesItem.GSTper + salesItem.cessper);
                         decimal baseprice = salesItem.sale_price;

@@ -48,7 +48,7 @@ namespace Velnerio.returns
 
                 if (BillType == "Price Inclusive")
                 {
-                    if (salesItem.GSTper > 0)
+                    if (salesItem.GSTper + salesItem.cessper > 0)
                     {
                         decimal totalGST = salesItem.GSTper + salesItem.cessper;
                         saleprice = salesItem.sale_price + (salesItem.sale_price * totalGST / 100);

@@ -59,7 +59,7 @@ namespace Velnerio.returns
                 if (BillType == "Price Inclusive")
                 {
 
-                    if (salesItem.GSTper > 0)
+                    if (salesItem.GSTper + salesItem.cessper > 0)
                     {
 
                         decimal gstPercentage = salesItem.GSTper;
