@@ -741,6 +741,10 @@ namespace Velnerio
         {
             LoadProductData();
             isFormLoaded = true;
+            if (loaditem == null)
+            {
+                ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+            }
             
         }
 

@@ -831,6 +831,10 @@ namespace Velnerio.returns
         {
             LoadProductData();
             isFormLoaded = true;
+            if (loadingitem == null)
+            {
+                ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+            }
         }
 
         void loadunit(int productid)

@@ -694,6 +694,10 @@ namespace Velnerio.purchases
         {
             LoadProductData();
             isFormLoaded = true;
+            if (loadingitem == null)
+            {
+                ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+            }
         }
 
         private void loadunit(int productid)

@@ -692,6 +692,10 @@ namespace Velnerio.returns
             LoadProductData();
 
             isFormLoaded = true;
+            if (loadingitem == null)
+            {
+                ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+            }
         }
 
         private void loadunit(int productid)

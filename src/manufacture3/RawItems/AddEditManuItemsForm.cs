@@ -249,6 +249,10 @@ namespace Velnerio.manufacture3
         {
             LoadProductData();
             isFormLoaded = true;
+            if (loadingitem == null)
+            {
+                ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+            }
         }
         private void Close_Click(object sender, EventArgs e)
         {

@@ -535,6 +535,10 @@ public partial class AddEditSalesItemForm : Form
     {
         LoadProductData();
         isFormLoaded = true;
+        if (loadingitem == null)
+        {
+            ProductItem_SelectedIndexChanged(Product, EventArgs.Empty);
+        }
     }
     void loadunit(int productid)
     {
