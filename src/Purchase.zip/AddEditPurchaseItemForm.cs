@@ -106,6 +106,7 @@ namespace Velnerio
                 dummyprice.Value = dumpri ;
 
                 this.quantity.Value = purchaseItem.quantity;
+                Detail.Text = purchaseItem.Detail;
                 this.discount.Value = purchaseItem.discountper;
                 discountvalue.Value = purchaseItem.discount;
                 subtotal.Value = purchaseItem.TotalPrice;

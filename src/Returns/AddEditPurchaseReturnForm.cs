@@ -113,6 +113,7 @@ namespace Velnerio.returns
 
                 dummyprice.Value = convertedPrice;
                 quantity.Value = purchaseItem.quantity;
+                Detail.Text = purchaseItem.Detail;
                 discount.Value = purchaseItem.discountper;
                 discountvalue.Value = purchaseItem.discount;
                 subtotal.Value = purchaseItem.TotalPrice;

@@ -129,6 +129,7 @@ namespace Velnerio.returns
                 dummyprice.Value = dummypricecalculation;
 
                 quantity.Value = purchaseItem.quantity;
+                Detail.Text = purchaseItem.Detail;
                 discount.Value = purchaseItem.discountper;
                 discountvalue.Value = purchaseItem.discount;
                 subtotal.Value = purchaseItem.subtotal;

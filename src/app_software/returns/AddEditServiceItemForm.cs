@@ -102,6 +102,7 @@ namespace Velnerio.returns
                 dummyprice.Value = conversionPrice;
 
                 quantity.Value = salesItem.quantity;
+                Detail.Text = salesItem.Detail;
                 discount.Value = salesItem.discountper;
                 discountvalue.Value = salesItem.discount;
                 subtotal.Value = salesItem.subtotal;

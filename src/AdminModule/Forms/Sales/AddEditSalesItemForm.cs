@@ -611,6 +611,7 @@ public partial class AddEditSalesItemForm : Form
             decimal num2 = costprice * conversionfactor;
             dummyprice.Value = num2;
             quantity.Value = salesItem.quantity;
+            Detail.Text = salesItem.Detail;
             discount.Value = salesItem.discountper;
             discountvalue.Value = salesItem.discount;
             subtotal.Value = salesItem.subtotal;
