@@ -155,10 +155,12 @@ namespace Velnerio.Tests
             Books.Open(db);
             db.Execute("INSERT INTO account_details (account_id, account_type, company_name, gst_no, State, StateCode, companyid, loginid) VALUES (@a, 'Sundry Debtors(customers)', 'Ravi Stores', '', 'Tamil Nadu', '33', 1, 1)", ("@a", Books.Customer));
             db.Execute("INSERT INTO suppliers (service_name, cost_price, Unit, gst, cess, companyid, loginid) VALUES ('Delivery', 200, 'NOS', 18, 0, 1, 1), ('Packing', 50, 'NOS', 5, 0, 1, 1)");
-            // The same lines as goods (Oil 18 %, Rice 5 %) and as services (Delivery 18 %, Packing 5 %): one large invoice and one small.
-            foreach (var (number, lines) in new[] { (1, new[] { (Books.Oil, 1, 1m, 100000m, 18m), (Books.Rice, 2, 10m, 50m, 5m) }), (2, new[] { (Books.Rice, 2, 2m, 50m, 5m) }) })
+            // The same lines as goods (Oil 18 %, Rice 5 %) and as services (Delivery 18 %, Packing 5 %): one large invoice and one small,
+            // and a large cash sale within the state, which belongs in b2cs whatever its value.
+            foreach (var (number, lines) in new[] { (1, new[] { (Books.Oil, 1, 1m, 100000m, 18m), (Books.Rice, 2, 10m, 50m, 5m) }), (2, new[] { (Books.Rice, 2, 2m, 50m, 5m) }), (3, new[] { (Books.Oil, 1, 1m, 300000m, 18m) }) })
             {
-                var header = new InvoiceHeader { AccountId = Books.Customer, SerialNumber = number, Date = May10, SupplyType = "Inter-State" };
+                var header = number < 3 ? new InvoiceHeader { AccountId = Books.Customer, SerialNumber = number, Date = May10, SupplyType = "Inter-State" }
+                    : new InvoiceHeader { AccountId = 1, SerialNumber = number, Date = May10, SupplyType = "Intra-State" };
                 var sale = new AddSalesControl(new Panel(), () => { });
                 sale.Lines.AddRange(lines.Select(l => Books.Line(l.Item1, "Goods", "NOS", l.Item3, l.Item4, l.Item5)));
                 Assert.Null(sale.Save(header));
@@ -177,13 +179,12 @@ namespace Velnerio.Tests
                 var b2cl = Assert.Single(json.GetProperty("b2cl").EnumerateArray());
                 Assert.Equal(("33", 118525m), (b2cl.GetProperty("pos").GetString(), b2cl.GetProperty("inv")[0].GetProperty("val").GetDecimal()));
                 Assert.Equal(new[] { 100000m, 500m }, b2cl.GetProperty("inv")[0].GetProperty("itms").EnumerateArray().Select(i => i.GetProperty("itm_det").GetProperty("txval").GetDecimal()));
-                Assert.Equal(100m, Assert.Single(json.GetProperty("b2cs").EnumerateArray()).GetProperty("txval").GetDecimal());
+                Assert.Equal(new[] { ("29", 300000m), ("33", 100m) }, json.GetProperty("b2cs").EnumerateArray().Select(r => (r.GetProperty("pos").GetString(), r.GetProperty("txval").GetDecimal())).OrderBy(r => r.Item1));
                 using var workbook = new ClosedXML.Excel.XLWorkbook(file + ".xlsx");
                 // b2cl: invoice value, state code, rate, taxable value; b2cs: state code, rate, taxable value.
                 Assert.Equal(new[] { (118525m, "33", 5m, 500m), (118525m, "33", 18m, 100000m) }, workbook.Worksheet("b2cl").RowsUsed().Skip(1)
                     .Select(r => (r.Cell(3).GetValue<decimal>(), r.Cell(4).GetString(), r.Cell(5).GetValue<decimal>(), r.Cell(6).GetValue<decimal>())));
-                var b2cs = Assert.Single(workbook.Worksheet("b2cs").RowsUsed().Skip(1));
-                Assert.Equal(("33", 100m), (b2cs.Cell(2).GetString(), b2cs.Cell(4).GetValue<decimal>()));
+                Assert.Equal(new[] { ("29", 300000m), ("33", 100m) }, workbook.Worksheet("b2cs").RowsUsed().Skip(1).Select(r => (r.Cell(2).GetString(), r.Cell(4).GetValue<decimal>())).OrderBy(r => r.Item1));
             }
         }
 
