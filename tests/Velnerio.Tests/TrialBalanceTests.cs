@@ -116,6 +116,15 @@ namespace Velnerio.Tests
             using (var pdf = UglyToad.PdfPig.PdfDocument.Open(models.GetPDFPath(1)))
                 Assert.Contains("13516.00", string.Join(" ", pdf.GetPages().Select(pg => pg.Text)));
             window.Close();
+
+            // Rent above the gross profit (sales 1200 less purchases 400): the net loss comes out negative, as the year's close reads it.
+            payment = new AddPaymentControl(new Panel(), () => { });
+            Ui.Field<ComboBox>(payment, "cmbParty").SelectedValue = Rent;
+            Ui.Field<ComboBox>(payment, "cmbCashBank").SelectedValue = Cash;
+            Ui.Field<DateTimePicker>(payment, "dtpDate").Value = new DateTime(2026, 5, 10);
+            Ui.Field<TextBox>(payment, "txtAmount").Text = "7000";
+            Assert.Null(payment.Save());
+            Assert.Equal(-6500m, new ProfitAndLossCalculator(new DateOnly(2026, 4, 1), today, new models(), 1).CalculateProfitOrLoss());
         }
 
         [Fact]
