@@ -122,7 +122,7 @@ namespace Velnerio.reports
                     AccountName = $"Cash",
                     AccountType = "Cash",
                     Debit = cashbalance > 0 ? cashbalance : 0,
-                    Credit = 0
+                    Credit = cashbalance < 0 ? Math.Abs(cashbalance) : 0
 
                 };
                 trialBalanceData.Add(cash);
@@ -137,7 +137,7 @@ namespace Velnerio.reports
                         AccountName = $"{bank.AccountName}",
                         AccountType = "Bank Accounts",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(bnk);
@@ -153,7 +153,7 @@ namespace Velnerio.reports
                         AccountName = $"{loan.AccountName}",
                         AccountType = "Loans & Advances(Asset)",
                         Debit = loan.OutstandingAmount > 0 ? loan.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = loan.OutstandingAmount < 0 ? Math.Abs(loan.OutstandingAmount) : 0
                     };
 
 
@@ -169,7 +169,7 @@ namespace Velnerio.reports
                         AccountName = $"{dep.AccountName}",
                         AccountType = "Deposits(Assets)",
                         Debit = dep.OutstandingAmount > 0 ? dep.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = dep.OutstandingAmount < 0 ? Math.Abs(dep.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(deposit);
@@ -184,7 +184,7 @@ namespace Velnerio.reports
                         AccountName = $"{curasset.AccountName}",
                         AccountType = "Current Assets",
                         Debit = curasset.OutstandingAmount > 0 ? curasset.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = curasset.OutstandingAmount < 0 ? Math.Abs(curasset.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(currasset);
@@ -199,7 +199,7 @@ namespace Velnerio.reports
                         AccountName = $"{fixedasset.AccountName}",
                         AccountType = "Fixed Assets",
                         Debit = fixedasset.OutstandingAmount > 0 ? fixedasset.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = fixedasset.OutstandingAmount < 0 ? Math.Abs(fixedasset.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(fixasset);
@@ -213,8 +213,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{ln.AccountName}",
                         AccountType = "Loan(Liability)",
-                        Debit = 0,
-                        Credit = ln.OutstandingAmount > 0 ? ln.OutstandingAmount : Math.Abs(ln.OutstandingAmount)
+                        Debit = ln.OutstandingAmount < 0 ? Math.Abs(ln.OutstandingAmount) : 0,
+                        Credit = ln.OutstandingAmount > 0 ? ln.OutstandingAmount : 0
                     };
 
                     trialBalanceData.Add(loan);
@@ -228,8 +228,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{loan.AccountName}",
                         AccountType = "Investment",
-                        Debit = 0,
-                        Credit = loan.OutstandingAmount > 0 ? loan.OutstandingAmount : Math.Abs(loan.OutstandingAmount)
+                        Debit = loan.OutstandingAmount < 0 ? Math.Abs(loan.OutstandingAmount) : 0,
+                        Credit = loan.OutstandingAmount > 0 ? loan.OutstandingAmount : 0
                     };
 
                     trialBalanceData.Add(lloan);
@@ -257,8 +257,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{capital.AccountName}",
                         AccountType = "Capital Accounts",
-                        Debit = 0,
-                        Credit = capital.OutstandingAmount > 0 ? capital.OutstandingAmount : Math.Abs(capital.OutstandingAmount)
+                        Debit = capital.OutstandingAmount < 0 ? Math.Abs(capital.OutstandingAmount) : 0,
+                        Credit = capital.OutstandingAmount > 0 ? capital.OutstandingAmount : 0
                     };
 
 
@@ -580,7 +580,7 @@ namespace Velnerio.reports
                     AccountName = $"Cash",
                     AccountType = "Cash",
                     Debit =cashbalance > 0 ? cashbalance : 0,
-                    Credit = 0
+                    Credit = cashbalance < 0 ? Math.Abs(cashbalance) : 0
 
                 };
                 trialBalanceData.Add(cash);
@@ -595,7 +595,7 @@ namespace Velnerio.reports
                         AccountName = $"{bank.AccountName}",
                         AccountType = "Bank Accounts",
                         Debit = bank.OutstandingAmount > 0 ? bank.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = bank.OutstandingAmount < 0 ? Math.Abs(bank.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(bnk);
@@ -611,7 +611,7 @@ namespace Velnerio.reports
                         AccountName = $"{loan.AccountName}",
                         AccountType = "Loans & Advances(Asset)" ,
                         Debit = loan.OutstandingAmount > 0 ? loan.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = loan.OutstandingAmount < 0 ? Math.Abs(loan.OutstandingAmount) : 0
                     };
 
 
@@ -627,7 +627,7 @@ namespace Velnerio.reports
                         AccountName = $"{dep.AccountName}",
                         AccountType = "Deposits(Assets)",
                         Debit = dep.OutstandingAmount > 0 ? dep.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = dep.OutstandingAmount < 0 ? Math.Abs(dep.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(deposit);
@@ -642,7 +642,7 @@ namespace Velnerio.reports
                         AccountName = $"{curasset.AccountName}",
                         AccountType = "Current Assets",
                         Debit = curasset.OutstandingAmount > 0 ? curasset.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = curasset.OutstandingAmount < 0 ? Math.Abs(curasset.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(currasset);
@@ -657,7 +657,7 @@ namespace Velnerio.reports
                         AccountName = $"{fixedasset.AccountName}",
                         AccountType = "Fixed Assets",
                         Debit = fixedasset.OutstandingAmount > 0 ? fixedasset.OutstandingAmount : 0,
-                        Credit = 0
+                        Credit = fixedasset.OutstandingAmount < 0 ? Math.Abs(fixedasset.OutstandingAmount) : 0
                     };
 
                     trialBalanceData.Add(fixasset);
@@ -671,8 +671,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{ln.AccountName}",
                         AccountType = "Loan(Liability)",
-                        Debit = 0,
-                        Credit = ln.OutstandingAmount > 0 ? ln.OutstandingAmount : Math.Abs(ln.OutstandingAmount)
+                        Debit = ln.OutstandingAmount < 0 ? Math.Abs(ln.OutstandingAmount) : 0,
+                        Credit = ln.OutstandingAmount > 0 ? ln.OutstandingAmount : 0
                     };
 
                     trialBalanceData.Add(loan);
@@ -686,8 +686,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{loan.AccountName}",
                         AccountType = "Investment",
-                        Debit = 0,
-                        Credit = loan.OutstandingAmount > 0 ? loan.OutstandingAmount : Math.Abs(loan.OutstandingAmount)
+                        Debit = loan.OutstandingAmount < 0 ? Math.Abs(loan.OutstandingAmount) : 0,
+                        Credit = loan.OutstandingAmount > 0 ? loan.OutstandingAmount : 0
                     };
 
                     trialBalanceData.Add(lloan);
@@ -715,8 +715,8 @@ namespace Velnerio.reports
                     {
                         AccountName = $"{capital.AccountName}",
                         AccountType = "Capital Accounts",
-                        Debit = 0,
-                        Credit = capital.OutstandingAmount > 0 ? capital.OutstandingAmount : Math.Abs(capital.OutstandingAmount)
+                        Debit = capital.OutstandingAmount < 0 ? Math.Abs(capital.OutstandingAmount) : 0,
+                        Credit = capital.OutstandingAmount > 0 ? capital.OutstandingAmount : 0
                     };
 
 
