@@ -40,6 +40,13 @@ namespace Velnerio.Tests
             Ui.Field<DateTimePicker>(receipt, "dtpDate").Value = new DateTime(2026, 5, 10);
             Ui.Field<TextBox>(receipt, "txtAmount").Text = "1000";
             Assert.Null(receipt.Save());
+            // Rent of 500 paid from the bank, which held nothing: an overdraft, on the credit side.
+            var payment = new AddPaymentControl(new Panel(), () => { });
+            Ui.Field<ComboBox>(payment, "cmbParty").SelectedValue = Rent;
+            Ui.Field<ComboBox>(payment, "cmbCashBank").SelectedValue = 10;
+            Ui.Field<DateTimePicker>(payment, "dtpDate").Value = new DateTime(2026, 5, 10);
+            Ui.Field<TextBox>(payment, "txtAmount").Text = "500";
+            Assert.Null(payment.Save());
             Ui.CloseMessageBoxes();
             var window = new Form();
             var panel = new Panel();
@@ -55,6 +62,7 @@ namespace Velnerio.Tests
             Assert.Contains(lines, l => l.AccountName == "Asha Capital" && l.Credit == 6000m);
             Assert.Contains(lines, l => l.AccountName == "Van Loan" && l.Credit == 2000m);
             Assert.Contains(lines, l => l.AccountName == "Van" && l.Debit == 3000m);
+            Assert.Contains(lines, l => l.AccountName == "HDFC Bank" && l.Credit == 500m);
             // Search and Print build the lines again: GST Payable stays in debit and the sides stay equal.
             Ui.Field<DateTimePicker>(report, "dtpStartDate").Value = new DateTime(2026, 4, 1);
             Ui.Field<DateTimePicker>(report, "dtpEndDate").Value = new DateTime(2027, 3, 31);
