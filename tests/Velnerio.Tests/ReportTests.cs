@@ -115,9 +115,12 @@ namespace Velnerio.Tests
             var serviceItem = Assert.Single(serviceJson.GetProperty("b2b").EnumerateArray()).GetProperty("inv")[0].GetProperty("itms")[0].GetProperty("itm_det");
             Assert.Equal((200m, 18m), (serviceItem.GetProperty("txval").GetDecimal(), serviceItem.GetProperty("camt").GetDecimal()));
             Assert.Empty(serviceJson.GetProperty("b2cs").EnumerateArray());
+            // A cess of 2 on the 18 % line: each rate's row carries its own lines' cess.
+            db.Execute("UPDATE serviceitems SET cessamount = 2 WHERE GSTper = 18");
+            db.Execute("UPDATE invoice SET cess_amount = 2");
             Ui.Click(services, "Excel");
             using (var workbook = new ClosedXML.Excel.XLWorkbook(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGST2Control_GSTR1_052026.xlsx")))
-                Assert.Equal(new[] { (5m, 100m), (18m, 200m) }, workbook.Worksheet("b2b").RowsUsed().Skip(1).Select(r => (r.Cell(9).GetValue<decimal>(), r.Cell(10).GetValue<decimal>())));
+                Assert.Equal(new[] { (5m, 100m, 0m), (18m, 200m, 2m) }, workbook.Worksheet("b2b").RowsUsed().Skip(1).Select(r => (r.Cell(9).GetValue<decimal>(), r.Cell(10).GetValue<decimal>(), r.Cell(11).GetValue<decimal>())));
         }
 
         [Fact]
