@@ -189,6 +189,12 @@ namespace Velnerio.Tests
                     .Select(r => (r.Cell(3).GetValue<decimal>(), r.Cell(4).GetString(), r.Cell(5).GetValue<decimal>(), r.Cell(6).GetValue<decimal>())));
                 Assert.Equal(new[] { ("29", 300000m), ("33", 100m) }, workbook.Worksheet("b2cs").RowsUsed().Skip(1).Select(r => (r.Cell(2).GetString(), r.Cell(4).GetValue<decimal>())).OrderBy(r => r.Item1));
             }
+            // The goods HSN summary: one row for each item and rate, Oil sold within and across the state included.
+            string goodsFile = Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGSTControl_GSTR1_052026");
+            var oil = JsonDocument.Parse(File.ReadAllText(goodsFile + ".json")).RootElement.GetProperty("hsn").GetProperty("data").EnumerateArray().Single(h => h.GetProperty("hsn_sc").GetString() == "1508");
+            Assert.Equal((18000m, 27000m), (oil.GetProperty("iamt").GetDecimal(), oil.GetProperty("camt").GetDecimal()));
+            using (var goods = new ClosedXML.Excel.XLWorkbook(goodsFile + ".xlsx"))
+                Assert.Equal(2, goods.Worksheet("hsn").RowsUsed().Skip(1).Count());
         }
 
         [Fact]
