@@ -207,11 +207,11 @@ namespace Velnerio.gst
             PdfProcessor processor = new PdfProcessor();
             try
             {
-            // Load and normalize (your existing methods)
-            DataTable csvTable = processor.LoadCsvToDataTable(filePath);
-            csvTable = processor.NormalizeColumns(csvTable);
-            csvTable = processor.ProcessAmountType(csvTable);
-            csvTable = processor.ProcessAmountType2(csvTable);
+                // Load and normalize (your existing methods)
+                DataTable csvTable = processor.LoadCsvToDataTable(filePath);
+                csvTable = processor.NormalizeColumns(csvTable);
+                csvTable = processor.ProcessAmountType(csvTable);
+                csvTable = processor.ProcessAmountType2(csvTable);
                 // Call your existing logic
                 List<BankStatement> bankStatements = processor.ProcessBankStatement(csvTable);
 
