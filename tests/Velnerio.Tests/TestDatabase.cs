@@ -13,6 +13,8 @@ namespace Velnerio.Tests
         {
             Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "velnerio-test-" + Guid.NewGuid().ToString("N") + ".db");
             Environment.SetEnvironmentVariable("VELNERIO_DB", Path);
+            // As Program sets it for every thread: the screens write and read dates as dd/MM/yyyy.
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("en-GB");
         }
 
         public SQLiteConnection Open() => DbHelper.GetConnection();
