@@ -171,7 +171,7 @@ namespace Velnerio.User2
                 user user = new user()
                 {
                     username = username,
-                    password_hash = password,
+                    password_hash = HashPassword(password),
                     email = email,
                     phone = phone,
                     address = address,
@@ -194,7 +194,7 @@ VALUES (@username, @password, @email, @phone, @address, @roleId, @companyId, @lo
                     using (var cmd = new System.Data.SQLite.SQLiteCommand(query, conn))
                     {
                         cmd.Parameters.AddWithValue("@username", username);
-                        cmd.Parameters.AddWithValue("@password", password);
+                        cmd.Parameters.AddWithValue("@password", user.password_hash);
                         cmd.Parameters.AddWithValue("@email", email);
                         cmd.Parameters.AddWithValue("@phone", phone);
                         cmd.Parameters.AddWithValue("@address", address);
@@ -282,6 +282,16 @@ VALUES (@username, @password, @email, @phone, @address, @roleId, @companyId, @lo
                 string hash = BitConverter.ToString(hashBytes).Replace("-", "").Substring(0, 16);
                 return hash.ToUpper();
             }
+        }
+        // What password_hash keeps of a password: "PBKDF2$" + salt + "$" + PBKDF2-SHA256 of the password with that salt (Base64),
+        // a new random salt unless the stored one is given (LoginForm checks a typed password so).
+        public static string HashPassword(string password, byte[] salt = null)
+        {
+            if (salt == null)
+                using (var rng = RandomNumberGenerator.Create())
+                    rng.GetBytes(salt = new byte[16]);
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, 100000, HashAlgorithmName.SHA256))
+                return "PBKDF2$" + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(pbkdf2.GetBytes(32));
         }
         public void SaveTrialKey(System.Data.SQLite.SQLiteConnection conn, string phone)
         {

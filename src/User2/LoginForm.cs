@@ -87,7 +87,7 @@ namespace Velnerio.User2
                 new FinancialYear().Show();
         }
 
-        // Checks the user name and password; on success the session gets the user and the company. Returns why it refused, or null.
+        // Checks the user name and password (against its hash, see AddUserForm.HashPassword); on success the session gets the user and the company. Returns why it refused, or null.
         public string Login(string username, string password)
         {
             if (string.IsNullOrWhiteSpace(username) || string.IsNullOrEmpty(password))
@@ -96,9 +96,19 @@ namespace Velnerio.User2
             {
                 conn.Open();
                 var m = new models();
-                user found = m.UserList(conn).FirstOrDefault(u => u.username == username && u.password_hash == password);
+                user found = m.UserList(conn).FirstOrDefault(u => u.username == username && (u.password_hash.StartsWith("PBKDF2$")
+                    ? AddUserForm.HashPassword(password, Convert.FromBase64String(u.password_hash.Split('$')[1])) == u.password_hash
+                    : u.password_hash == password));
                 if (found == null)
                     return "Invalid user name or password.";
+                // A user saved before passwords were hashed: the password is hashed now.
+                if (found.password_hash == password)
+                    using (var cmd = new SQLiteCommand("UPDATE user SET password_hash = @hash WHERE user_id = @id", conn))
+                    {
+                        cmd.Parameters.AddWithValue("@hash", AddUserForm.HashPassword(password));
+                        cmd.Parameters.AddWithValue("@id", found.user_id);
+                        cmd.ExecuteNonQuery();
+                    }
                 SessionData.SelectedLoginId = found.user_id;
                 SessionData.SelectedLoginName = found.username;
                 SessionData.SelectedCompanyId = found.companyid;

@@ -34,6 +34,7 @@ namespace Velnerio.Tests
             {
                 var user = Assert.Single(new models().UserList(conn));
                 Assert.Equal("ravi", user.username);
+                Assert.StartsWith("PBKDF2$", user.password_hash);
                 using var cmd = new SQLiteCommand("SELECT user_id, action, timestamp FROM audit_logs", conn);
                 using var reader = cmd.ExecuteReader();
                 Assert.True(reader.Read());
@@ -61,6 +62,7 @@ namespace Velnerio.Tests
                 Assert.Contains(m.FinancialList(conn, 1), a => a.account_name == "Cash" && a.account_type == "Cash-in-Hand");
             }
             var login = Application.OpenForms.OfType<LoginForm>().First(f => f.Visible);
+            Assert.Equal("Invalid user name or password.", login.Login("ravi", "pass124"));
             Assert.Null(login.Login("ravi", "pass123"));
             Assert.False(LoginForm.IsTrialExpired());
             foreach (var open in Application.OpenForms.Cast<Form>().ToList()) open.Close();

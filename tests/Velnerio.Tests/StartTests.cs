@@ -23,6 +23,10 @@ namespace Velnerio.Tests
             Assert.Equal("Invalid user name or password.", login.Login("asha", "wrong"));
             Assert.Equal("Please enter user name and password.", login.Login("", "s3cret"));
             Assert.Null(login.Login("asha", "s3cret"));
+            // A password kept as typed (before passwords were hashed) is hashed at its first login.
+            using (var conn = db.Open())
+                Assert.StartsWith("PBKDF2$", new models().UserList(conn).Single().password_hash);
+            Assert.Null(login.Login("asha", "s3cret"));
             Assert.Equal("asha", SessionData.SelectedLoginName);
             Assert.Equal(1, SessionData.SelectedCompanyId);
             Assert.Equal("Asha Traders", SessionData.SelectedCompanyName);
