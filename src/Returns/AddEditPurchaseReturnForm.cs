@@ -297,7 +297,7 @@ namespace Velnerio.returns
 
            
 
-            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 };
+            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddLabelAndControl("Subtotal", subtotal);
 
 
@@ -306,7 +306,7 @@ namespace Velnerio.returns
 
             
 
-            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddLabelAndControl("GST Amount", gstvalue);
 
 
@@ -315,11 +315,11 @@ namespace Velnerio.returns
             AddLabelAndControl("Cess%", cess);
 
 
-            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddLabelAndControl("Cess Amount", cessvalue);
 
 
-            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddLabelAndControl("Net Amount", Netamount);
 
             

@@ -245,18 +245,18 @@ namespace Velnerio.returns
             AddLabeledControl("Discount%", discount);
             discountvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 };
             AddLabeledControl("Discount Value", discountvalue);
-            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999, Enabled=false};
+            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue, Enabled=false};
             AddLabeledControl("Subtotal", subtotal);
 
             gst = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000, Enabled = false };
             AddLabeledControl("GST%", gst);
-            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000, Enabled = false };
+            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue, Enabled = false };
             AddLabeledControl("GST Amount", gstvalue);
             cess = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000, Enabled = false };
             AddLabeledControl("Cess%", cess);
-            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000, Enabled = false };
+            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue, Enabled = false };
             AddLabeledControl("Cess Amount", cessvalue);
-            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000, Enabled = false };
+            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue, Enabled = false };
             AddLabeledControl("Net Amount", Netamount);
 
             Detail = new TextBox();

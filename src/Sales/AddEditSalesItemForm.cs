@@ -142,22 +142,22 @@ public partial class AddEditSalesItemForm : Form
         discountvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 };
         AddRow("Discount Value", discountvalue);
 
-        subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 };
+        subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
         AddRow("Subtotal", subtotal);
 
         gst = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
         AddRow("GST%", gst);
 
-        gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+        gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
         AddRow("GST Amount", gstvalue);
 
         cess = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
         AddRow("Cess%", cess);
 
-        cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+        cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
         AddRow("Cess Amount", cessvalue);
 
-        Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+        Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
         AddRow("Net Amount", Netamount);
 
         Detail = new TextBox();

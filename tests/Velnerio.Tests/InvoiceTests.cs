@@ -150,6 +150,13 @@ namespace Velnerio.Tests
             }
             Assert.Equal(100m, Books.Stock(db, Books.Rice));
             Assert.Equal(20m, Books.Stock(db, Books.Oil));
+            // An order line above 9,99,999: 5000 deliveries at 200.
+            Ui.CloseMessageBoxes();
+            var itemForm = new Velnerio.returns.AddEditServiceOrderItemForm();
+            itemForm.Show();
+            Ui.Field<NumericUpDown>(itemForm, "quantity").Value = 5000;
+            Ui.Click(itemForm, "Save");
+            Assert.Equal((1000000m, 1180000m), (itemForm.SalesItem.subtotal, itemForm.SalesItem.Netamount));
             using var conn = db.Open();
             Assert.Equal(("3", 262.5m), (new models().GetSalesOrderById(1, 1, conn).OrderNumber, new models().GetSalesOrderById(1, 1, conn).Amount));
         }

@@ -190,22 +190,22 @@ namespace Velnerio.Sales
             discountvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 };
             AddFieldToTable("Discount Value", discountvalue);
 
-            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 };
+            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddFieldToTable("Subtotal", subtotal);
 
             gst = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
             AddFieldToTable("GST%", gst);
 
-            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddFieldToTable("GST Amount", gstvalue);
 
             cess = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
             AddFieldToTable("Cess%", cess);
 
-            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddFieldToTable("Cess Amount", cessvalue);
 
-            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 };
+            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue };
             AddFieldToTable("Net Amount", Netamount);
 
             Detail = new TextBox();

@@ -137,12 +137,12 @@ namespace Velnerio.returns
             numCostPrice = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 }; AddStyledRow("Sale Price", numCostPrice);
             discount = new NumericUpDown { DecimalPlaces = 2, Maximum = 100, Minimum = 0 }; AddStyledRow("Discount%", discount);
             discountvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 }; AddStyledRow("Discount Value", discountvalue);
-            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = 999999 }; AddStyledRow("Subtotal", subtotal);
+            subtotal = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue }; AddStyledRow("Subtotal", subtotal);
             gst = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 }; AddStyledRow("GST%", gst);
-            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 }; AddStyledRow("GST Amount", gstvalue);
+            gstvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue }; AddStyledRow("GST Amount", gstvalue);
             cess = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 }; AddStyledRow("Cess%", cess);
-            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 }; AddStyledRow("Cess Amount", cessvalue);
-            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = 1000000 }; AddStyledRow("Net Amount", Netamount);
+            cessvalue = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue }; AddStyledRow("Cess Amount", cessvalue);
+            Netamount = new NumericUpDown { DecimalPlaces = 2, Maximum = decimal.MaxValue }; AddStyledRow("Net Amount", Netamount);
             Detail = new TextBox(); AddStyledRow("Details", Detail);
 
             btnSave = new Button
