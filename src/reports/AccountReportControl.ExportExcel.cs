@@ -843,7 +843,7 @@ namespace Velnerio.reports
                             Description = purch.Details
                         });
                     }
-                    var payments = model.PaymentListById(parameters.Companyid, connection).Where(x => x.account_id != parameters.accountId);
+                    var payments = model.PaymentListById(parameters.Companyid, connection).Where(x => x.account_id == parameters.accountId);
                     foreach (var payment in payments.ToList())
                     {
 
@@ -862,7 +862,7 @@ namespace Velnerio.reports
                         });
                     }
                     var receitps = model.ReceiptsListById(parameters.Companyid, connection)
-                                .Where(a => a.account_id != parameters.accountId);
+                                .Where(a => a.account_id == parameters.accountId);
                     foreach (var receipt in receitps.ToList())
                     {
 
@@ -928,7 +928,7 @@ namespace Velnerio.reports
                             Description = purch.Details
                         });
                     }
-                    var payments = model.PaymentListById(parameters.Companyid, connection).Where(x => x.account_id != parameters.accountId);
+                    var payments = model.PaymentListById(parameters.Companyid, connection).Where(x => x.account_id == parameters.accountId);
                     foreach (var payment in payments.ToList())
                     {
 
@@ -947,7 +947,7 @@ namespace Velnerio.reports
                         });
                     }
                     var receitps = model.ReceiptsListById(parameters.Companyid, connection)
-                                .Where(a => a.account_id != parameters.accountId);
+                                .Where(a => a.account_id == parameters.accountId);
                     foreach (var receipt in receitps.ToList())
                     {
 
@@ -2063,7 +2063,7 @@ namespace Velnerio.reports
 
                     var account = model.FinancialList(connection, parameters.Companyid).FirstOrDefault(a => a.account_id == parameters.accountId);
 
-                    var payments = model.PaymentListById(parameters.Companyid, connection).Where(p => p.account_id != parameters.accountId).ToList();
+                    var payments = model.PaymentListById(parameters.Companyid, connection).Where(p => p.account_id == parameters.accountId).ToList();
 
                     foreach (var payment in payments)
                     {
@@ -2083,7 +2083,7 @@ namespace Velnerio.reports
                         });
                     }
 
-                    var receitps = model.ReceiptsListById(parameters.Companyid, connection).Where(a => a.account_id != parameters.accountId).ToList();
+                    var receitps = model.ReceiptsListById(parameters.Companyid, connection).Where(a => a.account_id == parameters.accountId).ToList();
                     foreach (var receipt in receitps)
                     {
                         transactions.Add(new Transaction

@@ -282,7 +282,7 @@ public partial class ProfitAndLossCalculator
                 CreditorId = pmb.creditor.account_id,
                 Name = pmb.creditor.account_name,
                 Balance = pmb.creditor.balance + pmb.PGAmount - (pur?.Amount ?? 0) + pmb.slAmount + pmb.paymentsAmount
-                   - pmb.servAmount - pmb.srAmount
+                   - pmb.receiptAmount - pmb.servAmount - pmb.srAmount
             }).ToList();
         }
     }
