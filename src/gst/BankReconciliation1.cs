@@ -1112,6 +1112,25 @@ namespace Velnerio.gst
                             frm.ShowDialog();
                         }
                         break;
+                    case "Contraentry":
+                        {
+                            var add = new AddEditContraentryControl(_parentPanel, () =>
+                            {
+                                frm.Close();
+                                search.PerformClick();
+                            });
+                            frm = new Form()
+                            {
+                                Text = "Add Contraentry",
+                                StartPosition = FormStartPosition.CenterScreen,
+                                WindowState = FormWindowState.Maximized,
+                                FormBorderStyle = FormBorderStyle.Sizable
+                            };
+                            add.Dock = DockStyle.Fill;
+                            frm.Controls.Add(add);
+                            frm.ShowDialog();
+                        }
+                        break;
                     default:
                         MessageBox.Show("Please select a type.");
                         break;

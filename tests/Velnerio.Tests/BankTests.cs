@@ -4,6 +4,7 @@ using Velnerio.data;
 using Velnerio.gst;
 using Velnerio.Sales;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 namespace Velnerio.Tests
 {
@@ -54,6 +55,20 @@ namespace Velnerio.Tests
             Assert.Equal(1, m.GetReceiptsById(1, 1, conn).recon);
             var line = Assert.Single(m.BankList(1, conn));
             Assert.Equal((1, 600m, "UTR991"), (line.Reconciled, line.Credit, line.Referencenumber));
+
+            // A transfer to another bank: "Contraentry" chosen as its type opens the contra entry screen.
+            db.Execute("INSERT INTO bankstatements (Date, PostDate, Description, Referencenumber, Debit, Credit, Balance, bankaccount_id, realtedaccount_id, companyid, loginid, Reconciled) VALUES (@d, @d, 'TO HDFC', 'TRF1', 2000, 0, 8600, @b, 0, 1, 1, 0)",
+                ("@d", DateTimeConverter.ToUnixMilliseconds(new DateTime(2026, 5, 21))), ("@b", Bank));
+            Call(reconciliation, "BtnSearch_Click", null, EventArgs.Empty);
+            var transfer = statements.Rows.Cast<DataGridViewRow>().Single(r => r.Cells["Referencenumber"].Value.ToString() == "TRF1");
+            transfer.Cells["ActionType"].Value = "Contraentry";
+            string opened = null;
+            var closer = new Timer { Interval = 50 };
+            closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Text == "Add Contraentry").ToList().ForEach(f => { opened = f.Text; f.Close(); });
+            closer.Start();
+            Call(reconciliation, "dgvBankStatements_CellContentClick", statements, new DataGridViewCellEventArgs(statements.Columns["ActionButton"].Index, transfer.Index));
+            closer.Stop();
+            Assert.Equal("Add Contraentry", opened);
             window.Close();
         }
 
