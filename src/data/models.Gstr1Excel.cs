@@ -318,7 +318,7 @@ GROUP BY      p. sku, si. GSTper, si. Unit, h. HSN_Description
                             hsn_sc = reader["hsn_sc"].ToString(),
                             desc = reader["desc"].ToString(),
                             uqc = reader["uqc"].ToString(),
-                            qty = Convert.ToInt32(reader["qty"]),
+                            qty = Convert.ToDecimal(reader["qty"]),
                             txval = Convert.ToDecimal(reader["txval"]),
                             rt = Convert.ToDecimal(reader["rt"]),
                             iamt = Convert.ToDecimal(reader["iamt"]),

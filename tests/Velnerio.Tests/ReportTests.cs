@@ -92,6 +92,8 @@ namespace Velnerio.Tests
             Assert.Equal(new[] { ("1006", "Rice"), ("1508", "Ground-nut oil and its fractions, whether or not refined, but not chemically modified") },
                 json.GetProperty("hsn").GetProperty("data").EnumerateArray().Select(h => (h.GetProperty("hsn_sc").GetString(), h.GetProperty("desc").GetString())));
 
+            // Rice sold by weight: 10.5 KG.
+            db.Execute("UPDATE sales_item SET quantity = 10.5 WHERE product_id = @p", ("@p", Books.Rice));
             Ui.Click(gstr, "Excel");
             using (var workbook = new ClosedXML.Excel.XLWorkbook(Path.Combine(Path.GetDirectoryName(models.GetPDFPath(1)), "ReturnGSTControl_GSTR1_052026.xlsx")))
             {
@@ -100,7 +102,7 @@ namespace Velnerio.Tests
                 // One row per rate of the invoice, each with that rate's taxable value.
                 int Column(string name) => b2bSheet.Row(1).CellsUsed().Single(c => c.GetString() == name).Address.ColumnNumber;
                 Assert.Equal(new[] { (5m, 500m), (18m, 120m) }, b2bSheet.RowsUsed().Skip(1).Select(r => (r.Cell(Column("rate")).GetValue<decimal>(), r.Cell(Column("tax_value")).GetValue<decimal>())));
-                Assert.Equal("1006", workbook.Worksheet("hsn").Cell(2, 1).GetString());
+                Assert.Equal(("1006", "qty", 10.5m), (workbook.Worksheet("hsn").Cell(2, 1).GetString(), workbook.Worksheet("hsn").Cell(1, 4).GetString(), workbook.Worksheet("hsn").Cell(2, 4).GetValue<decimal>()));
                 Assert.True(workbook.Worksheet("b2cs").Cell(2, 1).GetString().Length > 0);
             }
 

@@ -65,7 +65,7 @@ namespace Velnerio.data
         public string hsn_sc { get; set; }
         public string desc { get; set; }
         public string uqc { get; set; }
-        public int qty { get; set; }
+        public decimal qty { get; set; }
         public decimal txval { get; set; }
         public decimal rt { get; set; }
         public decimal iamt { get; set; }
